@@ -1,0 +1,38 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+
+namespace App.Views
+{
+    /// <summary>
+    /// Interaction logic for AboutWindow.xaml
+    /// </summary>
+    public partial class AboutWindow : Window
+    {
+        public AboutWindow()
+        {
+            Owner = Application.Current.MainWindow;
+            InitializeComponent();
+        }
+
+        private void Close_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void Link_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // The link target is a Uri resource whose key comes from ResourceLookup.
+                Process.Start(((Uri)FindResource(ResourceLookup.GetString(-1382233334))).ToString());
+            }
+            finally
+            {
+                // The window closes even if the lookup or launch throws. The exception still
+                // propagates.
+                Close();
+            }
+        }
+    }
+}

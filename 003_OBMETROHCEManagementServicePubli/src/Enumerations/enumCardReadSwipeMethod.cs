@@ -1,0 +1,12 @@
+namespace OBMETRO.HCE.ManagementService.Public.Enumerations
+{
+    /// <summary>
+    /// Sent as a number, so adding members must go at the end.
+    /// </summary>
+    public enum enumCardReadSwipeMethod
+    {
+        QRCODE,
+        BLE,
+        NFC
+    }
+}

@@ -1,0 +1,9 @@
+namespace CalleTec.Model
+{
+    /// <summary>
+    /// Empty message type; only its type carries meaning.
+    /// </summary>
+    public class ParentPosChangeMessage
+    {
+    }
+}
