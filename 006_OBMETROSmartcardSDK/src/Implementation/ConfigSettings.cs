@@ -54,6 +54,22 @@ namespace OBMETRO.SmartcardSDK.Implementation
             set { qrExpirySecs = value; }
         }
 
+        /// <summary>
+        /// Management service routes, appended to MS_URL.
+        /// </summary>
+        public const String MS_HELLO_ROUTE = "/hello";
+        public const String MS_APP_METADATA_ROUTE = "/apps/";
+        public const String MS_APP_REGISTRATION_ROUTE = "/registration";
+        public const String MS_SCHEMES_ROUTE = "/schemes";
+        public const String MS_INTEGRATIONS_ROUTE = "/integrations";
+        public const String MS_RENDER_DATA_ROUTE = "/renderdata";
+        public const String MS_SYNC_CARD_ROUTE = "/smartcards/sync";
+        public const String MS_PICC_DATA_ROUTE = "/smartcards/piccdata/{0}";
+        public const String MS_PRE_COMPLETION_ROUTE = "/smartcards/precompletion";
+        public const String MS_STATIC_QR_ROUTE = "/smartcards/staticqr";
+        public const String MS_CARD_SEARCH_ROUTE = "/smartcards/search";
+        public const String MS_CARD_INTEGRATION_SEARCH_ROUTE = "/smartcards/integrationsearch";
+
         static String proxyURL = String.Empty;
         public static String PROXYURL
         {
