@@ -1,5 +1,7 @@
 using System;
 
+namespace OBMETRO.CardRender.Elements;
+
 internal sealed class ImageElement : IRenderImageData, IRenderItemData, ICloneable
 {
     public Guid Id { get; set; }
@@ -12,6 +14,8 @@ internal sealed class ImageElement : IRenderImageData, IRenderItemData, ICloneab
     public int DisplayOrder { get; set; }
     public bool IsBackground { get; set; }
     public string Transparency { get; set; }
+    public bool IsFront { get; set; }
+    public string RenderType { get; set; }
 
     public ImageElement()
     {

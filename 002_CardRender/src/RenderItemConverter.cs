@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using OBMETRO.CardRender;
+using OBMETRO.CardRender.Elements;
 using OBMETRO.CardRender.Interfaces;
 using OBMETRO.CardRender.Transform.Enumerations;
 

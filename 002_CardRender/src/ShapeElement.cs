@@ -1,5 +1,7 @@
 using System;
 
+namespace OBMETRO.CardRender.Elements;
+
 /// <summary>
 /// Bordered-shape element built from a BORDER layout item, carrying outline colour, fill colour and
 /// optional thickness.

@@ -13,6 +13,10 @@ namespace OBMETRO.CardRender.Transform.Enumerations
 
         RECTANGLE,
 
-        QR
+        QR,
+
+        RGBA_TEXT,
+
+        BORDER
     }
 }
