@@ -7,6 +7,9 @@ namespace CalleTec.Model
     {
         NFC,
         QR,
-        SEARCH
+        SEARCH,
+        MANUALLY_CHECKED_BY_USER,
+        BackdoorQr,
+        Smartcard
     }
 }

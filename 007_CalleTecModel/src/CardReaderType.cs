@@ -7,6 +7,7 @@ namespace CalleTec.Model
     {
         NFCReader,
         Webcam,
-        QRScanner
+        QRScanner,
+        Qr
     }
 }

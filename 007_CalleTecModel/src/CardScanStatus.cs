@@ -8,6 +8,10 @@ namespace CalleTec.Model
         Successful,
         Pending,
         Rejected,
-        All
+        All,
+        EMPTY,
+        Written,
+        WriteFailed,
+        RejectedInvalidCsn
     }
 }

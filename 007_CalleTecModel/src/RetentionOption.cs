@@ -16,7 +16,12 @@ namespace CalleTec.Model
             THREEMONTHS,
             SIXMONTHS,
             YEAR,
-            UNLIMITED
+            UNLIMITED,
+            Never,
+            Weekly,
+            Monthly,
+            OnStartup,
+            Daily
         }
         #endregion
 
