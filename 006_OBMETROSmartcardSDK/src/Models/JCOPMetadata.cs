@@ -61,8 +61,13 @@ namespace OBMETRO.SmartcardSDK.Models
     class Script
     {
         //things that matter, server 
+        private string name;
         private string type;
         private ScriptData data;
+        /// <summary>
+        /// Scripts are looked up by this name, e.g. "ValidateCard" or "ReadCard".
+        /// </summary>
+        public string Name { get => name; set => name = value; }
         public string Type { get => type; set => type = value; }
         public ScriptData Data { get => data; set => data = value; }
     }
@@ -97,9 +102,14 @@ namespace OBMETRO.SmartcardSDK.Models
         private List<String> applications;
         private List<Script> scripts;
         private List<Key> keys;
+        private int nv_bytes_standard;
 
         public List<String> Applications { get => applications; set => applications = value; }
         public List<Script> Scripts { get => scripts; set => scripts = value; }
         public List<Key> Keys { get => keys; set => keys = value; }
+        /// <summary>
+        /// Size in bytes of the applet's standard non-volatile area, passed to the card checksum and raw read.
+        /// </summary>
+        public int NVBytesStandard { get => nv_bytes_standard; set => nv_bytes_standard = value; }
     }
 }

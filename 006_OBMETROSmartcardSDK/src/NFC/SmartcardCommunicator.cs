@@ -643,6 +643,88 @@ namespace OBMETRO.SmartcardSDK.NFC
         {
         }
 
+        /// <summary>
+        /// Reads the CPLC from the issuer security domain (GET DATA 9F7F), then selects each
+        /// registered applet in turn and hashes it: SHA-256 over the applet's AID followed by the
+        /// data of its SELECT answer. The first entry is the CPLC, then one checksum per applet
+        /// the card holds, in registry order. With fallback, a card that refuses the CPLC still
+        /// gives its applet checksums after an empty CPLC; without it, the refusal throws.
+        /// </summary>
+        internal List<byte[]> calculateJCOPCheckSums(int nvBytesStandard, bool fallback)
+        {
+            var checkSums = new List<byte[]>();
+            checkSums.Add(readCPLC(fallback));
+
+            using (var sha = System.Security.Cryptography.SHA256.Create())
+            {
+                foreach (var applet in readApplets())
+                {
+                    checkSums.Add(sha.ComputeHash(applet.Key.ToBytes().Concat(applet.Value).ToArray()));
+                }
+            }
+            return checkSums;
+        }
+
+        /// <summary>
+        /// Raw read of the card when the server gave no data: the CPLC and each registered applet
+        /// the card holds with its SELECT answer, as UTF-8 JSON {"CPLC", "NVBytesStandard",
+        /// "Applets":[{"AID", "SelectResponse"}]} with hex values.
+        /// </summary>
+        internal System.IO.MemoryStream readJCOPCardAsJson(int nvBytesStandard)
+        {
+            var applets = new Newtonsoft.Json.Linq.JArray();
+            var cplc = readCPLC(false);
+            foreach (var applet in readApplets())
+            {
+                applets.Add(new Newtonsoft.Json.Linq.JObject(
+                    new Newtonsoft.Json.Linq.JProperty("AID", applet.Key),
+                    new Newtonsoft.Json.Linq.JProperty("SelectResponse", applet.Value.ToHex(""))));
+            }
+            var card = new Newtonsoft.Json.Linq.JObject(
+                new Newtonsoft.Json.Linq.JProperty("CPLC", cplc.ToHex("")),
+                new Newtonsoft.Json.Linq.JProperty("NVBytesStandard", nvBytesStandard),
+                new Newtonsoft.Json.Linq.JProperty("Applets", applets));
+            return new System.IO.MemoryStream(Encoding.UTF8.GetBytes(card.ToString(Newtonsoft.Json.Formatting.None)));
+        }
+
+        /// <summary>
+        /// Selects the issuer security domain and reads the CPLC data (without SW1 SW2). A refusal
+        /// throws, or gives an empty array when allowEmpty is set.
+        /// </summary>
+        private byte[] readCPLC(bool allowEmpty)
+        {
+            SendCommand(GPCommands.Abstractions.CommandBase<GPCommands.SelectCommand, GPCommands.ISelectCommandScopePicker>.Build.SelectIssuerSecurityDomain().AsApdu());
+            var response = UnwrapResponse(SendCommand(new byte[] { 0x80, 0xCA, 0x9F, 0x7F, 0x00 }));
+            if (response.Status == Iso7816.Reference.ResponseApduStatus.Success)
+            {
+                return response.ResponseData.ToArray();
+            }
+            if (allowEmpty)
+            {
+                return new byte[0];
+            }
+            throw new SmartcardClientException("CPLC could not be read, status " + response.SW1.ToHex() + response.SW2.ToHex());
+        }
+
+        /// <summary>
+        /// Selects every registered applet; gives the AID (hex) and SELECT answer data of each
+        /// one the card accepts, in registry order.
+        /// </summary>
+        private List<KeyValuePair<string, byte[]>> readApplets()
+        {
+            var applets = new List<KeyValuePair<string, byte[]>>();
+            foreach (string appletid in JCOPSchemeLookups.getSupportedAppletIDs().ToList())
+            {
+                CommandApdu cmd = GPCommands.Abstractions.CommandBase<GPCommands.SelectCommand, GPCommands.ISelectCommandScopePicker>.Build.SelectFirstOrOnlyOccurrence().Of(appletid.ToBytes()).AsApdu();
+                var response = UnwrapResponse(SendCommand(cmd));
+                if (response.Status == Iso7816.Reference.ResponseApduStatus.Success)
+                {
+                    applets.Add(new KeyValuePair<string, byte[]>(appletid, response.ResponseData.ToArray()));
+                }
+            }
+            return applets;
+        }
+
         internal bool SelectApplet(string appletID, out bool systemError)
         {
             CommandApdu cmd = GPCommands.Abstractions.CommandBase<GPCommands.SelectCommand, GPCommands.ISelectCommandScopePicker>.Build.SelectFirstOrOnlyOccurrence().Of(appletID.ToBytes()).AsApdu();

@@ -1043,7 +1043,7 @@ namespace OBMETRO.SmartcardSDK.Public
         /// <param name="readParams">Same as <see cref="SmartcardClient.ReadCard"/></param>
         /// <param name="taskEvents">See <see cref="SmartcardClient.ReadCard"/></param>
         /// <returns>Card metadata payload</returns>
-        public static async Task<SmartcardClientResult<ReadCardByQRCodeResult>> ReadCardByQRCode(ReadCardByQRCodeParams readParams, TaskEvents taskEvents)
+        public static async Task<SmartcardClientResult<ReadCardByQRCodeResult>> ReadCardByQRCode(ReadCardByQRCodeParams readParams, TaskEvents taskEvents = null)
         {
             ReadCardByQRCodeResult rcResult = null;
             SmartcardClientError internalError = null;
@@ -1299,7 +1299,7 @@ namespace OBMETRO.SmartcardSDK.Public
         /// </summary>
         /// <param name="searchParams">Search terms</param>
         /// <returns>Search results</returns>
-        public static async Task<SmartcardClientResult<CardSearchResult>> CardSearch(CardSearchParams searchParams, TaskEvents taskEvents)
+        public static async Task<SmartcardClientResult<CardSearchResult>> CardSearch(CardSearchParams searchParams, TaskEvents taskEvents = null)
         {
             if (!isInitialised)
                 return new SmartcardClientResult<CardSearchResult>(null, NotInitialisedError());
@@ -1340,7 +1340,7 @@ namespace OBMETRO.SmartcardSDK.Public
         /// </summary>
         /// <param name="searchParams">Search terms</param>
         /// <returns>Search results</returns>
-        public static async Task<SmartcardClientResult<CardIntegrationSearchResult>> CardIntegrationSearch(CardIntegrationSearchParams searchParams, TaskEvents taskEvents)
+        public static async Task<SmartcardClientResult<CardIntegrationSearchResult>> CardIntegrationSearch(CardIntegrationSearchParams searchParams, TaskEvents taskEvents = null)
         {
             if (!isInitialised)
                 return new SmartcardClientResult<CardIntegrationSearchResult>(null, NotInitialisedError());
@@ -1443,7 +1443,7 @@ namespace OBMETRO.SmartcardSDK.Public
                 taskEvents(new TaskProgress(message));
         }
 
-        internal static void DebugFeedbackMessage(TaskEvents taskEvents, String message)
+        internal static void DebugFeedbackMessage(TaskEvents taskEvents, String message = null)
         {
             // Debug messages currently go through the normal feedback channel without any
             // filtering.

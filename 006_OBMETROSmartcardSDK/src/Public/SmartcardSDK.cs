@@ -399,9 +399,19 @@ namespace OBMETRO.SmartcardSDK.QR.Models
     class Key
     {
         private string name;
+        private string keyType;
         private KeyData data;
 
         public Key() { }
+
+        /// <summary>
+        /// "ExponentModulus", "AESKeyEncrypted" or "AESKeyPayload"; falls back to the Type of its data.
+        /// </summary>
+        public string KeyType
+        {
+            get { return this.keyType ?? this.data?.Type; }
+            set { this.keyType = value; }
+        }
 
         public string Name
         {

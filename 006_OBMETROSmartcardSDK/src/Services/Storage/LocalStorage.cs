@@ -108,7 +108,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         public void DeleteConfigValue(string key)
         {
             var col = localStorageDatabase.GetCollection<DBConfigItem>(TB_CONFIG);
-            col.Delete(x => x.Name.Equals(key));
+            col.DeleteMany(x => x.Name.Equals(key));
         }
         /// <summary>
         /// All typed setters share one item per name, so setting one value type keeps the others
@@ -229,7 +229,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         public void DeleteSchemeInfo(string sName)
         {
             var col = localStorageDatabase.GetCollection<DBSchemeInfo>(TB_DOWNLOADEDSCHEMES);
-            col.Delete(x => x.Identifier.Equals(sName));
+            col.DeleteMany(x => x.Identifier.Equals(sName));
         }
         /// <summary>
         /// Counts every stored scheme, including those without render data.
@@ -301,7 +301,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         public void DeleteIntegrationInfo(string sName)
         {
             var col = localStorageDatabase.GetCollection<DBIntegrationInfo>(TB_DOWNLOADEDINTEGRATION);
-            col.Delete(x => x.Identifier.Equals(sName));
+            col.DeleteMany(x => x.Identifier.Equals(sName));
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         public void DeleteSchemeRenderData(string sName)
         {
             var col = localStorageDatabase.GetCollection<DBSchemeRenderData>(TB_SCHEMERENDERDATA);
-            col.Delete(x => x.SchemeId.Equals(sName));
+            col.DeleteMany(x => x.SchemeId.Equals(sName));
         }
 
 
