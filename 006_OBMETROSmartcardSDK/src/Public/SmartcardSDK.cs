@@ -83,7 +83,11 @@ namespace OBMETRO.SmartcardSDK.Public
 
             // UpdateSchemeConfig errors
             SCHEME_CONFIG_ERROR,
-            UNKNOWN_SCHEME
+            UNKNOWN_SCHEME,
+
+            // Named by the desktop program; added last so the numbers above keep their values.
+            DeviceDisconnected,
+            SDKMisconfigured
         }
     }
 

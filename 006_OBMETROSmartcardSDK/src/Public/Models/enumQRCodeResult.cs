@@ -11,6 +11,10 @@ namespace OBMETRO.SmartcardSDK.Public.Models
         TIMEOUT,
         SERVER_REJECTED,
         RETRY_LATER,
-        SERVICE_ERROR
+        SERVICE_ERROR,
+
+        // Named by the desktop program; added last so the numbers above keep their values.
+        BiometricRejectionNotConfiguredForNoMobile,
+        CardHasNotBeenBiometrified
     }
 }
