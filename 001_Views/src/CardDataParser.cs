@@ -88,7 +88,7 @@ static partial class CardDataParser
 
 
         {
-            CardDataBlock datablock = card.Scheme.DataBlocks.First(block => block.Label == "Personal Information");
+            CardDataBlock datablock = card.Scheme.DataBlocks.First(block => block.Type == "Personal Information");
             {
 
 
@@ -238,7 +238,7 @@ static partial class CardDataParser
             }
        
 
-            var photoCard = card.Scheme.DataBlocks.First(block => block.Label == SMART_Photo);
+            var photoCard = card.Scheme.DataBlocks.First(block => block.Type == SMART_Photo);
 
 
             if (photoCard != null)
@@ -582,7 +582,7 @@ static partial class CardDataParser
         {
             // Used only as a probe: if the path cannot be read, is missing or is null, the dialog
             // opens in Documents.
-            DirectorySecurity sec = Directory.GetAccessControl(path);
+            DirectorySecurity sec = new DirectoryInfo(path).GetAccessControl();
             dir = path;
         }
         catch(Exception)

@@ -14,7 +14,7 @@ using OBMETRO.SmartCard.Communication.API;
 using CalleTec.Model;
 using CalleTec.Services;
 using CalleTec.Services.Utils;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using wx = CalleTec.Model;
 
 public sealed partial class CardScanManager
@@ -123,7 +123,7 @@ public sealed partial class CardScanManager
         };
 
         Logger.WriteLog("Calling ReadCardByQRCode:  " + readParams.QRCodeString);
-        result = await SmartcardClient.ReadCardByQRCode(readParams);
+        result = await SmartcardClient.ReadCardByQRCode(readParams, null);
 
         wx.BRARIVELAppletData outputRec = null;
 
@@ -137,7 +137,7 @@ public sealed partial class CardScanManager
             {
                 switch (result.Result.ResultCode)
                 {
-                    case enumQRCodeResult.CsnInvalid:
+                    case enumQRCodeResult.QRCODE_EXPIRED:
                         // The drift is kept in milliseconds and the threshold in seconds, hence
                         // the 1000L scaling. For example, a threshold of 30 is compared against
                         // 30000 ms, and the long literal keeps the product from overflowing int.
@@ -165,7 +165,7 @@ public sealed partial class CardScanManager
                         this.GetCardDataStore().Invoke(this,
                             new MessageOptions(message, MessageKeys.CardRejectedTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         break;
-                    case enumQRCodeResult.CsnBlocked:
+                    case enumQRCodeResult.SERVER_REJECTED:
                         outputRec = this.CreateFromQRCodeMember(
                             result.Result.QRCodeMemberInfo, cardDataTag,
                             CardScanStatus.RejectedInvalidCsn, DateTime.UtcNow, false, result.Result.RejectedMessage);
@@ -175,7 +175,7 @@ public sealed partial class CardScanManager
                     // With member info, the scan is saved as WriteFailed, which puts it in the
                     // queue that ProcessPendingAsync retries once online. Without member info,
                     // nothing is stored and null is returned.
-                    case enumQRCodeResult.MemberContingencyNotFound:
+                    case enumQRCodeResult.OFFLINE:
                     case enumQRCodeResult.BiometricRejectionNotConfiguredForNoMobile:
                         if (result.Result.QRCodeMemberInfo != null)
                         {
@@ -192,7 +192,7 @@ public sealed partial class CardScanManager
                         }
 
                         break;
-                    case enumQRCodeResult.BiometricRejectionUnableToVerify:
+                    case enumQRCodeResult.RETRY_LATER:
                         outputRec = this.CreateFromQRCodeMember(
                             result.Result.QRCodeMemberInfo, cardDataTag,
                             CardScanStatus.WriteFailed, DateTime.UtcNow, true, result.Result.RejectedMessage);
@@ -410,7 +410,7 @@ public sealed partial class CardScanManager
                     ReaderName = ConfigSettings.ReaderName,
                     DataTag = "SMARTCARD"
                 }
-            }); 
+            }, null); 
 
         if (result.Success)
         {
@@ -430,15 +430,15 @@ public sealed partial class CardScanManager
                         // Blocked and invalid CSN results are final: the scan is marked rejected
                         // and drops out of the WriteFailed retry queue. Every other code leaves it
                         // WriteFailed, so it is tried again on the next pass.
-                        case enumQRCodeResult.CsnBlocked: // These need to be rejected
-                        case enumQRCodeResult.CsnInvalid:
+                        case enumQRCodeResult.SERVER_REJECTED: // These need to be rejected
+                        case enumQRCodeResult.QRCODE_EXPIRED:
                             this.updateCardScanRecord(pendingCard.Id, pendingCard.CardReadType,
                                 null, pendingCard.QRText,
                                 CardScanStatus.RejectedInvalidCsn, result.Result.RejectedMessage,
                                 pendingCard.SwipeDateTimeUTC, null, false, false);
                             break;
                         case enumQRCodeResult.BiometricRejectionNotConfiguredForNoMobile:
-                        case enumQRCodeResult.BiometricRejectionUnableToVerify:
+                        case enumQRCodeResult.RETRY_LATER:
                             break;
                         default:
                             break;

@@ -15,6 +15,15 @@ namespace App.Views
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The same window over the given owner, as the settings page opens it.
+        /// </summary>
+        public AboutWindow(Window owner)
+        {
+            Owner = owner;
+            InitializeComponent();
+        }
+
         private void Close_Click(object sender, RoutedEventArgs e)
         {
             Close();

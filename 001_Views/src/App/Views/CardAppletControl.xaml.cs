@@ -75,7 +75,7 @@ namespace App.Views
             if (authentWindow != null)
                 authentWindow.Close();
 
-            authentWindow = new MessageWindow(Window.GetWindow(this), message, NotificationLevel.Loading, iconPath, cardIconPath);
+            authentWindow = new MessageWindow(Window.GetWindow(this), message, NotificationTypes.NotificationLevel.Loading, iconPath, cardIconPath);
             authentWindow.Show();
 
             #endregion
@@ -106,7 +106,7 @@ namespace App.Views
                     cardIntegrationSearchParams.IntegrationId = "CTB";
                 cardIntegrationSearchParams.SearchFields = searchFields;
                 this.ShowMessage("Loading...", null, null);
-                var searchResult = await SmartcardClient.CardIntegrationSearch(cardIntegrationSearchParams);
+                var searchResult = await SmartcardClient.CardIntegrationSearch(cardIntegrationSearchParams, null);
                 Logger.WriteLog(searchResult.Success.ToString());
                 CloseMessage();
                 if (searchResult.Success)

@@ -71,7 +71,7 @@ namespace App.Views
 				if (!CalleTec.Model.ConfigSettings.DontShowExportConfirmation)
 				{
 					// A null result (closed without choosing) cancels, just like false.
-					bool? flag = new ConfirmDialog(default(bj)).ShowDialog();
+					bool? flag = new ConfirmDialog(default(CalleTec.Data.ConfirmationMode)).ShowDialog();
 					if (!flag.HasValue || !flag.Value)
 					{
 						return;

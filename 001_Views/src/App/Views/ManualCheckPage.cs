@@ -87,10 +87,10 @@ namespace App.Views
             GetSchemeListResult schemeResult = SmartcardClient.GetSchemeList().Result;
 
             GetViewModel().SchemeInfoList = schemeResult.SchemeInfoList
-                .Where(singleSchemeInfo => singleSchemeInfo.IsEnabled == true)
+                .Where(singleSchemeInfo => singleSchemeInfo.IsSearchable == true)
                 .ToList();
 
-            List<SchemeInfo> schemeInfos = schemeResult.SchemeInfoList.Where(singleSchemeInfo => singleSchemeInfo.IsEnabled == true).ToList();
+            List<SchemeInfo> schemeInfos = schemeResult.SchemeInfoList.Where(singleSchemeInfo => singleSchemeInfo.IsSearchable == true).ToList();
             List<SchemeInfo> response = new List<SchemeInfo>();
 
             foreach (SchemeInfo singleSchemeInfo in schemeInfos)
@@ -163,7 +163,7 @@ namespace App.Views
                 // When offline, nothing is sent and the busy overlay is never shown.
                 if (!CardDataParser.IsInternetConnected())
                 {
-                    MessageDialog messageDialog = new MessageDialog(Application.Current.MainWindow, UiStrings.NoInternetTitle(), UiStrings.NoInternetMessage(), ConfirmDialog.NotificationLevel.Error, false, null);
+                    MessageDialog messageDialog = new MessageDialog(Application.Current.MainWindow, UiStrings.NoInternetTitle(), UiStrings.NoInternetMessage(), NotificationTypes.NotificationLevel.Error, false, null);
                     messageDialog.ShowDialog();
                 }
                 else
@@ -196,7 +196,7 @@ namespace App.Views
 
                     // The await resumes on the UI thread, so the code after it may touch controls
                     // directly.
-                    SmartcardClientResult<CardSearchResult> smartcardClientResult = await SmartcardClient.CardSearch(cardSearchParams);
+                    SmartcardClientResult<CardSearchResult> smartcardClientResult = await SmartcardClient.CardSearch(cardSearchParams, null);
                     Logger.WriteLog("" + smartcardClientResult.Success, null);
                     if (smartcardClientResult.Success)
                     {
@@ -471,7 +471,7 @@ namespace App.Views
         {
             messageWindow?.Close();
             SchemeOverlay.Visibility = Visibility.Visible;
-            messageWindow = new MessageWindow(Window.GetWindow(this), forLabel, ConfirmDialog.NotificationLevel.Info, confirmMessage, forImageSource);
+            messageWindow = new MessageWindow(Window.GetWindow(this), forLabel, NotificationTypes.NotificationLevel.Info, confirmMessage, forImageSource);
             messageWindow.Show();
         }
 

@@ -182,7 +182,7 @@ namespace App.Views
             try
             {
                 ShowBusy();
-                var messageBox = new ConfirmDialog(UiStrings.il1I1iiliIll, UiStrings.we(), true);
+                var messageBox = new global::ConfirmDialog(UiStrings.il1I1iiliIll, UiStrings.we(), true);
                 var confirmUninstall = messageBox.ShowDialog();
                 if (confirmUninstall != null && confirmUninstall.Value)
                 {
@@ -319,7 +319,7 @@ namespace App.Views
             try
             {
                 ShowBusy();
-                var messageBox = new ConfirmDialog(UiStrings.se(), UiStrings.sc(), true, UiStrings.illlilIIilii, UiStrings.ii1Ilillli1l);
+                var messageBox = new global::ConfirmDialog(UiStrings.se(), UiStrings.sc(), true, UiStrings.illlilIIilii, UiStrings.ii1Ilillli1l);
                 var confirmRestart = messageBox.ShowDialog();
                 // Cancelling returns here, but the finally block still runs Init, the close action
                 // and HideBusy.
@@ -339,20 +339,20 @@ namespace App.Views
                     var errorMessage = UiStrings.aar();
                     switch (restartResult.Error.ErrorType)
                     {
-                        case SmartcardClientError.SmartcardClientErrorType.ConnectionFailed:
+                        case SmartcardClientError.SmartcardClientErrorType.OFFLINE:
                             errorMessage = ErrorTextFormatter.ajt(UiStrings.nb());
                             break;
                         case SmartcardClientError.SmartcardClientErrorType.DeviceDisconnected:
                             errorMessage = ErrorTextFormatter.ajt(UiStrings.mj());
                             break;
-                        case SmartcardClientError.SmartcardClientErrorType.ClientAppOutdated:
+                        case SmartcardClientError.SmartcardClientErrorType.INIT_APP_VERSION_IS_OUT_OF_DATE:
                             errorMessage = $"{ErrorTextFormatter.ajt(UiStrings.mp())}{restartResult.Result.DesiredAppVersion}?{ErrorTextFormatter.ajt(UiStrings.mq())}";
                             break;
                         case SmartcardClientError.SmartcardClientErrorType.SDKMisconfigured:
-                        case SmartcardClientError.SmartcardClientErrorType.GenericWrapperException:
+                        case SmartcardClientError.SmartcardClientErrorType.INTERNAL_ERROR:
                             errorMessage = ErrorTextFormatter.ajt(UiStrings.mn());
                             break;
-                        case SmartcardClientError.SmartcardClientErrorType.InvalidParameters:
+                        case SmartcardClientError.SmartcardClientErrorType.MISSING_OR_BAD_PARAMETERS:
                             errorMessage = ErrorTextFormatter.ajt(UiStrings.mc());
                             break;
                     }
@@ -503,7 +503,7 @@ namespace App.Views
         }
         private void AboutButton_Click(object sender, RoutedEventArgs e)
         {
-            var aboutDialog = new AboutDialog(Window.GetWindow(this));
+            var aboutDialog = new AboutWindow(Window.GetWindow(this));
             aboutDialog.ShowDialog();
         }
         private void ShowSupportDialog()

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Media.Effects;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
 using CalleTec.Data;
 using System.Data.Entity;

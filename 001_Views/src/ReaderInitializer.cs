@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Reflection;
+using System.Threading.Tasks;
+using OBMETRO.SmartcardSDK.Public;
+using CalleTec.Model;
+using CalleTec.Services.Utils;
+
+/// <summary>
+/// Starts (or restarts) the smartcard SDK with the program's settings from app.config.
+/// </summary>
+public static class ReaderInitializer
+{
+    /// <summary>
+    /// Runs the SDK's Init in the environment named by SmartCardSDKEnvironment and copies the time
+    /// drift it measured against the card service into ConfigSettings. reinitialiseStorage clears the
+    /// SDK's local store first; a null taskEvents, context or initParams takes the program's own
+    /// (progress to the log, the application data folder, the app.config settings).
+    /// </summary>
+    public static async Task<SmartcardClientResult<InitResult>> jm(bool reinitialiseStorage, SmartcardClient.TaskEvents taskEvents, Context context, InitParams initParams)
+    {
+        var configOptions = new Dictionary<string, string>()
+        {
+            { "env", ConfigSettings.SmartCardSDKEnvironment },
+            { "reinitstorage", reinitialiseStorage.ToString() }
+        };
+
+        var result = await SmartcardClient.Init(
+            context ?? new Context(ConfigSettings.AppDataPath),
+            initParams ?? CreateInitParams(),
+            taskEvents ?? (progress => Logger.WriteLog(progress.Status)),
+            configOptions);
+
+        // An offline start with cached schemes succeeds without an InitResult, and the drift of
+        // the last online start stays.
+        if (result.Success && result.Result != null)
+        {
+            ConfigSettings.DalradexTimeDriftMS = result.Result.TimeDriftMS;
+            ConfigSettings.DalradexTimeDriftThresholdSeconds = result.Result.TimeDriftThresholdSeconds;
+        }
+
+        return result;
+    }
+
+    private static InitParams CreateInitParams()
+    {
+        return new InitParams()
+        {
+            ApiKey = ConfigurationManager.AppSettings["SmartCardSDKAPIKey"],
+            AppIdentifierName = ConfigurationManager.AppSettings["SmartCardSDKAppIdentifier"],
+            AppVersion = Assembly.GetEntryAssembly().GetName().Version.ToString(3),
+            AppFriendlyName = ConfigSettings.ReaderName,
+            OsVersion = Environment.OSVersion.VersionString,
+            DeviceModel = Environment.MachineName
+        };
+    }
+}
