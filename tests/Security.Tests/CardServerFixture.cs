@@ -30,7 +30,7 @@ namespace Security.Tests
 
         public async Task InitializeAsync()
         {
-            Server = await CardServerHost.StartAsync();
+            await StartServer();
         }
 
         public async Task DisposeAsync()
@@ -49,11 +49,23 @@ namespace Security.Tests
             }
         }
 
-        /// <summary>Starts the server again after StopServer.</summary>
+        /// <summary>
+        /// Starts the server (again after StopServer), waiting up to two minutes for its ports while
+        /// another test run holds them.
+        /// </summary>
         public async Task StartServer()
         {
-            if (Server == null)
-                Server = await CardServerHost.StartAsync();
+            for (int attempt = 0; Server == null; attempt++)
+            {
+                try
+                {
+                    Server = await CardServerHost.StartAsync();
+                }
+                catch (IOException) when (attempt < 120)
+                {
+                    await Task.Delay(1000);
+                }
+            }
         }
 
         /// <summary>A new empty local storage folder for the SDK.</summary>
@@ -75,6 +87,18 @@ namespace Security.Tests
                 OsVersion = Environment.OSVersion.VersionString,
                 DeviceModel = "test",
             };
+        }
+
+        /// <summary>A storage folder shared by the tests of the collection.</summary>
+        public string SharedStorage { get; } = NewStorageFolder();
+
+        /// <summary>
+        /// Init of the SDK with the shared storage folder: registers on first use, then re-uses the
+        /// registration and the cached schemes (quick).
+        /// </summary>
+        public Task<SmartcardClientResult<InitResult>> InitSharedSdk()
+        {
+            return InitSdk(SharedStorage);
         }
 
         /// <summary>
