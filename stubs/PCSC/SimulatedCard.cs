@@ -140,8 +140,8 @@ namespace PCSC
                 case 0xA4:
                     return Select(p1, p2, data);
                 case 0xCA:
-                    // GET DATA: tag 9F7F is the CPLC
-                    return p1 == 0x9F && p2 == 0x7F ? Ok(Cplc) : Sw(0x6A88);
+                    // GET DATA: tag 9F7F is the CPLC, answered as a TLV (9F 7F length data)
+                    return p1 == 0x9F && p2 == 0x7F ? Ok(Concat(new byte[] { 0x9F, 0x7F, (byte)Cplc.Length }, Cplc)) : Sw(0x6A88);
                 case 0x50:
                     return InitializeUpdate(data);
                 case 0x82:

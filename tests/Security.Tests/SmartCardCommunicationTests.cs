@@ -88,7 +88,8 @@ namespace Security.Tests
 
             _communicator.ReadCardData(Reader);
 
-            var c = _card.Cplc;
+            // GET DATA 9F7F answers the CPLC as a TLV
+            var c = new byte[] { 0x9F, 0x7F, (byte)_card.Cplc.Length }.Concat(_card.Cplc).ToArray();
             var serial = c.Skip(3).Take(4).Concat(c.Skip(13).Take(10)).Concat(c.Skip(31).Take(2)).ToArray();
             Assert.Empty(_errors);
             Assert.Equal(BitConverter.ToString(serial), _cardData.SerialNumber);
