@@ -271,7 +271,7 @@ namespace OBMETRO.SmartcardSDK.QR
                 {
                     // V1 codes carry the scheme only inside the payload, so si is resolved from
                     // cs. Names missing from SchemeIndex1 are looked up as they stand.
-                    string schemeIndex = jsonValues.cs.ToLower();
+                    string schemeIndex = jsonValues.cs.ToUpper();
                     si = storage.GetSchemeInfo(SchemeIndex1.ContainsKey(schemeIndex) ? SchemeIndex1[schemeIndex] : schemeIndex);
                 }
 
