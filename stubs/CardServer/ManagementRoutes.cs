@@ -99,18 +99,6 @@ namespace CardServer
                 return scheme == null ? Results.NotFound() : Json(SchemeForInstance(scheme, instance));
             });
 
-            ms.MapGet("/schemes/{id}/hardwaretypes", (string id, HttpRequest request) =>
-            {
-                var instance = Instance(request);
-                if (instance == null)
-                    return Results.Unauthorized();
-                var scheme = Data.Scheme(id);
-                if (scheme == null)
-                    return Results.NotFound();
-                var full = SchemeForInstance(scheme, instance);
-                return Json(new { Name = full["Name"], Identifier = full["Identifier"], HardwareTypes = full["HardwareTypes"], DateLastUpdated = full["DateLastUpdated"] });
-            });
-
             ms.MapGet("/schemes/{id}/renderconfig", (string id, HttpRequest request) =>
             {
                 if (Instance(request) == null)
