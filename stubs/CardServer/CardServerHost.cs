@@ -78,6 +78,7 @@ namespace CardServer
             var dalradex = app.MapGroup("").RequireHost("*:" + new Uri(DalradexUrl).Port);
             // One line per file of routes.
             ManagementRoutes.Map(ms);
+            CardSync.Map(ms);
             DalradexRoutes.Map(dalradex);
             return app;
         }

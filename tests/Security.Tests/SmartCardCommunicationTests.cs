@@ -11,9 +11,10 @@ namespace Security.Tests
 {
     /// <summary>
     /// 005's SmartCardCommunicator over the simulated reader holding the card of
-    /// stubs/PCSC/cards/card.json. The reader is one shared device, so these tests run in one collection.
+    /// stubs/PCSC/cards/card.json. The reader is one shared device, used by the SDK tests too, so these
+    /// tests run in their collection.
     /// </summary>
-    [Collection("SimulatedReader")]
+    [Collection("CardServer")]
     public class SmartCardCommunicationTests : IDisposable
     {
         private readonly SmartCardCommunicator _communicator;

@@ -848,7 +848,7 @@ namespace OBMETRO.SmartcardSDK.Public
 
                         // This call is not awaited; it is used as a nullable ID in the same way as
                         // SyncCard.
-                        var syncCardId = dataServices.FakeSyncCard(appInstanceId, "FAKE_CARD", taskEvents);
+                        var syncCardId = dataServices.FakeSyncCard(appInstanceId, atr, taskEvents);
                         rcResult.CardSynced = true;
                         FeedbackMessage(taskEvents, "Fake card synced");
 

@@ -456,7 +456,7 @@ namespace OBMETRO.SmartcardSDK.Services
                         // The match below compares this exact space-separated hex text. Any extra
                         // byte, such as a trailing Le, changes the string and falls through to the
                         // default answer.
-                        String apduAsString = hexApduCommand.ToHex(" ");
+                        String apduAsString = hexApduCommand.ToHex(" ").ToUpper();
                         taskEvent?.Invoke(new TaskProgress($"send: {apduAsString}"));
                         // Every command that matches neither case below gets the response parsed
                         // from these three zero bytes.
