@@ -94,6 +94,8 @@ namespace SmartcardSDKExample
                     }
                 }
             }
+
+            await ReadSmartcard();
             return 0;
         }
 
