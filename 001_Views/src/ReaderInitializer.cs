@@ -4,26 +4,33 @@ using System.Configuration;
 using System.Reflection;
 using System.Threading.Tasks;
 using OBMETRO.SmartcardSDK.Public;
+using OBMETRO.SmartCard.Communication.Interfaces;
 using CalleTec.Model;
 using CalleTec.Services.Utils;
 
 /// <summary>
-/// Starts (or restarts) the smartcard SDK with the program's settings from app.config.
+/// Starts (or restarts) the smartcard SDK with the program's settings from app.config, and
+/// restarts the card reader communicator on request.
 /// </summary>
 public static class ReaderInitializer
 {
     /// <summary>
+    /// The program's card reader communicator, restarted by jm(true, ...).
+    /// </summary>
+    public static ISmartCardCommunicator Communicator { get; set; }
+
+    /// <summary>
     /// Runs the SDK's Init in the environment named by SmartCardSDKEnvironment and copies the time
-    /// drift it measured against the card service into ConfigSettings. reinitialiseStorage clears the
-    /// SDK's local store first; a null taskEvents, context or initParams takes the program's own
+    /// drift it measured against the card service into ConfigSettings. restartReaders also restarts
+    /// the communicator, which lists the readers again (a reader plugged in after the start is only
+    /// watched after a restart). A null taskEvents, context or initParams takes the program's own
     /// (progress to the log, the application data folder, the app.config settings).
     /// </summary>
-    public static async Task<SmartcardClientResult<InitResult>> jm(bool reinitialiseStorage, SmartcardClient.TaskEvents taskEvents, Context context, InitParams initParams)
+    public static async Task<SmartcardClientResult<InitResult>> jm(bool restartReaders, SmartcardClient.TaskEvents taskEvents, Context context, InitParams initParams)
     {
         var configOptions = new Dictionary<string, string>()
         {
-            { "env", ConfigSettings.SmartCardSDKEnvironment },
-            { "reinitstorage", reinitialiseStorage.ToString() }
+            { "env", ConfigSettings.SmartCardSDKEnvironment }
         };
 
         var result = await SmartcardClient.Init(
@@ -38,6 +45,15 @@ public static class ReaderInitializer
         {
             ConfigSettings.DalradexTimeDriftMS = result.Result.TimeDriftMS;
             ConfigSettings.DalradexTimeDriftThresholdSeconds = result.Result.TimeDriftThresholdSeconds;
+        }
+
+        if (restartReaders && Communicator != null)
+        {
+            if (Communicator.IsMonitoring)
+            {
+                Communicator.StopMonitoring();
+            }
+            Communicator.Start();
         }
 
         return result;

@@ -58,6 +58,7 @@ namespace App.Views
             communicator.CardInserted = CardInserted;
             communicator.CardRemoved = (sender, args) => Dispatcher.BeginInvoke(new Action(UpdateReaders));
             communicator.ReceiveCardData = ReceiveCardData;
+            ReaderInitializer.Communicator = communicator;
             communicator.Start();
 
             ShowPage(sdkReady ? (UserControl)manualCheckPage : settingsPage);

@@ -140,10 +140,11 @@ namespace App.Views
             response.Sort((x, y) => string.Compare(x.SchemeId, y.SchemeId));
             GetViewModel().SchemeInfoList = response;
             // A default is picked only while nothing is selected, so the user's choice survives
-            // later Dismiss calls. If no entry is marked default, SelectedScheme stays null.
+            // later Dismiss calls. The SDK's scheme list marks no scheme as default, so the first
+            // scheme of the sorted list is the default.
             if (GetViewModel().SchemeInfoList.Count > 0 && GetViewModel().SelectedScheme == null)
             {
-                GetViewModel().SelectedScheme = GetViewModel().SchemeInfoList.Where(singleSchemeInfo => singleSchemeInfo.IsDefault == true).FirstOrDefault();
+                GetViewModel().SelectedScheme = GetViewModel().SchemeInfoList.FirstOrDefault();
             }
 
             // This field is static, so it is set for every instance of the page once any instance
