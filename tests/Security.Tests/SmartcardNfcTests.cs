@@ -89,6 +89,21 @@ namespace Security.Tests
         }
 
         [Fact]
+        public async Task ReadCard_NoSync_ReadsTheCardWithTheSchemesScript()
+        {
+            var reader = await Connect();
+
+            var result = await SmartcardClient.ReadCard(reader, SmartcardClient.SyncOptions.NO_SYNC);
+
+            Assert.True(result.Success, result.Error?.ErrorType.ToString());
+            Assert.False(result.Result.CardSynced);
+            var stores = SimulatedReader.Card.Applets.Single(a => a.Name == "TradesCard").DataStores;
+            Assert.Equal("TRADES", result.Result.CardData.Scheme.Identifier);
+            Assert.Equal(stores[0].Data, Convert.FromBase64String(result.Result.CardData.Scheme.DataBlocks.Single(b => b.Index == 0).Data));
+            Assert.Equal(stores[1].Data, Convert.FromBase64String(result.Result.CardData.Scheme.DataBlocks.Single(b => b.Index == 1).Data));
+        }
+
+        [Fact]
         public async Task FakeReadCard_RunsTheConversationWithoutAReader()
         {
             Assert.True((await server.InitSharedSdk()).Success);

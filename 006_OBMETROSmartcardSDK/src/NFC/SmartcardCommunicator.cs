@@ -666,25 +666,24 @@ namespace OBMETRO.SmartcardSDK.NFC
         }
 
         /// <summary>
-        /// Raw read of the card when the server gave no data: the CPLC and each registered applet
-        /// the card holds with its SELECT answer, as UTF-8 JSON {"CPLC", "NVBytesStandard",
-        /// "Applets":[{"AID", "SelectResponse"}]} with hex values.
+        /// Raw read of the card when the server gave no data: runs the "ReadCard" script of the
+        /// supported applet the card holds (its scheme's JCOP metadata) and gives the card data it
+        /// yields as UTF-8 JSON (a CardData). A card that can't be read this way throws.
+        /// nvBytesStandard, the applet's standard non-volatile size, is the stream's first capacity.
         /// </summary>
         internal System.IO.MemoryStream readJCOPCardAsJson(int nvBytesStandard)
         {
-            var applets = new Newtonsoft.Json.Linq.JArray();
-            var cplc = readCPLC(false);
-            foreach (var applet in readApplets())
+            var appletID = findSupportedApplet(out _);
+            var cardData = appletID == null ? null : ReadCard(SmartcardClient.Storage, appletID, out var error, _tasks);
+            if (cardData == null)
             {
-                applets.Add(new Newtonsoft.Json.Linq.JObject(
-                    new Newtonsoft.Json.Linq.JProperty("AID", applet.Key),
-                    new Newtonsoft.Json.Linq.JProperty("SelectResponse", applet.Value.ToHex(""))));
+                throw new SmartcardClientException("Card could not be read");
             }
-            var card = new Newtonsoft.Json.Linq.JObject(
-                new Newtonsoft.Json.Linq.JProperty("CPLC", cplc.ToHex("")),
-                new Newtonsoft.Json.Linq.JProperty("NVBytesStandard", nvBytesStandard),
-                new Newtonsoft.Json.Linq.JProperty("Applets", applets));
-            return new System.IO.MemoryStream(Encoding.UTF8.GetBytes(card.ToString(Newtonsoft.Json.Formatting.None)));
+            var stream = new System.IO.MemoryStream(nvBytesStandard);
+            var json = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(cardData));
+            stream.Write(json, 0, json.Length);
+            stream.Position = 0;
+            return stream;
         }
 
         /// <summary>

@@ -44,6 +44,7 @@ namespace OBMETRO.SmartcardSDK.Public
         // services to Vircadia Infrastructure and Management
         private static Context osContext = null;
         private static LocalStorage storage = null;
+        internal static LocalStorage Storage => storage;
         private static MSDataServices dataServices = null;
         private static string apiKey;
 
@@ -1000,6 +1001,7 @@ namespace OBMETRO.SmartcardSDK.Public
                    
                             // Get the raw card data
                             cplcBlob = cardComms.readJCOPCardAsJson(metadataNvBytes);
+                            rcResult.CardData = JsonConvert.DeserializeObject<CardData>(System.Text.Encoding.UTF8.GetString(cplcBlob.ToArray()));
                         }
                         catch (SmartcardClientException ex)
                         {
