@@ -183,7 +183,7 @@ namespace Security.Tests
                 var schemes = SmartcardClient.GetSchemeList().Result.SchemeInfoList.Count;
                 var fresh = await CardServerFixture.InitSdk();
 
-                Assert.True(offline.Success);
+                Assert.True(offline.Success, offline.Error?.ErrorType + " " + offline.Error?.Exception?.InnerException);
                 Assert.Null(offline.Result);
                 Assert.Equal(2, schemes);
                 Assert.Equal(SmartcardClientError.SmartcardClientErrorType.OFFLINE, fresh.Error.ErrorType);
