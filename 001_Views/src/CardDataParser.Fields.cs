@@ -22,7 +22,7 @@ static partial class CardDataParser
     public const string SMART_MemberTitle = "Title";
     public const string SMART_Initials = "Initials";
     public const string SMART_Surname = "Surname";
-    public const string SMART_Firstname = "Firstname";
+    public const string SMART_Firstname = "Forename";
     public const string SMART_EmployerLogo = "EmployerLogo";
     public const string SMART_ExpiryDate = "ExpiryDate";
     public const string SMART_CancelledDate = "CancelledDate";

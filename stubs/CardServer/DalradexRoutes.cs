@@ -80,7 +80,7 @@ namespace CardServer
                 ts = timestampMillis.ToString(),
                 cs = token.SchemeId,
                 cn = (string)fields["RegNo"],
-                us = $"{fields["Firstname"]} {fields["Surname"]}",
+                us = $"{fields["Forename"]} {fields["Surname"]}",
                 st = tokenText + Convert.ToBase64String(ServerCrypto.Sign((string)keys["SigningKey"], Encoding.UTF8.GetBytes(tokenText))),
                 id = token.PayloadId.ToString(),
             });
