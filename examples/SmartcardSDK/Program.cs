@@ -51,7 +51,7 @@ namespace SmartcardSDKExample
             if (card == null)
                 return 1;
             var fields = Fields(card);
-            Console.WriteLine($"  {card.Scheme.Identifier}: {fields["firstname"]} {fields["surname"]}, RegNo {fields["regno"]}, ID {fields["id"]}");
+            Console.WriteLine($"  {card.Scheme.Identifier}: {fields["forename"]} {fields["surname"]}, RegNo {fields["regno"]}, ID {fields["id"]}");
 
             var integrationSearch = await SmartcardClient.CardIntegrationSearch(new CardIntegrationSearchParams
             {
@@ -90,7 +90,7 @@ namespace SmartcardSDKExample
                     if (read.Result?.CardData != null)
                     {
                         var qrFields = Fields(read.Result.CardData);
-                        Console.WriteLine($"  {read.Result.CardData.Scheme.Identifier}: {qrFields["firstname"]} {qrFields["surname"]}, RegNo {qrFields["regno"]}, photo {qrFields["photo"].Length} Base64 chars, integrations {string.Join(",", read.Result.CardData.Integrations.Select(i => i.Identifier))}");
+                        Console.WriteLine($"  {read.Result.CardData.Scheme.Identifier}: {qrFields["forename"]} {qrFields["surname"]}, RegNo {qrFields["regno"]}, photo {qrFields["photo"].Length} Base64 chars, integrations {string.Join(",", read.Result.CardData.Integrations.Select(i => i.Identifier))}");
                     }
                 }
             }
@@ -112,7 +112,7 @@ namespace SmartcardSDKExample
         {
             var xml = XElement.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(card.Scheme.DataBlocks.First(b => b.Index == 0).Data)));
             var fields = xml.Elements().ToDictionary(e => e.Name.LocalName.ToLower(), e => e.Value);
-            fields["fullname"] = $"{fields["title"]} {fields["firstname"]} {fields["surname"]}";
+            fields["fullname"] = $"{fields["title"]} {fields["forename"]} {fields["surname"]}";
             fields["photo"] = card.Scheme.DataBlocks.First(b => b.Index == 1).Data;
             return fields;
         }
