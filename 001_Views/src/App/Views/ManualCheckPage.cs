@@ -175,8 +175,8 @@ namespace App.Views
                     NoResultsLabel.Visibility = Visibility.Hidden;
 
                     Dictionary<string, string> searchFields = new Dictionary<string, string>();
-                    searchFields.Add("Forename", SurnameBox.Text?.ToLower());
-                    searchFields.Add("Surname", FirstNameBox.Text);
+                    searchFields.Add("Surname", SurnameBox.Text?.ToLower());
+                    searchFields.Add("Forename", FirstNameBox.Text);
                     CardSearchParams cardSearchParams = new CardSearchParams();
                     cardSearchParams.CardSchemes = new List<string>() { GetViewModel().SelectedScheme.SchemeId };
                     cardSearchParams.SearchFields = searchFields;
