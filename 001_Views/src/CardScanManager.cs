@@ -123,7 +123,7 @@ public sealed partial class CardScanManager
         };
 
         Logger.WriteLog("Calling ReadCardByQRCode:  " + readParams.QRCodeString);
-        result = await SmartcardClient.ReadCardByQRCode(readParams, null);
+        result = await SmartcardClient.ReadCardByQRCode(readParams);
 
         wx.BRARIVELAppletData outputRec = null;
 
@@ -410,7 +410,7 @@ public sealed partial class CardScanManager
                     ReaderName = ConfigSettings.ReaderName,
                     DataTag = "SMARTCARD"
                 }
-            }, null); 
+            }); 
 
         if (result.Success)
         {

@@ -106,7 +106,7 @@ namespace App.Views
                     cardIntegrationSearchParams.IntegrationId = "CTB";
                 cardIntegrationSearchParams.SearchFields = searchFields;
                 this.ShowMessage("Loading...", null, null);
-                var searchResult = await SmartcardClient.CardIntegrationSearch(cardIntegrationSearchParams, null);
+                var searchResult = await SmartcardClient.CardIntegrationSearch(cardIntegrationSearchParams);
                 Logger.WriteLog(searchResult.Success.ToString());
                 CloseMessage();
                 if (searchResult.Success)

@@ -197,7 +197,7 @@ namespace App.Views
 
                     // The await resumes on the UI thread, so the code after it may touch controls
                     // directly.
-                    SmartcardClientResult<CardSearchResult> smartcardClientResult = await SmartcardClient.CardSearch(cardSearchParams, null);
+                    SmartcardClientResult<CardSearchResult> smartcardClientResult = await SmartcardClient.CardSearch(cardSearchParams);
                     Logger.WriteLog("" + smartcardClientResult.Success, null);
                     if (smartcardClientResult.Success)
                     {
