@@ -87,7 +87,7 @@ namespace OBMETRO.SmartcardSDK.Services
                 OsVersion = osVersion,
             };
             
-            await JsonPutAsync<UpdateAppRegistrationRequest>(url, request, noAuth: false);
+            await JsonPutAsync<UpdateAppRegistrationRequest>(url, request, noAuth: true);
         }
 
         internal async Task<AppsResponse> GetAppMetadata(string appIdentifier)
