@@ -178,7 +178,11 @@ namespace CardServer
         public List<JObject> FindMembers(IEnumerable<string> schemeIds, IDictionary<string, string> searchFields)
         {
             var schemes = new HashSet<string>(schemeIds ?? Schemes.Select(s => (string)s["Identifier"]), StringComparer.OrdinalIgnoreCase);
-            return Members.Where(m => schemes.Contains((string)m["Scheme"]) && searchFields.All(f => FieldEquals(m, f.Key, f.Value))).ToList();
+            // A field with no value does not narrow the search; a search with no value finds nothing.
+            var given = searchFields.Where(f => !string.IsNullOrWhiteSpace(f.Value)).ToList();
+            if (given.Count == 0)
+                return new List<JObject>();
+            return Members.Where(m => schemes.Contains((string)m["Scheme"]) && given.All(f => FieldEquals(m, f.Key, f.Value))).ToList();
         }
 
         private static bool FieldEquals(JObject member, string field, string value)
