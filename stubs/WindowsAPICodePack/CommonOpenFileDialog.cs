@@ -1,5 +1,5 @@
 // Stand-in for the Windows API Code Pack's CommonOpenFileDialog (Microsoft.WindowsAPICodePack.Dialogs),
-// which is not served here. Only the members the program calls, handed on to the Windows Forms dialogs.
+// which is not served here. Only the members the program calls, handed on to the Windows Forms folder dialog.
 using System;
 using System.Windows.Forms;
 
@@ -10,20 +10,19 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     /// </summary>
     public enum CommonFileDialogResult
     {
-        None,
         Ok,
         Cancel
     }
 
     /// <summary>
-    /// Lets the user pick a folder (or a file when <see cref="IsFolderPicker"/> is false).
+    /// Lets the user pick a folder: the program opens it only as a folder picker.
     /// </summary>
     public class CommonOpenFileDialog : IDisposable
     {
         private CommonDialog dialog;
 
         /// <summary>
-        /// True to pick a folder rather than a file.
+        /// Set by the program, which picks folders only.
         /// </summary>
         public bool IsFolderPicker { get; set; }
 
@@ -33,31 +32,19 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         public string InitialDirectory { get; set; }
 
         /// <summary>
-        /// The folder or file the user picked; set once ShowDialog returns Ok.
+        /// The folder the user picked; set once ShowDialog returns Ok.
         /// </summary>
         public string FileName { get; private set; }
 
         public CommonFileDialogResult ShowDialog()
         {
-            if (IsFolderPicker)
-            {
-                var folderDialog = new FolderBrowserDialog() { SelectedPath = InitialDirectory ?? string.Empty };
-                dialog = folderDialog;
-                if (folderDialog.ShowDialog() != DialogResult.OK)
-                {
-                    return CommonFileDialogResult.Cancel;
-                }
-                FileName = folderDialog.SelectedPath;
-                return CommonFileDialogResult.Ok;
-            }
-
-            var fileDialog = new OpenFileDialog() { InitialDirectory = InitialDirectory ?? string.Empty };
-            dialog = fileDialog;
-            if (fileDialog.ShowDialog() != DialogResult.OK)
+            var folderDialog = new FolderBrowserDialog() { SelectedPath = InitialDirectory ?? string.Empty };
+            dialog = folderDialog;
+            if (folderDialog.ShowDialog() != DialogResult.OK)
             {
                 return CommonFileDialogResult.Cancel;
             }
-            FileName = fileDialog.FileName;
+            FileName = folderDialog.SelectedPath;
             return CommonFileDialogResult.Ok;
         }
 
