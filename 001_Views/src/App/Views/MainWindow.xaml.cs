@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
@@ -15,13 +16,14 @@ namespace App.Views
     /// <summary>
     /// The program's window: hosts the manual check and settings pages with their view models from
     /// the locator, shows the messages they and the card scan manager send, and reads the cards
-    /// put on the smart card readers.
+    /// put on the smart card readers and the QR codes the configured QR scanner program writes.
     /// </summary>
     public partial class MainWindow : Window
     {
         private readonly CardScanManager cardScanManager;
         private readonly SmartCardCommunicator communicator;
         private Window messageWindow;
+        private Process qrScanner;
 
         /// <summary>
         /// sdkReady false (the SDK's Init failed) opens the settings page instead of the manual
@@ -65,13 +67,82 @@ namespace App.Views
         }
 
         /// <summary>
-        /// Shows one page and dismisses it, which reloads it.
+        /// Shows one page and dismisses it, which reloads it. The QR scanner follows the settings
+        /// page's choice from here on.
         /// </summary>
         private void ShowPage(UserControl page)
         {
             manualCheckPage.Visibility = page == manualCheckPage ? Visibility.Visible : Visibility.Collapsed;
             settingsPage.Visibility = page == settingsPage ? Visibility.Visible : Visibility.Collapsed;
             ((IDismissable)page).Dismiss();
+            UpdateQrScanner();
+        }
+
+        /// <summary>
+        /// Runs the QR scanner program picked in Settings while one is configured; each line it
+        /// writes on its standard output is one scanned QR code.
+        /// </summary>
+        private void UpdateQrScanner()
+        {
+            var path = ConfigSettings.ConfiguredQRScannerPath;
+            if (qrScanner != null && !qrScanner.HasExited && qrScanner.StartInfo.FileName == path)
+            {
+                return;
+            }
+            StopQrScanner();
+            if (string.IsNullOrWhiteSpace(path))
+            {
+                return;
+            }
+            try
+            {
+                qrScanner = new Process() { StartInfo = new ProcessStartInfo(path) { UseShellExecute = false, RedirectStandardOutput = true, CreateNoWindow = true } };
+                qrScanner.OutputDataReceived += QrScanner_OutputDataReceived;
+                qrScanner.Start();
+                qrScanner.BeginOutputReadLine();
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(ex);
+                qrScanner = null;
+            }
+        }
+
+        private void StopQrScanner()
+        {
+            try
+            {
+                if (qrScanner != null && !qrScanner.HasExited)
+                {
+                    qrScanner.Kill();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(ex);
+            }
+            qrScanner?.Dispose();
+            qrScanner = null;
+        }
+
+        /// <summary>
+        /// Runs on the scanner's output thread, as the NFC reads run on the monitor's: reads the QR
+        /// code through the SDK (offline when QR offline mode is on) and stores it as a scan.
+        /// </summary>
+        private async void QrScanner_OutputDataReceived(object sender, DataReceivedEventArgs e)
+        {
+            if (string.IsNullOrWhiteSpace(e.Data))
+            {
+                return;
+            }
+            try
+            {
+                await cardScanManager.ReadCardByQRCodeAsync(UiStrings.sa(), e.Data.Trim(), ConfigSettings.QROfflineModeEnabled);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(ex);
+            }
         }
 
         private void ManualCheckButton_Click(object sender, RoutedEventArgs e)
@@ -204,6 +275,7 @@ namespace App.Views
             {
                 communicator.StopMonitoring();
             }
+            StopQrScanner();
             messageWindow?.Close();
         }
     }
