@@ -34,7 +34,7 @@ namespace App.Views
             try
             {
                 // The link target is a Uri resource whose key comes from ResourceLookup.
-                Process.Start(((Uri)FindResource(ResourceLookup.GetString(-1382233334))).ToString());
+                Process.Start(new ProcessStartInfo(((Uri)FindResource(ResourceLookup.GetString(-1382233334))).ToString()) { UseShellExecute = true });
             }
             finally
             {

@@ -303,7 +303,7 @@ namespace App.Views
 			if (!string.IsNullOrEmpty(exportFolder) && !string.IsNullOrEmpty(exportFileName))
 			{
 				// Opens the file with the shell's default handler for its type.
-				Process.Start(exportFolder + ResourceLookup.ft(-1382233968) + exportFileName);
+				Process.Start(new ProcessStartInfo(exportFolder + ResourceLookup.ft(-1382233968) + exportFileName) { UseShellExecute = true });
 			}
 		}
 	}

@@ -404,7 +404,7 @@ namespace App.Views
             {
                 // With .NET Framework defaults this goes through the shell, so a URI opens in the
                 // default handler. Failures are ignored.
-                Process.Start(e.Uri.ToString());
+                Process.Start(new ProcessStartInfo(e.Uri.ToString()) { UseShellExecute = true });
             }
             catch (Exception)
             {
@@ -463,7 +463,7 @@ namespace App.Views
             {
                 // The resource must be a Uri. A missing resource or a failed cast is ignored, like
                 // a failed launch.
-                Process.Start(((Uri)FindResource("SmartcardSDKDownloadPage")).ToString());
+                Process.Start(new ProcessStartInfo(((Uri)FindResource("SmartcardSDKDownloadPage")).ToString()) { UseShellExecute = true });
             }
             catch (Exception)
             {
