@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Condition comparing a date field against a fixed or relative date, truncated to the day.
@@ -146,7 +147,7 @@ internal sealed class DateCondition : ICondition
         // Field values that do not parse as dates are tried as a month name plus year.
         if (DateTime.TryParse(dateString, out result))
         {
-            return EvaluateDateConditions(result);
+            return EvaluateDateConditions(result.Date);
         }
         else
         {
@@ -175,13 +176,13 @@ internal sealed class DateCondition : ICondition
         {
             int resultGT = DateTime.Compare(dateTime, date);
 
-            return resultGT > 0;
+            return resultGT < 0;
         }
         else if (condition == StringTable.Get(1019485442))
         {
             int resultLT = DateTime.Compare(dateTime, date);
 
-            return resultLT < 0;
+            return resultLT > 0;
         }
         else if (condition == StringTable.Get(1019485450))
         {
@@ -204,7 +205,7 @@ internal sealed class DateCondition : ICondition
     /// <summary>
     /// Accepts "month yyyy" with a full or three-letter month and returns the first of that month.
     /// For example, "Mar 2024" has length 8, so the month is Substring(0, 3) = "Mar" and the year
-    /// is "2024", giving 1 March 2024. A non-numeric year makes int.Parse throw.
+    /// is "2024", giving 1 March 2024. A year that is not four digits from 0001 gives null.
     /// </summary>
     private DateTime? DecodeDate(string date)
     {
@@ -215,6 +216,12 @@ internal sealed class DateCondition : ICondition
 
         string month = date.Substring(0, date.Length - 5);
         string year = date.Substring(date.Length - 4, 4);
+        int yearNumber;
+
+        if (!int.TryParse(year, NumberStyles.None, CultureInfo.InvariantCulture, out yearNumber) || yearNumber < 1)
+        {
+            return null;
+        }
 
         switch (month.ToLower())
         {

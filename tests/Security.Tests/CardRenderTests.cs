@@ -127,6 +127,19 @@ namespace Security.Tests
             }
         }
 
+        // The operators are the string table's keys: 1019485458 equal, 1019485466 greater, 1019485442 less.
+        [Theory]
+        [InlineData("1019485466", "2024-03-11", true)]
+        [InlineData("1019485442", "2024-03-09", true)]
+        [InlineData("1019485458", "2024-03-10 14:30", true)]
+        [InlineData("1019485466", "March abcd", false)]
+        public void DateCondition_ComparesTheFieldDayWithTheStoredDay(string condition, string field, bool expected)
+        {
+            var date = new DateCondition("expiry", new DateTime(2024, 3, 10), condition, true);
+
+            Assert.Equal(expected, date.Evaluate(new Dictionary<string, string> { { "expiry", field } }));
+        }
+
         [Fact]
         public void DrawCard_RoundsTheCornersAndDrawsBorders()
         {
