@@ -51,7 +51,7 @@ internal sealed class DictionaryCondition : ICondition
         var matched = false;
         foreach (var part in parts)
         {
-            matched = part.ToLower() == value.ToLower();
+            matched = part.ToLower() == value?.ToLower();
             if (matched)
             {
                 break;

@@ -68,7 +68,7 @@ internal sealed class TokenMatchCondition : ICondition
 
         // Data must not be null and must begin with the type prefix; otherwise no condition is
         // created.
-        data = data.Trim();
+        data = (data ?? string.Empty).Trim();
 
         if (!data.StartsWith(typePrefix))
         {
@@ -91,7 +91,7 @@ internal sealed class TokenMatchCondition : ICondition
             return true;
         }
 
-        List<string> splitList = stringList.ToLower().Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
+        List<string> splitList = (stringList ?? string.Empty).ToLower().Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToList();
         string[] values = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
         bool result = false;

@@ -127,6 +127,23 @@ namespace Security.Tests
             }
         }
 
+        [Fact]
+        public void DrawCard_LeavesOutItemsWhoseConditionFieldIsNull()
+        {
+            var data = new Dictionary<string, string> { { "status", null }, { "photo", SolidPng(SKColors.Red) } };
+            Item listed = Image(true, 0, 0, 20, field: "photo");
+            listed.DataConditions = "status=active";
+            Item tokens = Image(true, 20, 0, 20, field: "photo");
+            tokens.DataConditions = "status=1019485619active";
+
+            using (SKBitmap bitmap = SKBitmap.Decode(CardRenderer.DrawCard(data, new List<ICardRenderItem> { listed, tokens }, id => null, true)))
+            {
+                Assert.Equal(SKColor.Empty, bitmap.GetPixel(10, 10));
+                Assert.Equal(SKColor.Empty, bitmap.GetPixel(30, 10));
+            }
+            Assert.Null(TokenMatchCondition.Create("status", null, true));
+        }
+
         // The operators are the string table's keys: 1019485458 equal, 1019485466 greater, 1019485442 less.
         [Theory]
         [InlineData("1019485466", "2024-03-11", true)]
