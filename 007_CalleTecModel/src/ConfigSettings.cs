@@ -511,7 +511,7 @@ namespace CalleTec.Model
             set
             {
                 proxyUri = value;
-                Registry.SetValue(@"HKEY_CURRENT_USER\Software\Example Vendor\Go Smart\", "ProxyURL", value);
+                SetRegValue(@"HKEY_CURRENT_USER\Software\Example Vendor\Go Smart\", "ProxyURL", value);
             }
         }
 
@@ -521,7 +521,7 @@ namespace CalleTec.Model
             set
             {
                 proxyUsername = value;
-                Registry.SetValue(@"HKEY_CURRENT_USER\Software\Example Vendor\Go Smart\", "ProxyUsername", value);
+                SetRegValue(@"HKEY_CURRENT_USER\Software\Example Vendor\Go Smart\", "ProxyUsername", value);
             }
         }
 
