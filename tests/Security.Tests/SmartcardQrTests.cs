@@ -118,6 +118,26 @@ namespace Security.Tests
         }
 
         [Fact]
+        public async Task ReadCardByQRCode_CardDataUnderAKeyTheSdkLacks_ServiceError()
+        {
+            // The service's payload key changed after the SDK cached the scheme's keys.
+            var keys = server.Data.Scheme("TRADES")["Keys"];
+            var payloadKey = keys["PayloadKey"];
+            keys["PayloadKey"] = Convert.ToBase64String(new byte[32]);
+            try
+            {
+                var result = await Read(await CardServerFixture.PhoneQRCode("M1001", "2"));
+
+                Assert.Equal(enumQRCodeResult.SERVICE_ERROR, result.Result.ResultCode);
+                Assert.Null(result.Result.CardData);
+            }
+            finally
+            {
+                keys["PayloadKey"] = payloadKey;
+            }
+        }
+
+        [Fact]
         public async Task ReadCardByQRCode_ForceOfflineMode_OfflineWithMemberInfo()
         {
             var dalradex = await Read(await CardServerFixture.PhoneQRCode("M1001", "2"), true);

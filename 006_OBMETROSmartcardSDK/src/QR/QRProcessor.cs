@@ -379,7 +379,7 @@ namespace OBMETRO.SmartcardSDK.QR
                             // errors and returns null, so a missing or bad payload never throws
                             // here.
                             CardData cardData = QRProcessor.CONVERTFROMRESPONSE(si, response, request.IVKey, storage, debugFeedbackDelegate);
-                            if (response.CardData == null)
+                            if (cardData == null)
                             {
                                 result.RejectedMessage = errorMsg;
                                 result.ResultCode = enumQRCodeResult.SERVICE_ERROR;
