@@ -103,6 +103,28 @@ namespace Security.Tests
             Assert.Equal(stores[1].Data, Convert.FromBase64String(result.Result.CardData.Scheme.DataBlocks.Single(b => b.Index == 1).Data));
         }
 
+        #region Raw reads of cards and configurations the scripts don't expect
+
+        [Fact]
+        public async Task ReadCard_NoSync_SchemeTokenWithoutTerminator_ReadErrorNotACrash()
+        {
+            var cardFile = Path.Combine(Path.GetTempPath(), "card-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(cardFile, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cards", "card.json")).Replace("&f_schemes=TRADES", ""));
+            try
+            {
+                var result = await SmartcardClient.ReadCard(await Connect(cardFile), SmartcardClient.SyncOptions.NO_SYNC);
+
+                Assert.Equal(SmartcardClientError.SmartcardClientErrorType.READ_CARD_ERROR, result.Error.ErrorType);
+                Assert.Null(result.Result.CardData);
+            }
+            finally
+            {
+                File.Delete(cardFile);
+            }
+        }
+
+        #endregion
+
         [Fact]
         public async Task FakeReadCard_RunsTheConversationWithoutAReader()
         {

@@ -207,11 +207,11 @@ namespace OBMETRO.SmartcardSDK.NFC
                         decodedSchemes.Add(dataGroupIndex, dataGroup);
                     }
                     // Returns empty when the token is absent and null when the terminator is
-                    // missing; a null value makes Regex.Match throw.
+                    // missing; a null value matches no resolver.
                     var tokenSchemeID = extractTokenValue(dataGroup, dataGroupToken);
 
                     // Test the data retrieved
-                    if (new Regex(regexPattern).Match(tokenSchemeID).Success)
+                    if (tokenSchemeID != null && new Regex(regexPattern).Match(tokenSchemeID).Success)
                     {
                         // Resolvers are tried in the order getSchemeResolvers returns them, and
                         // the first match wins.
