@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using OBMETRO.SmartcardSDK.Public;
 using OBMETRO.SmartcardSDK.Public.Models;
 using PCSC;
@@ -104,6 +105,36 @@ namespace Security.Tests
         }
 
         #region Raw reads of cards and configurations the scripts don't expect
+
+        [Fact]
+        public async Task ReadCard_NoSync_IntegrationWithoutReadCardScript_IsSkipped()
+        {
+            var reader = await Connect();
+            var ctb = server.Data.Integration("CTB");
+            var updated = (DateTime)ctb["DateLastUpdated"];
+            var hardwareTypes = ctb["HardwareTypes"];
+            try
+            {
+                // CTB also goes on the card, with JCOP metadata that has no ReadCard script
+                ctb["HardwareTypes"] = new JArray(hardwareTypes.Concat(new[] { new JObject { ["Identifier"] = "JCOP", ["Name"] = "Card applet" } }));
+                ctb["JCOPMetadata"] = new JObject { ["Applications"] = new JArray(), ["Scripts"] = new JArray() };
+                ctb["DateLastUpdated"] = updated.AddDays(1);
+                await SmartcardClient.UpdateSchemeConfig(null);
+
+                var result = await SmartcardClient.ReadCard(reader, SmartcardClient.SyncOptions.NO_SYNC);
+
+                Assert.True(result.Success, result.Error?.ErrorType.ToString());
+                Assert.Equal("TRADES", result.Result.CardData.Scheme.Identifier);
+            }
+            finally
+            {
+                ctb["HardwareTypes"] = hardwareTypes;
+                ctb.Remove("JCOPMetadata");
+                ctb["DateLastUpdated"] = updated.AddDays(2);
+                await SmartcardClient.UpdateSchemeConfig(null);
+                ctb["DateLastUpdated"] = updated;
+            }
+        }
 
         [Fact]
         public async Task ReadCard_NoSync_SchemeTokenWithoutTerminator_ReadErrorNotACrash()

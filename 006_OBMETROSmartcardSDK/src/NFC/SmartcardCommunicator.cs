@@ -289,9 +289,9 @@ namespace OBMETRO.SmartcardSDK.NFC
         /// <returns></returns>
         public System.Collections.Generic.List<byte[]> ExecuteJCOPScript(string scriptname, JCOPMetadata JCOPInstructions, LocalStorage localStorage, out SmartcardClientError error, SmartcardClient.TaskEvents tasks)
         {
-            // First throws when no script has this name, so the null branch below is never reached
-            // by a missing name.
-            var script = JCOPInstructions.Scripts.First(s => s.Name == scriptname);
+            // No script of this name gives null with no error, so an integration without it is
+            // skipped.
+            var script = JCOPInstructions.Scripts.FirstOrDefault(s => s.Name == scriptname);
 
             if (script != null)
             {
