@@ -468,7 +468,8 @@ namespace OBMETRO.SmartcardSDK.NFC
                         SmartcardClient.DebugFeedbackMessage(tasks, "Reading DG: " + op.Data_block_index);
                         var dgData = new byte[0];
                         // A block may span several commands; the first reply that is empty, EOF or
-                        // bytes-remaining ends the loop, and that reply is not appended.
+                        // bytes-remaining ends the loop, and of those only the EOF reply's data is
+                        // appended.
                         foreach (CommandApdu dgcmd in op.Metadata.APDUCommands)
                         {
                             CommandApdu dgcmdBuilt = CommandApdu.Parse(dgcmd.Buffer);
@@ -484,10 +485,6 @@ namespace OBMETRO.SmartcardSDK.NFC
                             {
                                 break;
                             }
-                            if (result.Status.Equals(Iso7816.Reference.ResponseApduStatus.WarningEofReached))
-                            {
-                                break;
-                            }
 
                             if (result.Status.Equals(Iso7816.Reference.ResponseApduStatus.WarningBytesRemaining))
                             {
@@ -499,6 +496,10 @@ namespace OBMETRO.SmartcardSDK.NFC
                                 // Each chunk is appended with its two status bytes removed, so
                                 // dgData holds only payload bytes.
                                 dgData = AppendDataGroups(dgData, cmdDGResult);
+                            }
+                            if (result.Status.Equals(Iso7816.Reference.ResponseApduStatus.WarningEofReached))
+                            {
+                                break;
                             }
 
                         }
