@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using OBMETRO.SmartcardSDK.Public;
 using Xunit;
 
@@ -84,6 +85,35 @@ namespace Security.Tests
             }
             await SmartcardClient.UpdateSchemeConfig(null);
             Assert.True(SmartcardClient.GetScheme("SITEPASS").Success);
+        }
+
+        [Fact]
+        public async Task UpdateSchemeConfig_UpdateOfCachedSchemeFailed_IsFetchedAtTheNextSync()
+        {
+            await server.InitSharedSdk();
+            var trades = server.Data.Scheme("TRADES");
+            var updated = (DateTime)trades["DateLastUpdated"];
+            var layout = server.Data.RenderLayouts["TRADES"];
+            try
+            {
+                // an update whose render config can't be read, then the same update mended
+                trades["DateLastUpdated"] = updated.AddDays(1);
+                server.Data.RenderLayouts["TRADES"] = new JArray(1);
+                await SmartcardClient.UpdateSchemeConfig(null);
+                server.Data.RenderLayouts["TRADES"] = new JArray(layout.Take(9));
+                await SmartcardClient.UpdateSchemeConfig(null);
+
+                var scheme = SmartcardClient.GetScheme("TRADES").Result.SchemeInfo;
+                Assert.Equal(9, scheme.RenderItemCount);
+                Assert.Null(scheme.LastSyncErrorCode);
+            }
+            finally
+            {
+                server.Data.RenderLayouts["TRADES"] = layout;
+                trades["DateLastUpdated"] = updated.AddDays(2);
+                await SmartcardClient.UpdateSchemeConfig(null);
+                trades["DateLastUpdated"] = updated;
+            }
         }
 
         [Fact]

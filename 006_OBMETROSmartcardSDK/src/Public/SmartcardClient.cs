@@ -622,9 +622,9 @@ namespace OBMETRO.SmartcardSDK.Public
                     try
                     {
                         // A scheme is downloaded again if it is not cached, if no sync has
-                        // completed before, or if the server date is newer than the last completed
-                        // sync.
-                        if (!storage.SchemeExists(scheme.Identifier) || !lastSchemeUpdateDate.HasValue || scheme.DateLastUpdated > lastSchemeUpdateDate) // always update if this is a first run for this file and or if there's a newer date on the server (must have pushed out an update after syncing)
+                        // completed before, if the server date is newer than the last completed
+                        // sync, or if its last download failed.
+                        if (!storage.SchemeExists(scheme.Identifier) || !lastSchemeUpdateDate.HasValue || scheme.DateLastUpdated > lastSchemeUpdateDate || storage.GetConfigValueString(scheme.Identifier + LocalStorage.ConfigKey._SCHEME_SYNC_ERRORCODE.ToString()) != null) // always update if this is a first run for this file and or if there's a newer date on the server (must have pushed out an update after syncing)
                         {
                             FeedbackMessage(taskEvents, "New config (or first time) - downloading updated details from server");
                             var fullScheme = await dataServices.GetSchemeInfoAll(scheme.Identifier);
@@ -669,7 +669,7 @@ namespace OBMETRO.SmartcardSDK.Public
                 } // foreach scheme
 
                 // The sync date moves forward even if some schemes failed; those are still fetched
-                // next time because they do not exist in the cache.
+                // next time because their sync error is kept.
                 storage.SetConfigValue(LocalStorage.ConfigKey.SCHEMES_DATELASTUPDATED, schemesResponse.DateLastUpdated);
                 storage.DeleteConfigValue(LocalStorage.ConfigKey.LASTSYNC_ERRORCODE); // completed loop without error so no error exists
 
