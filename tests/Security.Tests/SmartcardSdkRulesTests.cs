@@ -6,6 +6,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using OBMETRO.SmartcardSDK.Crypto;
+using OBMETRO.SmartcardSDK.Extensions;
 using OBMETRO.SmartcardSDK.Services.Storage;
 using OBMETRO.SmartcardSDK.Services.Storage.Models;
 using Xunit;
@@ -84,6 +85,17 @@ namespace Security.Tests
             Assert.True(CryptoHelper.VerifySignature(data, signature, parameters.Modulus, parameters.Exponent));
             data[0] ^= 1;
             Assert.False(CryptoHelper.VerifySignature(data, signature, parameters.Modulus, parameters.Exponent));
+        }
+
+        [Fact]
+        public void ToBase36String_LeavesTheArrayAsItWas()
+        {
+            var id = new byte[] { 1, 2, 3 };
+
+            // 0x010203 read with the first byte most significant
+            Assert.Equal("1eyr", id.ToBase36String());
+            Assert.Equal("1eyr", id.ToBase36String());
+            Assert.Equal(new byte[] { 1, 2, 3 }, id);
         }
 
         [Fact]

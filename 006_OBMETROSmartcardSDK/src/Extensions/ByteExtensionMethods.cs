@@ -75,9 +75,10 @@ namespace OBMETRO.SmartcardSDK.Extensions
 
         public static string ToBase36String(this byte[] bytes)
         {
-            // This reverses the caller's array in place, so the input is changed after the call.
+            // A reversed copy is used, so the caller's array is left as it was.
             if (BitConverter.IsLittleEndian)
             {
+                bytes = (byte[])bytes.Clone();
                 Array.Reverse(bytes);
             }
 
