@@ -164,7 +164,7 @@ namespace OBMETRO.SmartcardSDK.NFC
             // Read the DataGroups
             var datagroups = new List<byte[]>();
             // Unknown applet IDs give null metadata; then no script runs, datagroups stays empty
-            // and the resolver loop below cannot index into it.
+            // and no resolver below can match.
             var JCOPCommands = JCOPSchemeLookups.getAppletMetadata(JCOPInstructions);
             if (JCOPCommands != null)
             {
@@ -190,9 +190,10 @@ namespace OBMETRO.SmartcardSDK.NFC
             // Iterate through all possible scheme matches
             foreach (var resolver in schemeResolvers)
             {
-                // Resolver strings that fail to parse are skipped and the next resolver is tried.
+                // Resolver strings that fail to parse, or that name a data group past those read,
+                // are skipped and the next resolver is tried.
                 var test = ParseResolverString(resolver, out var dataGroupIndex, out var dataGroupToken, out var regexPattern, tasks);
-                if (test)
+                if (test && dataGroupIndex < datagroups.Count)
                 {
                     string dataGroup = string.Empty;
                     if (decodedSchemes.ContainsKey(dataGroupIndex))
@@ -201,8 +202,6 @@ namespace OBMETRO.SmartcardSDK.NFC
                     }
                     else
                     {
-                        // dataGroupIndex comes from configuration and is not range-checked, so an
-                        // index past the groups read throws here.
                         dataGroup = Encoding.ASCII.GetString(datagroups[dataGroupIndex]);
                         decodedSchemes.Add(dataGroupIndex, dataGroup);
                     }
