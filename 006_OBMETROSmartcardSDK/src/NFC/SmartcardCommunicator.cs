@@ -132,7 +132,7 @@ namespace OBMETRO.SmartcardSDK.NFC
                     }
                     return datagroups;
                 }
-                else
+                else if (error == null)
                 {
                     error = createError("Error reading card", SmartcardClientError.SmartcardClientErrorType.READ_CARD_ERROR, null);
                 }
