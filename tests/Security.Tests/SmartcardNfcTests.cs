@@ -164,7 +164,7 @@ namespace Security.Tests
             var result = await SmartcardClient.FakeReadCard("F04341524453010001", p => progress.Add(p.Status));
 
             // the fake card's canned answers identify no member of the service
-            Assert.True(result.Success);
+            Assert.Equal(CardSyncException.enumCardSyncErrorReasonCode.UNKNOWN_CARD, ((CardSyncException)result.Error.Exception).CardSyncErrorCode);
             Assert.Contains(CardServer.CardSync.ReadCplcOperation, progress);
             Assert.Contains("send: 80 CA 9F 7F 00", progress);
             Assert.False(result.Result.CardSynced);

@@ -887,6 +887,8 @@ namespace OBMETRO.SmartcardSDK.Public
             catch (Exception)
             {
             }
+            if (cardSyncException != null)
+                internalError = new SmartcardClientError() { ErrorType = SmartcardClientError.SmartcardClientErrorType.READ_CARD_ERROR, Exception = cardSyncException };
             return new SmartcardClientResult<ReadCardResult>(rcResult, internalError);
         }
 
