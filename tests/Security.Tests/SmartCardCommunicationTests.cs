@@ -163,6 +163,24 @@ namespace Security.Tests
             _communicator.ReadAppletData(Reader, wrongKeys);
             Assert.Contains("Unable to authenticate", _errors);
             Assert.Empty(_appletData.XMLs);
+
+            // a store the card does not hold answers its size command with an error status: it reads as empty
+            _errors.Clear();
+            var extraStore = Metadata(Applet("SecurityCard"), 3);
+            extraStore.XMLDataStores.Add(new DataStoreMetadata { ID = 9, Length = 100 });
+            _communicator.ReadAppletData(Reader, extraStore);
+            Assert.Empty(_errors);
+            Assert.Equal(new[] { 1, 2 }.Select(id => Encoding.ASCII.GetString(Applet("SecurityCard").DataStores.Single(d => d.Id == id).Data)).Append(""), _appletData.XMLs);
+
+            // the card taken out: every command finds the reader disconnected and fails without a crash
+            _errors.Clear();
+            var reader = Reader;
+            SimulatedReader.Remove();
+            _communicator.ReadCardData(reader);
+            Assert.Null(_cardData);
+            Assert.Equal("Could not select Card Manager", _errors.Last());
+            _communicator.SendAPDUs(reader, "serial", _card.Atr, new List<SmartCardCommand> { new SmartCardCommand { CommandEncoded = Convert.ToBase64String(new byte[] { 0x80, 0x24, 0x00, 0x00, 0x00 }) } });
+            Assert.Null(_commands.Commands.Single());
         }
     }
 }

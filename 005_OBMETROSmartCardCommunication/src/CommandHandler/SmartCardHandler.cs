@@ -61,7 +61,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             var response = SendAPDU(SmartCardCommandFactory.GetMiFareID(), true);
 
-            if (response.IsValid && response.StatusWord == 0x9000)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Got MiFareID"));
                 // This is formatted as "0x" followed by uppercase hex with no separators, for
@@ -79,7 +79,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             var response = SendAPDU(SmartCardCommandFactory.GetAppletName(), true);
 
-            if (response.IsValid && response.StatusWord == 0x9000 && response.HasData)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000 && response.HasData)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Got applet name"));
                 return Encoding.ASCII.GetString(response.GetData(), 0, response.DataSize);
@@ -111,7 +111,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             var response = SendAPDU(SmartCardCommandFactory.SelectCardManager(javaCard3), true);
 
-            if (response.IsValid && response.StatusWord == 0x9000)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Selected card manager"));
                 return true;
@@ -125,7 +125,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             var response = SendAPDU(SmartCardCommandFactory.SelectApplet(appletMetadata), true);
 
-            if (response.IsValid && response.StatusWord == 0x9000)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Selected applet " + appletMetadata.Name));
                 return true;
@@ -139,7 +139,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             var response = SendAPDU(SmartCardCommandFactory.ExecuteGarbageCollector(), true);
 
-            if (response.IsValid && response.StatusWord == 0x9000)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000)
             {
                _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Executed Garbage Collector"));
                 return true;
@@ -154,7 +154,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             String readString = null;
             var response = SendAPDU(SmartCardCommandFactory.GetCPLC(), true);
 
-            if (response.IsValid && response.StatusWord == 0x9000 && response.HasData)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000 && response.HasData)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Got CPLC data"));
 
@@ -202,7 +202,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             String readString = null;
             var response = SendAPDU(SmartCardCommandFactory.GetCPLC(), true);
 
-            if (response.IsValid && response.StatusWord == 0x9000 && response.HasData)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000 && response.HasData)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Got CPLC data"));
                 // Returns the whole CPLC data field as dash-separated hex.
@@ -232,7 +232,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             rnd.GetBytes(challenge);
 
             var response = SendAPDU(SmartCardCommandFactory.InitialiseUpdate(challenge));
-            if (response.IsValid && response.StatusWord == 0x9000)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Initialised Update"));
 
@@ -273,7 +273,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                     ////Do an additional stage to perform the external authenticate command.
                     var azResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
 
-                    if (azResponse.IsValid && azResponse.StatusWord == 0x9000)
+                    if (azResponse != null && azResponse.IsValid && azResponse.StatusWord == 0x9000)
                     {
                         _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Authenticated"));
 
@@ -282,7 +282,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                             var datastoreResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreStatus(datastore.ID));
                             // Only replies with more than 2 data bytes count as a status. The raw
                             // bytes are kept as base64.
-                            if (datastoreResponse.IsValid && datastoreResponse.StatusWord == 0x9000 && datastoreResponse.HasData && datastoreResponse.GetData().Length > 2)
+                            if (datastoreResponse != null && datastoreResponse.IsValid && datastoreResponse.StatusWord == 0x9000 && datastoreResponse.HasData && datastoreResponse.GetData().Length > 2)
                             {
                                 var data = datastoreResponse.GetData();
                                 datastoreStatuses.Add(new DataStoreStatus
@@ -297,7 +297,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                         foreach (var datastore in appletMetadata.XMLDataStores)
                         {
                             var datastoreResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreStatus(datastore.ID));
-                            if (datastoreResponse.IsValid && datastoreResponse.StatusWord == 0x9000 && datastoreResponse.HasData && datastoreResponse.GetData().Length > 2)
+                            if (datastoreResponse != null && datastoreResponse.IsValid && datastoreResponse.StatusWord == 0x9000 && datastoreResponse.HasData && datastoreResponse.GetData().Length > 2)
                             {
                                 var data = datastoreResponse.GetData();
                                 datastoreStatuses.Add(new DataStoreStatus
@@ -332,8 +332,8 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
         /// <summary>
         /// Uses the same authentication sequence as ReadDatastoreStatuses. Text records are
-        /// returned first, then photos, one entry per data store in metadata order. On any failure
-        /// both lists stay empty.
+        /// returned first, then photos, one entry per data store in metadata order. If the secure
+        /// channel fails both lists stay empty.
         /// </summary>
         public void ReadAppletData(AppletMetadata appletMetadata, out List<string> xmls, out List<string> photos)
         {
@@ -347,7 +347,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             rnd.GetBytes(challenge);
 
             var response = SendAPDU(SmartCardCommandFactory.InitialiseUpdate(challenge));
-            if (response.IsValid && response.StatusWord == 0x9000)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Initialised Update"));
 
@@ -383,7 +383,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                     ////Do an additional stage to perform the external authenticate command.
                     var azResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
 
-                    if (azResponse.IsValid && azResponse.StatusWord == 0x9000)
+                    if (azResponse != null && azResponse.IsValid && azResponse.StatusWord == 0x9000)
                     {
                         _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Authenticated"));
 
@@ -391,9 +391,10 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                         {
                             List<byte> oose = new List<byte>(ds.Length);
                             var datastoreSizeResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreSize(ds.ID));
-                            // The block count comes from the size reply. Block indexes are cast to
-                            // a byte, so they only run from 0 to 255.
-                            var usedBlocks = UsedBlocks(datastoreSizeResponse.GetData());
+                            // The block count comes from a 9000 size reply with data; any other reply
+                            // counts no blocks. Block indexes are cast to a byte, so they only run
+                            // from 0 to 255.
+                            var usedBlocks = datastoreSizeResponse != null && datastoreSizeResponse.IsValid && datastoreSizeResponse.StatusWord == 0x9000 && datastoreSizeResponse.HasData ? UsedBlocks(datastoreSizeResponse.GetData()) : 0;
                             for (int i3 = 0; i3 < usedBlocks; i3++)
                             {
                                 var oi = (byte)i3;
@@ -401,7 +402,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                                 var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, oi));
                                 // A block that fails is skipped with no error, and the record is
                                 // built from the blocks that did succeed.
-                                if (readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
+                                if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
                                 {
                                     _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Read data block"));
                                     oose.AddRange(readResponse.GetData());
@@ -418,13 +419,13 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                             List<byte> oose = new List<byte>(ds.Length);
 
                             var datastoreSizeResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreSize(ds.ID));
-                            var usedBlocks = UsedBlocks(datastoreSizeResponse.GetData());
+                            var usedBlocks = datastoreSizeResponse != null && datastoreSizeResponse.IsValid && datastoreSizeResponse.StatusWord == 0x9000 && datastoreSizeResponse.HasData ? UsedBlocks(datastoreSizeResponse.GetData()) : 0;
                             for (int i3 = 0; i3 < usedBlocks; i3++)
                             {
                                 var oi = (byte)i3;
 
                                 var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, oi));
-                                if (readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
+                                if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
                                 {
                                     _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Read image block"));
                                     oose.AddRange(readResponse.GetData());
@@ -470,7 +471,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             // This call uses the T0 follow-up handling. The applet name bytes returned here become
             // AppletName.
             var aidResponse = SendAPDU(SmartCardCommandFactory.GetAppletName());
-            if (aidResponse.IsValid && aidResponse.StatusWord == 0x9000 && aidResponse.HasData)
+            if (aidResponse != null && aidResponse.IsValid && aidResponse.StatusWord == 0x9000 && aidResponse.HasData)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Got Applet name"));
                 oosb.AddRange(aidResponse.GetData());
@@ -486,7 +487,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             {
                 List<byte> oose = new List<byte>(ds.Length);
                 var datastoreSizeResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreSize(ds.ID));
-                var usedBlocks = UsedBlocks(datastoreSizeResponse.GetData());
+                var usedBlocks = datastoreSizeResponse != null && datastoreSizeResponse.IsValid && datastoreSizeResponse.StatusWord == 0x9000 && datastoreSizeResponse.HasData ? UsedBlocks(datastoreSizeResponse.GetData()) : 0;
                 for (int i3 = 0; i3 < usedBlocks; i3++)
                 {
                     var oi = (byte)i3;
@@ -494,13 +495,14 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                     var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, oi));
                     // A data part of exactly 2 bytes counts as the end marker. Setting i3 to 100
                     // stops the loop when there are at most 101 blocks. That block is still
-                    // appended below, as is any block that fails these checks.
-                    if (readResponse.IsValid && readResponse.HasData && readResponse.GetData().Length - 2 == 0)
+                    // appended below; a block whose read fails or ends in an error status is not.
+                    if (readResponse != null && readResponse.IsValid && readResponse.HasData && readResponse.GetData().Length - 2 == 0)
                     {
                         _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Read data block"));
                         i3 = 100;
                     }
-                    oose.AddRange(readResponse.GetData());
+                    if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
+                        oose.AddRange(readResponse.GetData());
                 }
                 var xml = oose.ToArray();
                 var string9 = Encoding.ASCII.GetString(xml, 0, xml.Length);
@@ -516,7 +518,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Started Select Next Third Party Applet"));
 
             var nextResponse = SendAPDU(SmartCardCommandFactory.SelectNextThirdPartyApplet());
-            if (nextResponse.IsValid && nextResponse.StatusWord == 0x9000)
+            if (nextResponse != null && nextResponse.IsValid && nextResponse.StatusWord == 0x9000)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Selected next third party applet"));
                 return true;
@@ -542,14 +544,14 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             rnd.GetBytes(challenge);
 
             var response = SendAPDU(SmartCardCommandFactory.InitialiseUpdate(challenge));
-            if (response.IsValid && response.StatusWord == 0x9000)
+            if (response != null && response.IsValid && response.StatusWord == 0x9000)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Initialised update"));
 
 
                 var azResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
 
-                if (azResponse.IsValid && azResponse.StatusWord == 0x9000)
+                if (azResponse != null && azResponse.IsValid && azResponse.StatusWord == 0x9000)
                 {
                     _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Authenticated"));
                     return true;
@@ -577,7 +579,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
         /// <summary>
         /// Passes through a base64-encoded raw command and fills in the reply as base64 and hex. An
-        /// empty command comes back unchanged. A decode or encode failure returns null after
+        /// empty command comes back unchanged. A decode, send or encode failure returns null after
         /// reporting the error.
         /// </summary>
         public SmartCardCommand SendAPDU(SmartCardCommand apdu)
@@ -616,6 +618,8 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             // The T0 follow-up commands are turned off here. The caller sees the card's raw status
             // word and must send any GET RESPONSE or reissue itself.
             var responseApdu = SendAPDU(commandData, false);
+            if (responseApdu == null)
+                return null;
 
             _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Sent APDU"));
 
@@ -639,9 +643,9 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
         }
 
         /// <summary>
-        /// Returns null when the reader is disconnected or a transmit fails, so callers that read
-        /// IsValid on the result get a NullReferenceException in that case. When addT0Commands is
-        /// false, 61xx and 6Cxx replies come back as they are.
+        /// Returns null when the reader is disconnected or a transmit fails, so callers check the
+        /// result for null before reading IsValid. When addT0Commands is false, 61xx and 6Cxx
+        /// replies come back as they are.
         /// </summary>
         private ResponseApdu SendAPDU(ApduCommandData apduCommandData, bool addT0Commands = true)
         {
