@@ -42,9 +42,10 @@ namespace OBMETRO.SmartCard.Communication
         /// </summary>
         public void Dispose()
         {
-            // Throws if Start was never called or failed before the context was set, because
-            // _context is then null.
-            _context.Dispose();
+            // Stops the monitor so no card event arrives after dispose. Neither call needs Start to
+            // have run.
+            if (IsMonitoring) { StopMonitoring(); }
+            _context?.Dispose();
         }
 
         /// <summary>
@@ -454,8 +455,7 @@ namespace OBMETRO.SmartCard.Communication
                             }
                             else
                             {
-                                // Unlike ReadDatastoreStatuses, an authentication failure here
-                                // adds nothing to receiveErrors.
+                                receiveErrors.Add(ReceiveAppletDataError.THIRDPARTYAPPLET);
                                 ReportProgress(this, new ReportProgressEventArgs(readerName, "Cannot authenticate with third party applet"));
                             }
 
@@ -573,20 +573,20 @@ namespace OBMETRO.SmartCard.Communication
 
         private void ConnectCardReader(object sender, CardStatusEventArgs e)
         {
-            // A new reader object is made on every insert. The one held by the handler changes
-            // only if ConnectToCard connects.
+            // A new reader object is made on every insert. The handler takes it even if
+            // ConnectToCard cannot connect, so it never keeps a reader of an earlier card.
             var reader = new SCardReader(_context);
             // Try connecting in exclusive mode until we're able to
             ConnectToCard(e.ReaderName, reader);
             ReportProgress(this, new ReportProgressEventArgs(e.ReaderName, "Connected to card"));
-            // Raised even when ConnectToCard gave up, because that method swallows its own
-            // failure. The handler then keeps the earlier Reader, or null.
+            // Raised even when ConnectToCard gave up. That method reports its own failure, and
+            // reads then fail on the unconnected Reader.
             CardInserted(sender, e);
         }
 
         private void DisconnectCardReader(object sender, CardStatusEventArgs e)
         {
-            if (_smartCardHandler.Reader != null && _smartCardHandler.Reader.IsConnected)
+            if (_smartCardHandler.Reader != null && _smartCardHandler.Reader.IsConnected && _smartCardHandler.Reader.ReaderName == e.ReaderName)
             {
                 // Leave does not reset or power down the card. The Reader object stays on the
                 // handler, and only IsConnected shows that it was disconnected.
@@ -629,12 +629,14 @@ namespace OBMETRO.SmartCard.Communication
                 }
                 else
                 {
-                    // This is caught just below, so a failed connection ends silently.
+                    // This is caught and reported just below.
+                    _smartCardHandler.Reader = reader;
                     throw new Exception("Reader unavailable");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ReportError(this, new ReportErrorEventArgs(readerName, "Could not connect to card", ex));
             }
         }
 

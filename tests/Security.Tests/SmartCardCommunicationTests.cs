@@ -80,6 +80,11 @@ namespace Security.Tests
 
             Assert.Equal(new[] { "in " + Reader, "out " + Reader }, _cardEvents);
             Assert.False(_communicator.CurrentReader.IsConnected);
+
+            // after Dispose the monitor reports nothing more
+            _communicator.Dispose();
+            SimulatedReader.Insert();
+            Assert.Equal(2, _cardEvents.Count);
         }
 
         [Fact]
