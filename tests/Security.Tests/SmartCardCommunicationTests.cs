@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using OBMETRO.SmartCard.Communication;
 using OBMETRO.SmartCard.Communication.API;
+using OBMETRO.SmartCard.Communication.Utils;
 using PCSC;
 using Xunit;
 
@@ -186,6 +187,17 @@ namespace Security.Tests
             Assert.Equal("Could not select Card Manager", _errors.Last());
             _communicator.SendAPDUs(reader, "serial", _card.Atr, new List<SmartCardCommand> { new SmartCardCommand { CommandEncoded = Convert.ToBase64String(new byte[] { 0x80, 0x24, 0x00, 0x00, 0x00 }) } });
             Assert.Null(_commands.Commands.Single());
+        }
+
+        [Fact]
+        public void TripleDesDecryptGivesBackTheEncryptedText()
+        {
+            var key = Convert.FromHexString("404142434445464748494A4B4C4D4E4F5051525354555657");
+            var iv = new byte[8];
+
+            var encrypted = TripleDESUtils.EncryptTextToMemory("Alex Morgan Jameson", key, iv);
+
+            Assert.Equal("Alex Morgan Jameson", TripleDESUtils.DecryptTextFromMemory(encrypted, key, iv));
         }
     }
 }

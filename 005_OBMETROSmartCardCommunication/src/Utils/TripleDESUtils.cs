@@ -136,11 +136,11 @@ namespace OBMETRO.SmartCard.Communication.Utils
                 // Create buffer to hold the decrypted data.
                 var byteData = new byte[Data.Length];
 
-                // Read the decrypted data out of the crypto stream.
-                cs.Read(byteData, 0, byteData.Length);
+                // Read all the decrypted data out of the crypto stream; count is its length.
+                var count = cs.ReadAtLeast(byteData, byteData.Length, false);
 
-                // Convert the buffer into a string and return it.
-                return new ASCIIEncoding().GetString(byteData);
+                // Convert the decrypted part of the buffer into a string and return it.
+                return new ASCIIEncoding().GetString(byteData, 0, count);
             }
             catch (CryptographicException e)
             {
