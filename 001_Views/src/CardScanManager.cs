@@ -375,22 +375,30 @@ public sealed partial class CardScanManager
     /// </summary>
     public async void ProcessPendingAsync()
     {
-        if (CardDataParser.IsInternetConnected())
+        try
         {
-            var pendingCards = this.cardScanService.GetAllByStatus<BRARIVELAppletDataLite>(CardScanStatus.WriteFailed);
-            if (pendingCards != null && pendingCards.Count > 0)
+            if (CardDataParser.IsInternetConnected())
             {
-                foreach (var pendingCard in pendingCards)
+                var pendingCards = this.cardScanService.GetAllByStatus<BRARIVELAppletDataLite>(CardScanStatus.WriteFailed);
+                if (pendingCards != null && pendingCards.Count > 0)
                 {
-                    await RetryPendingScanAsync(pendingCard);
-                }
+                    foreach (var pendingCard in pendingCards)
+                    {
+                        await RetryPendingScanAsync(pendingCard);
+                    }
 
-                var newPendingCount = this.cardScanService.GetAllByStatus<BRARIVELAppletDataLite>(CardScanStatus.WriteFailed).Count;
-                if (newPendingCount < pendingCards.Count)
-                {
-                    this.GetRefreshNotifier().Invoke();
+                    var newPendingCount = this.cardScanService.GetAllByStatus<BRARIVELAppletDataLite>(CardScanStatus.WriteFailed).Count;
+                    if (newPendingCount < pendingCards.Count)
+                    {
+                        this.GetRefreshNotifier().Invoke();
+                    }
                 }
             }
+        }
+        catch (Exception ex)
+        {
+            // A failing pass is logged and the scans stay pending for the next pass.
+            Logger.LogException(ex);
         }
     }
 
