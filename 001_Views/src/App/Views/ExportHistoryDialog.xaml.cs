@@ -162,6 +162,10 @@ namespace App.Views
 						}
 						text2 = text2 + text3 + ResourceLookup.ft(-1382234021);
 					}
+					else
+					{
+						text2 += ResourceLookup.ft(-1382234021);
+					}
 					text2 += ResourceLookup.ft(-1382234013);
 					string text5 = string.Empty;
 					if (card.Tests != null)
