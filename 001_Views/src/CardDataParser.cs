@@ -226,7 +226,7 @@ static partial class CardDataParser
 
                     // Get Full Plain Text for Verification
 
-                    fullPlainText = plainText.Replace(SMART_PrintDate + brariVelAppletData.PrintDateStr + SMART_DataFieldSeperator, string.Empty);
+                    fullPlainText = plainText.Replace(SMART_DataFieldStartCharacter + SMART_PrintDate + SMART_Seperator + brariVelAppletData.PrintDateStr + SMART_DataFieldSeperator, string.Empty);
                     byte[] temp2 = Encoding.UTF8.GetBytes(fullPlainText);
                     // The print-date field (marker, value and separator) is cut out before
                     // encoding, so the verification string does not depend on it.
