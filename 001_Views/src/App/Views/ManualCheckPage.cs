@@ -170,7 +170,7 @@ namespace App.Views
                 else
                 {
                     // The overlay and info window stay up while the request runs. They are hidden
-                    // on success and in the catch.
+                    // once it answers and in the catch.
                     ShowMessageWindow("", null, null);
                     NoResultsLabel.Visibility = Visibility.Hidden;
 
@@ -210,6 +210,11 @@ namespace App.Views
                             ShowCardDetails(foundCards.First());
                         else
                             ShowResults(foundCards);
+                    }
+                    else
+                    {
+                        HideMessageWindow();
+                        ShowNoResults();
                     }
                 }
             }
