@@ -147,6 +147,7 @@ namespace App.Views
             }
                 catch (Exception ex)
                 {
+                    CloseMessage();
                     Logger.WriteLog(ex.Message);
                 }
         }
