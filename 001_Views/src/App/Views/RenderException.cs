@@ -58,7 +58,7 @@ namespace App.Views
 			GetViewModel().SelectedCard = card;
 			// When no front render exists, both warning panels are hidden and the image border is
 			// shown.
-			if (card.FrontCardRenderBytes == null)
+			if (card?.FrontCardRenderBytes == null)
 			{
 				warningBorder.Visibility = Visibility.Collapsed;
 				infoBorder.Visibility = Visibility.Collapsed;
@@ -66,6 +66,10 @@ namespace App.Views
 			}
 			// Clears any warning left from the previous card before the checks run.
 			GetViewModel().WarningText = null;
+			if (card == null)
+			{
+				return;
+			}
 			// A cancellation outranks every expiry warning.
 			if (!string.IsNullOrEmpty(CardData.CancelledDateStr))
 			{
