@@ -285,7 +285,7 @@ namespace App.Views
         private void ShowResults(List<BRARIVELAppletData> list)
         {
             ResultsHost.Visibility = Visibility.Visible;
-            NoResultsLabel.Visibility = Visibility.Visible;
+            NoResultsLabel.Visibility = Visibility.Hidden;
             ResultsScroller.Visibility = Visibility.Visible;
             SearchHintText.Visibility = Visibility.Hidden;
             EmptyStatePanel.Visibility = Visibility.Hidden;
