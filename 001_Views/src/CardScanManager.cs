@@ -93,7 +93,7 @@ public sealed partial class CardScanManager
     {
         lock (this.retryPendingThreadLock)
         {
-            this.ProcessPendingAsync();
+            this.ProcessPendingAsync().Wait();
         }
     }
 
@@ -373,7 +373,7 @@ public sealed partial class CardScanManager
     /// Runs only while connected and retries each pending scan in turn. The refresh is raised only
     /// if the WriteFailed count went down, e.g. 3 pending before and 1 after.
     /// </summary>
-    public async void ProcessPendingAsync()
+    public async Task ProcessPendingAsync()
     {
         try
         {
