@@ -348,7 +348,8 @@ public sealed partial class CardScanManager
                 {
                     // The thumbnail is a 100x65 JPEG taken from the front image. When the front is
                     // null, no thumbnail is made and only which sides exist is logged.
-                    Image thumbnail = Image.FromStream(frontStream).GetThumbnailImage(100, 65, null, IntPtr.Zero);
+                    using (Image front = Image.FromStream(frontStream))
+                    using (Image thumbnail = front.GetThumbnailImage(100, 65, null, IntPtr.Zero))
                     using (var thumbnailStream = new MemoryStream())
                     {
                         thumbnail.Save(thumbnailStream, ImageFormat.Jpeg);
