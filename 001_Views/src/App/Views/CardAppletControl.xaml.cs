@@ -140,8 +140,9 @@ namespace App.Views
                         }
                       
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                         {
+                            Logger.WriteLog(ex.Message);
                         }
                 }
             }
