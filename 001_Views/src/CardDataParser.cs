@@ -88,7 +88,7 @@ static partial class CardDataParser
 
 
         {
-            CardDataBlock datablock = card.Scheme.DataBlocks.First(block => block.Type == "Personal Information");
+            CardDataBlock datablock = card.Scheme.DataBlocks.FirstOrDefault(block => block.Type == "Personal Information");
             {
 
 
@@ -348,8 +348,8 @@ static partial class CardDataParser
         brariVelAppletData.RenderData.Add("$ClientName", ConfigurationManager.AppSettings[ApplicationCCClientName]);
         brariVelAppletData.RenderData.Add("$DatePrinted", brariVelAppletData.PrintDateStr);
 
-        // Top must not be null here.
-        brariVelAppletData.RenderData.Add("$printedTop", brariVelAppletData.Top.ToUpper());
+        // Top is null when the card has no personal information block.
+        brariVelAppletData.RenderData.Add("$printedTop", brariVelAppletData.Top?.ToUpper());
         // Empty parts are skipped and upper-cased, e.g. Mr, J, Doe gives "MR J DOE".
         brariVelAppletData.RenderData.Add("$FullName", ((!string.IsNullOrEmpty(brariVelAppletData.Title) ? brariVelAppletData.Title.ToUpper() + " " : string.Empty) + (!string.IsNullOrEmpty(brariVelAppletData.Initial) ? brariVelAppletData.Initial.ToUpper() + " " : string.Empty) + (!string.IsNullOrEmpty(brariVelAppletData.Surname) ? brariVelAppletData.Surname.ToUpper() + " " : string.Empty)).Trim());
         brariVelAppletData.RenderData.Add("$InitSurname", ((!string.IsNullOrEmpty(brariVelAppletData.Initial) ? brariVelAppletData.Initial.ToUpper() + " " : string.Empty) + (!string.IsNullOrEmpty(brariVelAppletData.Surname) ? brariVelAppletData.Surname.ToUpper() + " " : string.Empty)).Trim());
