@@ -238,7 +238,7 @@ static partial class CardDataParser
             }
        
 
-            var photoCard = card.Scheme.DataBlocks.First(block => block.Type == SMART_Photo);
+            var photoCard = card.Scheme.DataBlocks.FirstOrDefault(block => block.Type == SMART_Photo);
 
 
             if (photoCard != null)
@@ -361,8 +361,8 @@ static partial class CardDataParser
         brariVelAppletData.RenderData.Add("$ExpDate", brariVelAppletData.ExpiryDate?.ToString("dd MMM yyyy") ?? brariVelAppletData.ExpiryDateStr);
         brariVelAppletData.RenderData.Add("$ExpDateLong", brariVelAppletData.ExpiryDate?.ToString("yyyy-MM-dd") ?? brariVelAppletData.ExpiryDateStr);
         brariVelAppletData.RenderData.Add("$ExpDateMonthYear", brariVelAppletData.ExpiryDate?.ToString("dd/MM/yyyy") ?? brariVelAppletData.ExpiryDateStr);
-        // PhotoBytes must be set, since ToBase64String does not accept null.
-        brariVelAppletData.RenderData.Add("$Photo", Convert.ToBase64String(brariVelAppletData.PhotoBytes));
+        // A card without a photo block has no PhotoBytes and gets an empty photo.
+        brariVelAppletData.RenderData.Add("$Photo", Convert.ToBase64String(brariVelAppletData.PhotoBytes ?? new byte[0]));
         brariVelAppletData.RenderData.Add("$Gender", brariVelAppletData.Scheme);
 
         brariVelAppletData.RenderData.Add("$Foil", brariVelAppletData.Foil);
