@@ -309,7 +309,7 @@ static partial class CardDataParser
             "d MMM yyyy",
             "d MMMM yyyy",
             "dd MMMM yyyy",
-            "MM/dd/yyyy"
+            "MM/yyyy"
         };
 
 
