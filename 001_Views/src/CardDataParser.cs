@@ -343,8 +343,8 @@ static partial class CardDataParser
     public static void BuildRenderData(ref BRARIVELAppletData brariVelAppletData)
     {
         // Dictionary.Add throws on a repeated key; custom fields are added last under their own
-        // prefix.
-        brariVelAppletData.RenderData = new Dictionary<string, string>();
+        // prefix. The renderer looks fields up in lower case, so the keys ignore case.
+        brariVelAppletData.RenderData = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         brariVelAppletData.RenderData.Add("$ClientName", ConfigurationManager.AppSettings[ApplicationCCClientName]);
         brariVelAppletData.RenderData.Add("$DatePrinted", brariVelAppletData.PrintDateStr);
 
