@@ -374,8 +374,8 @@ namespace CalleTec.Model
         /// </summary>
         public static string SmartCardSDKEnvironment
         {
-            get { return etaConfig; }
-            set { etaConfig = value; }
+            get { return smartCardSDKEnvironment; }
+            set { smartCardSDKEnvironment = value; }
         }
 
         public static string SkillSightAPIKey
@@ -554,7 +554,7 @@ namespace CalleTec.Model
         #region Backing Fields
 
         private static string endpoint;
-        private static string etaConfig;
+        private static string smartCardSDKEnvironment;
         private static string skillSightAPIKey;
         private static string courseSightAPIKey;
         private static long dalradexTimeDriftMS;
