@@ -8,13 +8,13 @@ using SkiaSharp;
 /// <summary>
 /// Draws a render model onto a transparent card-sized canvas with SkiaSharp and encodes it as PNG.
 /// </summary>
-internal static class n
+internal static class CardDrawer
 {
     /// <summary>
     /// Returns null when the model has no size (no layout items). With a CornerRadius the card is
     /// clipped to a rounded rectangle, leaving the corners transparent.
     /// </summary>
-    public static byte[] ch(RenderModel model, RenderOptions options, RenderEvents progress)
+    public static byte[] Draw(RenderModel model, RenderOptions options, RenderEvents progress)
     {
         if (model == null || model.Width <= 0 || model.Height <= 0)
         {

@@ -7,11 +7,11 @@ using OBMETRO.CardRender.Interfaces;
 /// <summary>
 /// Builds the render model of one card face from the layout items and the record's fields.
 /// </summary>
-internal sealed class w
+internal sealed class RenderModelBuilder
 {
     private readonly RenderItemConverter converter;
 
-    public w(RenderImageResolver imageResolver)
+    public RenderModelBuilder(RenderImageResolver imageResolver)
     {
         this.converter = new RenderItemConverter(imageResolver);
     }
@@ -21,7 +21,7 @@ internal sealed class w
     /// same size. Only items of the requested face are converted, in DisplayOrder; items the
     /// converter drops (null) are left out.
     /// </summary>
-    public RenderModel cw(Dictionary<string, string> cardData, List<ICardRenderItem> renderItems, bool cardFront, RenderEvents progress)
+    public RenderModel Build(Dictionary<string, string> cardData, List<ICardRenderItem> renderItems, bool cardFront, RenderEvents progress)
     {
         RenderModel model = new RenderModel();
 
