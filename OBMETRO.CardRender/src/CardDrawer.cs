@@ -111,22 +111,20 @@ internal static class CardDrawer
     }
 
     /// <summary>
-    /// RenderItemConverter stores the text in Colour, the colour in RenderType and the bold, italic
-    /// and underline flags in IsBackground, IsFront and IsVisible. Each line is placed in the item's
-    /// box by the alignments; NotSet means left and top.
+    /// Each line is placed in the item's box by the alignments; NotSet means left and top.
     /// </summary>
     private static void DrawText(SKCanvas canvas, RenderItemData item)
     {
         SKFontStyle style = new SKFontStyle(
-            item.IsBackground ? SKFontStyleWeight.Bold : SKFontStyleWeight.Normal,
+            item.IsBold ? SKFontStyleWeight.Bold : SKFontStyleWeight.Normal,
             SKFontStyleWidth.Normal,
-            item.IsFront ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
+            item.IsItalic ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
 
         using (SKTypeface typeface = SKTypeface.FromFamilyName(item.Font, style) ?? SKTypeface.Default)
         using (SKFont font = new SKFont(typeface, item.FontSize))
-        using (SKPaint paint = new SKPaint { Color = ParseColour(item.RenderType), IsAntialias = true })
+        using (SKPaint paint = new SKPaint { Color = ParseColour(item.Colour), IsAntialias = true })
         {
-            string[] lines = (item.Colour ?? string.Empty).Replace("\r\n", "\n").Split('\n');
+            string[] lines = (item.Text ?? string.Empty).Replace("\r\n", "\n").Split('\n');
             SKFontMetrics metrics = font.Metrics;
             float lineHeight = font.Spacing;
             float blockHeight = lineHeight * lines.Length;
@@ -159,7 +157,7 @@ internal static class CardDrawer
 
                 canvas.DrawText(lines[i], x, baseline, SKTextAlign.Left, font, paint);
 
-                if (item.IsVisible)
+                if (item.IsUnderlined)
                 {
                     float position = metrics.UnderlinePosition ?? font.Size / 10f;
                     float thickness = metrics.UnderlineThickness ?? Math.Max(1f, font.Size / 15f);

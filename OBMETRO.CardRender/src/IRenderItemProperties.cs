@@ -1,5 +1,5 @@
 /// <summary>
-/// Full set of settings for one item, including font, side, visibility and alignment, all
+/// Full set of settings for one text item: font, style flags, colour, alignment and text, all
 /// write-only here.
 /// </summary>
 interface IRenderItemProperties : IRenderItemData, System.ICloneable
@@ -8,17 +8,17 @@ interface IRenderItemProperties : IRenderItemData, System.ICloneable
 
     int FontSize { set; }
 
-    bool IsFront { set; }
+    bool IsItalic { set; }
 
-    bool IsBackground { set; }
+    bool IsBold { set; }
 
-    bool IsVisible { set; }
+    bool IsUnderlined { set; }
 
-    string RenderType { set; }
+    string Colour { set; }
 
     OBMETRO.CardRender.Transform.Enumerations.enumRenderItemHorizontalAlignment HorizontalAlignment { set; }
 
     OBMETRO.CardRender.Transform.Enumerations.enumRenderItemVerticalAlignment VerticalAlignment { set; }
 
-    string Colour { set; }
+    string Text { set; }
 }

@@ -260,13 +260,13 @@ internal sealed class RenderItemConverter
             Y = item.Y,
             Width = item.Width,
             Height = item.Height,
-            Colour = processedData ?? string.Empty,
-            RenderType = item.Colour ?? "black",
+            Text = processedData ?? string.Empty,
+            Colour = item.Colour ?? "black",
             Font = item.Font ?? "Arial",
             FontSize = item.FontSize ?? 16,
-            IsBackground = fontStyle.Contains("bold"),
-            IsFront = fontStyle.Contains("italic"),
-            IsVisible = fontStyle.Contains("underline"),
+            IsBold = fontStyle.Contains("bold"),
+            IsItalic = fontStyle.Contains("italic"),
+            IsUnderlined = fontStyle.Contains("underline"),
             HorizontalAlignment = hAlign,
             VerticalAlignment = vAlign,
             DisplayOrder = item.DisplayOrder
@@ -275,11 +275,11 @@ internal sealed class RenderItemConverter
         // When both case styles are present, uppercase wins.
         if (fontStyle.Contains("uppercase"))
         {
-            textItem.Colour = textItem.Colour.ToUpper();
+            textItem.Text = textItem.Text.ToUpper();
         }
         else if (fontStyle.Contains("lowercase"))
         {
-            textItem.Colour = textItem.Colour.ToLower();
+            textItem.Text = textItem.Text.ToLower();
         }
 
         return textItem;

@@ -24,13 +24,13 @@ internal sealed class RenderItemData : IRenderItemProperties, IRenderItemData, S
 
     private string font;
 
-    private bool isFront;
+    private bool isItalic;
 
-    private bool isBackground;
+    private bool isBold;
 
-    private bool isVisible;
+    private bool isUnderlined;
 
-    private string renderType;
+    private string colour;
 
     private enumRenderItemHorizontalAlignment horizontalAlignment;
 
@@ -38,7 +38,7 @@ internal sealed class RenderItemData : IRenderItemProperties, IRenderItemData, S
 
     private int displayOrder;
 
-    private string colour;
+    private string text;
 
     /// <summary>
     /// Each new instance gets a fresh Guid, so two items never share an id unless Id is set
@@ -97,28 +97,28 @@ internal sealed class RenderItemData : IRenderItemProperties, IRenderItemData, S
         set { this.font = value; }
     }
 
-    public bool IsFront
+    public bool IsItalic
     {
-        get { return this.isFront; }
-        set { this.isFront = value; }
+        get { return this.isItalic; }
+        set { this.isItalic = value; }
     }
 
-    public bool IsBackground
+    public bool IsBold
     {
-        get { return this.isBackground; }
-        set { this.isBackground = value; }
+        get { return this.isBold; }
+        set { this.isBold = value; }
     }
 
-    public bool IsVisible
+    public bool IsUnderlined
     {
-        get { return this.isVisible; }
-        set { this.isVisible = value; }
+        get { return this.isUnderlined; }
+        set { this.isUnderlined = value; }
     }
 
-    public string RenderType
+    public string Colour
     {
-        get { return this.renderType; }
-        set { this.renderType = value; }
+        get { return this.colour; }
+        set { this.colour = value; }
     }
 
     public enumRenderItemHorizontalAlignment HorizontalAlignment
@@ -139,10 +139,10 @@ internal sealed class RenderItemData : IRenderItemProperties, IRenderItemData, S
         set { this.displayOrder = value; }
     }
 
-    public string Colour
+    public string Text
     {
-        get { return this.colour; }
-        set { this.colour = value; }
+        get { return this.text; }
+        set { this.text = value; }
     }
 
     /// <summary>
