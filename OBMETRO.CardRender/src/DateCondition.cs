@@ -169,32 +169,23 @@ internal sealed class DateCondition : ICondition
         {
             // Compare takes the stored date first, so a positive result means the stored date is
             // later than the field value.
-            int result = DateTime.Compare(dateTime, date);
-            return result == 0;
+            return DateTime.Compare(dateTime, date) == 0;
         }
         else if (condition == StringTable.Get(1019485466))
         {
-            int resultGT = DateTime.Compare(dateTime, date);
-
-            return resultGT < 0;
+            return DateTime.Compare(dateTime, date) < 0;
         }
         else if (condition == StringTable.Get(1019485442))
         {
-            int resultLT = DateTime.Compare(dateTime, date);
-
-            return resultLT > 0;
+            return DateTime.Compare(dateTime, date) > 0;
         }
         else if (condition == StringTable.Get(1019485450))
         {
-            int resultGE = DateTime.Compare(dateTime, date);
-
-            return resultGE <= 0;
+            return DateTime.Compare(dateTime, date) <= 0;
         }
         else if (condition == StringTable.Get(1019485493))
         {
-            int resultLE = DateTime.Compare(dateTime, date);
-
-            return resultLE >= 0;
+            return DateTime.Compare(dateTime, date) >= 0;
         }
         else
         {

@@ -114,9 +114,7 @@ internal sealed class RenderItemConverter
             return null;
         }
 
-        string result = data[lookupData];
-
-        return result;
+        return data[lookupData];
     }
 
     private byte[] GetImageData(ICardRenderItem item, Dictionary<string, string> data)
