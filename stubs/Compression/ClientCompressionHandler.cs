@@ -1,4 +1,4 @@
-// Stand-in for ClientCompressionHandler of the outside HTTP compression package the SDK (006) uses:
+// Stand-in for ClientCompressionHandler of the outside HTTP compression package the SDK uses:
 // an HttpClientHandler that asks for and decompresses the encodings of the compressors it is given
 // (gzip and deflate), handing the work on to HttpClientHandler's automatic decompression.
 using System.Net;

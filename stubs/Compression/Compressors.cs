@@ -1,5 +1,5 @@
 // Stand-in for GZipCompressor and DeflateCompressor of the outside HTTP compression package the
-// SDK (006) uses: each names its content encoding; the decompressing is done by HttpClientHandler.
+// SDK uses: each names its content encoding; the decompressing is done by HttpClientHandler.
 using System.Net;
 using System.Net.Http.Extensions.Compression.Core.Interfaces;
 

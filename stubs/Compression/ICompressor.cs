@@ -1,4 +1,4 @@
-// Stand-in for the compressor contract of the outside HTTP compression package the SDK (006) uses:
+// Stand-in for the compressor contract of the outside HTTP compression package the SDK uses:
 // a compressor names the content encoding it handles.
 using System.Net;
 

@@ -1,4 +1,4 @@
-// Stand-in for the secure channel entry point of the outside GlobalPlatform library the SDK (006)
+// Stand-in for the secure channel entry point of the outside GlobalPlatform library the SDK
 // uses: SecureChannel.Setup.Scp02()... starts the setup of an SCP02 session.
 using GlobalPlatform.NET.SCP02;
 

@@ -1,4 +1,4 @@
-// Stand-in for the CommandApdu type of the outside ISO 7816 APDU package the SDK (006) uses:
+// Stand-in for the CommandApdu type of the outside ISO 7816 APDU package the SDK uses:
 // a short command APDU (CLA INS P1 P2 [Lc data] [Le]) with only the members the SDK and the
 // GlobalPlatform.NET stand-in call.
 using System;

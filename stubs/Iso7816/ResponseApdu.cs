@@ -1,4 +1,4 @@
-// Stand-in for the ResponseApdu type of the outside ISO 7816 APDU package the SDK (006) uses:
+// Stand-in for the ResponseApdu type of the outside ISO 7816 APDU package the SDK uses:
 // a card answer (data, SW1, SW2) with only the members the SDK calls.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the GlobalPlatform SELECT command builder of the outside library the SDK (006) uses:
+// Stand-in for the GlobalPlatform SELECT command builder of the outside library the SDK uses:
 // SELECT by AID, first or only occurrence: 00 A4 04 00 Lc AID 00; the issuer security domain is
 // selected by the same command with no AID: 00 A4 04 00 00.
 using Iso7816;

@@ -1,4 +1,4 @@
-// Stand-in for the SCP02 cryptography of the outside GlobalPlatform library the SDK (006) uses,
+// Stand-in for the SCP02 cryptography of the outside GlobalPlatform library the SDK uses,
 // written on .NET's TripleDES and DES: session key derivation, cryptograms (full 3DES CBC-MAC),
 // C-MAC (retail MAC) and ICV encryption, all with ISO 9797-1 method 2 padding.
 using System;

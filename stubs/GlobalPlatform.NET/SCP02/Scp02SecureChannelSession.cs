@@ -1,4 +1,4 @@
-// Stand-in for the SCP02 secure channel session of the outside GlobalPlatform library the SDK (006)
+// Stand-in for the SCP02 secure channel session of the outside GlobalPlatform library the SDK
 // uses: adds the C-MAC (option 15) to the commands sent in the session.
 using System.Linq;
 using Iso7816;

@@ -1,4 +1,4 @@
-// Stand-in for the SCP02 secure channel setup of the outside GlobalPlatform library the SDK (006)
+// Stand-in for the SCP02 secure channel setup of the outside GlobalPlatform library the SDK
 // uses: option i=15 (three keys, explicit initiation, C-MAC on the modified APDU, encrypted ICV).
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the ResponseApduStatus enum of the outside ISO 7816 APDU package the SDK (006)
+// Stand-in for the ResponseApduStatus enum of the outside ISO 7816 APDU package the SDK
 // uses: the status words it checks, valued as the status word (SW1 * 256 + SW2).
 namespace Iso7816.Reference
 {

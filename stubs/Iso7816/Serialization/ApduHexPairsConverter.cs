@@ -1,4 +1,4 @@
-// Stand-in for the ApduHexPairsConverter of the outside ISO 7816 APDU package the SDK (006) uses:
+// Stand-in for the ApduHexPairsConverter of the outside ISO 7816 APDU package the SDK uses:
 // reads and writes a CommandApdu in JSON as a string of hex pairs ("80 CA 9F 7F 00"; spaces optional).
 using System;
 using System.Linq;

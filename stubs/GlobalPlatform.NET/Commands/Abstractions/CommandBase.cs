@@ -1,4 +1,4 @@
-// Stand-in for the command-builder base of the outside GlobalPlatform command library the SDK (006)
+// Stand-in for the command-builder base of the outside GlobalPlatform command library the SDK
 // uses: CommandBase<TCommand, TBuilder>.Build starts a new command at its first builder step.
 using Iso7816;
 

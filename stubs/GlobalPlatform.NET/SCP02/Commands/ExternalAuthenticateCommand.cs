@@ -1,5 +1,5 @@
 // Stand-in for the GlobalPlatform EXTERNAL AUTHENTICATE command builder of the outside library the
-// SDK (006) uses: 84 82 securityLevel 00 08 hostCryptogram; the secure channel session then adds
+// SDK uses: 84 82 securityLevel 00 08 hostCryptogram; the secure channel session then adds
 // the C-MAC (Lc 10).
 using Iso7816;
 using GlobalPlatform.NET.Commands.Abstractions;

@@ -1,5 +1,5 @@
 // Stand-in for the GlobalPlatform INITIALIZE UPDATE command builder of the outside library the SDK
-// (006) uses: 80 50 keyVersion 00 08 hostChallenge 00, with a fresh random 8-byte host challenge.
+// uses: 80 50 keyVersion 00 08 hostChallenge 00, with a fresh random 8-byte host challenge.
 using System.Security.Cryptography;
 using Iso7816;
 using GlobalPlatform.NET.Commands.Abstractions;

@@ -1,5 +1,5 @@
 // Stand-in for the SCP02 secure channel session contract of the outside GlobalPlatform library the
-// SDK (006) uses.
+// SDK uses.
 using Iso7816;
 
 namespace GlobalPlatform.NET.SCP02.Interfaces

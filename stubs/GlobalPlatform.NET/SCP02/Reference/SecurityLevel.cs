@@ -1,4 +1,4 @@
-// Stand-in for the SCP02 security level enum of the outside GlobalPlatform library the SDK (006)
+// Stand-in for the SCP02 security level enum of the outside GlobalPlatform library the SDK
 // uses; the SDK casts its configured level (the P1 of EXTERNAL AUTHENTICATE) to it.
 using System;
 
