@@ -119,13 +119,13 @@ namespace OBMETRO.SmartcardSDK.QR
         /// private key. First() throws if there is no default hardware type or a key type is
         /// missing.
         /// </summary>
-        static void getKeySet(LocalStorage storage, DBSchemeInfo si)
+        static void getKeySet(LocalStorage storage, DBSchemeInfo scheme)
         {
-            DBHardwareType ht = si.HardwareTypes.First(h => h.IsDefault);
+            DBHardwareType hardwareType = scheme.HardwareTypes.First(h => h.IsDefault);
 
-            if (ht.MetadataJSON != null)
+            if (hardwareType.MetadataJSON != null)
             {
-                VirtualMetadata metadata = JsonConvert.DeserializeObject<VirtualMetadata>(ht.MetadataJSON);
+                VirtualMetadata metadata = JsonConvert.DeserializeObject<VirtualMetadata>(hardwareType.MetadataJSON);
 
                 KeyData ksExpMod = metadata.Keys.First(x => x.KeyType == "ExponentModulus").Data;
 
@@ -155,7 +155,7 @@ namespace OBMETRO.SmartcardSDK.QR
         /// <summary>
         /// Read a Static (offline only) QR Code
         /// </summary>
-        public static async Task<ReadCardByQRCodeResult> ProcessStaticQRCode(MSDataServices vds, LocalStorage storage, ReadCardByQRCodeParams qrCodeParams, string qrCodeString, Public.Context ctx, SmartcardClient.TaskEvents debugFeedbackDelegate)
+        public static async Task<ReadCardByQRCodeResult> ProcessStaticQRCode(MSDataServices dataServices, LocalStorage storage, ReadCardByQRCodeParams qrCodeParams, string qrCodeString, Public.Context ctx, SmartcardClient.TaskEvents debugFeedbackDelegate)
         {
             ReadCardByQRCodeResult result = new ReadCardByQRCodeResult
             {
@@ -167,16 +167,16 @@ namespace OBMETRO.SmartcardSDK.QR
             {
                 try
                 {
-                    result.CardData = await vds.GetCardDataFromStaticQRCode(qrCodeString);
+                    result.CardData = await dataServices.GetCardDataFromStaticQRCode(qrCodeString);
                     result.ResultCode = enumQRCodeResult.SUCCESS;
                 }
                 catch (Exception e)
                 {
                     // Only an HTTP error whose status text matches this constant counts as a
                     // server rejection. Every other failure is treated as retryable.
-                    if (e is HTTPErrorException h && h.HTTPStatus.ToString().Equals(STRINGS.STR_a25f54e9ea69ab0aa53db2f33c68e218))
+                    if (e is HTTPErrorException httpError && httpError.HTTPStatus.ToString().Equals(STRINGS.STR_a25f54e9ea69ab0aa53db2f33c68e218))
                     {
-                        result.RejectedMessage = STRINGS.STR_73fee310b896d1d96128ffd7fe831bbd + h.Message;
+                        result.RejectedMessage = STRINGS.STR_73fee310b896d1d96128ffd7fe831bbd + httpError.Message;
                         result.ResultCode = enumQRCodeResult.SERVER_REJECTED;
                     }
                     else
@@ -201,7 +201,7 @@ namespace OBMETRO.SmartcardSDK.QR
         /// Returns the decrypted QR text, or an empty string when no scheme decoded it. The empty
         /// string then fails JSON parsing in the caller.
         /// </summary>
-        static string DecodeQRCode(QRType qrType, String encodedQRContent, LocalStorage storage, SmartcardClient.TaskEvents debugFeedbackDelegate, DBSchemeInfo si)
+        static string DecodeQRCode(QRType qrType, String encodedQRContent, LocalStorage storage, SmartcardClient.TaskEvents debugFeedbackDelegate, DBSchemeInfo scheme)
         {
             SmartcardClient.DebugFeedbackMessage(debugFeedbackDelegate, STRINGS.STR_82e5043b104d6f08ce72e0fe5adb8df1);
             string decodedQR = string.Empty;
@@ -228,10 +228,10 @@ namespace OBMETRO.SmartcardSDK.QR
                     }
                 }
             }
-            else if (qrType == QRType.DALRADEX_V2 && si != null)
+            else if (qrType == QRType.DALRADEX_V2 && scheme != null)
             {
-                debugFeedbackDelegate?.Invoke(new TaskProgress(STRINGS.STR_733ba0a51130444fcc9bd514b8a53e37 + si.Identifier));
-                getKeySet(storage, si);
+                debugFeedbackDelegate?.Invoke(new TaskProgress(STRINGS.STR_733ba0a51130444fcc9bd514b8a53e37 + scheme.Identifier));
+                getKeySet(storage, scheme);
                 decodedQR = CryptoHelper.DecodeAndDecrypt(getKey(), getSigKeyIV(), encodedQRContent);
             }
 
@@ -241,7 +241,7 @@ namespace OBMETRO.SmartcardSDK.QR
         /// <summary>
         /// Read a Dalradex QR Code
         /// </summary>
-        public static async Task<ReadCardByQRCodeResult> ProcessDalradexQRCode(String msServiceUrl, QRType qrType, LocalStorage storage, DBSchemeInfo si, ReadCardByQRCodeParams qrCodeParams, String qrCodeString, Public.Context ctx, SmartcardClient.TaskEvents debugFeedbackDelegate)
+        public static async Task<ReadCardByQRCodeResult> ProcessDalradexQRCode(String apiKey, QRType qrType, LocalStorage storage, DBSchemeInfo scheme, ReadCardByQRCodeParams qrCodeParams, String qrCodeString, Public.Context ctx, SmartcardClient.TaskEvents debugFeedbackDelegate)
         {
             GetCardDataFromReadTokenRequest request = null;
 
@@ -256,10 +256,10 @@ namespace OBMETRO.SmartcardSDK.QR
             try
             {
                 SmartcardClient.DebugFeedbackMessage(debugFeedbackDelegate, STRINGS.STR_063601ad3a18f917550ce04b52cdc5c9);
-                String r0 = DecodeQRCode(qrType, qrCodeString, storage, debugFeedbackDelegate, si);
+                String decodedQR = DecodeQRCode(qrType, qrCodeString, storage, debugFeedbackDelegate, scheme);
 
                 SmartcardClient.DebugFeedbackMessage(debugFeedbackDelegate, STRINGS.STR_14b2b42bf1403388e950ebd09142322e);
-                jsonValues = JsonConvert.DeserializeObject<QRCodeJSONValues>(r0);
+                jsonValues = JsonConvert.DeserializeObject<QRCodeJSONValues>(decodedQR);
                 if (jsonValues == null)
                     throw new QRFormatException();
 
@@ -269,10 +269,10 @@ namespace OBMETRO.SmartcardSDK.QR
                 // Load schemeinfo
                 if (qrType == QRType.DALRADEX_V1)
                 {
-                    // V1 codes carry the scheme only inside the payload, so si is resolved from
+                    // V1 codes carry the scheme only inside the payload, so scheme is resolved from
                     // cs. Names missing from SchemeIndex1 are looked up as they stand.
                     string schemeIndex = jsonValues.cs.ToUpper();
-                    si = storage.GetSchemeInfo(SchemeIndex1.ContainsKey(schemeIndex) ? SchemeIndex1[schemeIndex] : schemeIndex);
+                    scheme = storage.GetSchemeInfo(SchemeIndex1.ContainsKey(schemeIndex) ? SchemeIndex1[schemeIndex] : schemeIndex);
                 }
 
                 // Extract and verify signature
@@ -297,7 +297,7 @@ namespace OBMETRO.SmartcardSDK.QR
 
             // Both checks come after the try block, so they raise their own exceptions instead of
             // a wrapped format error.
-            if (si == null)
+            if (scheme == null)
                 throw new QRSchemeException();
 
             if (!verified)
@@ -340,7 +340,7 @@ namespace OBMETRO.SmartcardSDK.QR
 
             // Set up payload request
             SmartcardClient.DebugFeedbackMessage(debugFeedbackDelegate, STRINGS.STR_b6f49e9c9aeb42d3d93df0028c3ebb88);
-            DalradexDataServices vds = new DalradexDataServices(msServiceUrl, ctx);
+            DalradexDataServices dalradexService = new DalradexDataServices(apiKey, ctx);
 
             request = new GetCardDataFromReadTokenRequest
             {
@@ -360,7 +360,7 @@ namespace OBMETRO.SmartcardSDK.QR
             try
             {
                 // Request the payload
-                GetCardDataFromReadTokenResponse response = await vds.GetCardDataFromReadToken(request);
+                GetCardDataFromReadTokenResponse response = await dalradexService.GetCardDataFromReadToken(request);
                 SmartcardClient.DebugFeedbackMessage(debugFeedbackDelegate, STRINGS.STR_d363586a114002add0c5c87ce86cd28c);
 
                 string errorMsg = STRINGS.STR_b9ee66f9b07983b69d690f5c6777dd09;
@@ -378,7 +378,7 @@ namespace OBMETRO.SmartcardSDK.QR
                             // The conversion runs before the null check below. It catches its own
                             // errors and returns null, so a missing or bad payload never throws
                             // here.
-                            CardData cardData = QRProcessor.CONVERTFROMRESPONSE(si, response, request.IVKey, storage, debugFeedbackDelegate);
+                            CardData cardData = QRProcessor.ConvertFromResponse(scheme, response, request.IVKey, storage, debugFeedbackDelegate);
                             if (cardData == null)
                             {
                                 result.RejectedMessage = errorMsg;
@@ -420,7 +420,7 @@ namespace OBMETRO.SmartcardSDK.QR
         /// Decrypts, verifies and converts the service's card data. Any failure is reported through
         /// debug feedback and gives null, never an exception.
         /// </summary>
-        private static CardData CONVERTFROMRESPONSE(DBSchemeInfo si, GetCardDataFromReadTokenResponse cardDataResponse, string dataSetIVKey, LocalStorage storage, Public.SmartcardClient.TaskEvents debugFeedbackDelegate)
+        private static CardData ConvertFromResponse(DBSchemeInfo scheme, GetCardDataFromReadTokenResponse cardDataResponse, string dataSetIVKey, LocalStorage storage, Public.SmartcardClient.TaskEvents debugFeedbackDelegate)
         {
             try
             {
@@ -476,38 +476,38 @@ namespace OBMETRO.SmartcardSDK.QR
                 // data store is logged and skipped without failing the whole read.
                 if ((parsedResponse.secondaryApplets?.Count ?? 0) > 0)
                 {
-                    foreach (CardDataApplet cda in parsedResponse.secondaryApplets)
+                    foreach (CardDataApplet applet in parsedResponse.secondaryApplets)
                     {
                         try
                         {
-                            string appletName = cda.appletName ?? cda.appletLoadName;
+                            string appletName = applet.appletName ?? applet.appletLoadName;
                             if (appletName == null) continue;
                             // Applet names are mapped through SchemeIndex2 before matching against
                             // the scheme's integrations. Unmapped names are used unchanged.
                             string mappedApplet = SchemeIndex2.ContainsKey(appletName) ? SchemeIndex2[appletName] : appletName;
 
-                            if (si.Integrations.Contains(mappedApplet))
+                            if (scheme.Integrations.Contains(mappedApplet))
                             {
-                                DBIntegrationInfo iInfo = storage.GetIntegration(mappedApplet);
-                                List<byte[]> set = new List<byte[]>();
-                                if (iInfo != null)
+                                DBIntegrationInfo integration = storage.GetIntegration(mappedApplet);
+                                List<byte[]> integrationData = new List<byte[]>();
+                                if (integration != null)
                                 {
-                                    set.Add(Convert.FromBase64String(cda.xmlDataStores[0].dataStore));
+                                    integrationData.Add(Convert.FromBase64String(applet.xmlDataStores[0].dataStore));
                                     // Two applets that map to the same integration throw here on
                                     // Add. That applet is then caught and logged as skipped.
-                                    dataStoreDict.Add(iInfo, set);
+                                    dataStoreDict.Add(integration, integrationData);
                                 }
                             }
                         }
                         catch (Exception)
                         {
-                            SmartcardClient.DebugFeedbackMessage(debugFeedbackDelegate, STRINGS.STR_d760f33a0ad343df4c1a3b28f3b532e4 + (cda.appletName ?? cda.appletLoadName));
+                            SmartcardClient.DebugFeedbackMessage(debugFeedbackDelegate, STRINGS.STR_d760f33a0ad343df4c1a3b28f3b532e4 + (applet.appletName ?? applet.appletLoadName));
                         }
                     }
                 }
 
 
-                CardData cardData = DataTransform.TransformCardData(si, primaryAppData, dataStoreDict, null);
+                CardData cardData = DataTransform.TransformCardData(scheme, primaryAppData, dataStoreDict, null);
                 return cardData;
             }
             catch (Exception e)
