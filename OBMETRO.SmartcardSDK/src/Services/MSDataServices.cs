@@ -44,7 +44,7 @@ namespace OBMETRO.SmartcardSDK.Services
 
             // The final true is passed alongside the request. RegisterAppInstance passes true in
             // the same position, and UpdateAppInstanceRegistration names the equivalent flag
-            // sendApiKey.
+            // noAuth.
             return await JsonPostAsync<HelloResponse>(url, true);
         }
 
@@ -72,9 +72,9 @@ namespace OBMETRO.SmartcardSDK.Services
 
         internal async Task UpdateAppInstanceRegistration(int challenge, string appInstanceIdentifier, string hardwareIdentifier, string friendlyName, string publicKey, string appIdentifier, string version, string osVersion = null)
         {
-            // The instance identifier goes into the path through ug, so Base64 characters that
+            // The instance identifier goes into the path through ToUrlSafeBase64, so Base64 characters that
             // have meaning in a URL are replaced before the URI is built.
-            var url = new UriBuilder(_serverURL + ConfigSettings.MS_APP_METADATA_ROUTE + appIdentifier + "/" + ug(appInstanceIdentifier)).Uri;
+            var url = new UriBuilder(_serverURL + ConfigSettings.MS_APP_METADATA_ROUTE + appIdentifier + "/" + ToUrlSafeBase64(appInstanceIdentifier)).Uri;
 
             UpdateAppRegistrationRequest request = new UpdateAppRegistrationRequest()
             {
@@ -168,7 +168,7 @@ namespace OBMETRO.SmartcardSDK.Services
         /// conversation, and any other status throws a CardSyncException. The return value is the
         /// last SyncPlan the server sent, or null if the first reply was 204.
         /// </summary>
-        internal Guid? SyncCard(string remoteUrl, string hexPiccData, SmartcardCommunicator cardComms, TaskEvents taskEvent)
+        internal Guid? SyncCard(string appInstanceId, string hexPiccData, SmartcardCommunicator cardComms, TaskEvents taskEvent)
         {
             HttpClient httpClient = GetHttpClient();
 
@@ -188,10 +188,10 @@ namespace OBMETRO.SmartcardSDK.Services
             // Start build
             taskEvent?.Invoke(new TaskProgress($"Build request"));
 
-            Stopwatch sw128 = new Stopwatch();
-            sw128.Start();
+            Stopwatch syncTimer = new Stopwatch();
+            syncTimer.Start();
             long reqCounter = 0;
-            long content_read = 0;
+            long contentRead = 0;
             HttpResponseMessage httpResponse;
             do
             {
@@ -202,7 +202,7 @@ namespace OBMETRO.SmartcardSDK.Services
                 httpResponse = httpClient.PostAsJsonAsync(url, request).Result;
 
                 // A reply without a Content-Length header adds 0 here.
-                content_read += httpResponse.Content.Headers.ContentLength ?? 0;
+                contentRead += httpResponse.Content.Headers.ContentLength ?? 0;
                 if (httpResponse.StatusCode == HttpStatusCode.NoContent)
                 {
                     break;
@@ -318,11 +318,11 @@ namespace OBMETRO.SmartcardSDK.Services
                     request.Operations.Add(response);
                 }
             } while (httpResponse.StatusCode == HttpStatusCode.PartialContent);
-            sw128.Stop();
+            syncTimer.Stop();
             DebugFeedbackMessage(taskEvent);
             // ElapsedMilliseconds / 1000.0 gives seconds with decimals, so 2500 ms is shown as
             // 2.5.
-            taskEvent?.Invoke(new TaskProgress($"Sync time: {sw128.ElapsedMilliseconds / 1000.0} seconds. Chunks sent: {reqCounter}. Chunks read: {content_read}"));
+            taskEvent?.Invoke(new TaskProgress($"Sync time: {syncTimer.ElapsedMilliseconds / 1000.0} seconds. Chunks sent: {reqCounter}. Chunks read: {contentRead}"));
             DebugFeedbackMessage(taskEvent);
 
             return request.SyncPlan;
@@ -332,7 +332,7 @@ namespace OBMETRO.SmartcardSDK.Services
         /// Same conversation loop as SyncCard, but no reader is used. Canned answers stand in for
         /// the card so the server flow can be exercised without hardware.
         /// </summary>
-        internal Guid? FakeSyncCard(string remoteUrl, string hexPiccData, TaskEvents taskEvent)
+        internal Guid? FakeSyncCard(string appInstanceId, string hexPiccData, TaskEvents taskEvent)
         {
             HttpClient httpClient = GetHttpClient();
 
@@ -350,8 +350,8 @@ namespace OBMETRO.SmartcardSDK.Services
             // Start build
             taskEvent?.Invoke(new TaskProgress($"Build request"));
 
-            Stopwatch sw128 = new Stopwatch();
-            sw128.Start();
+            Stopwatch syncTimer = new Stopwatch();
+            syncTimer.Start();
             long reqCounter = 0;
             long contentRead = 0;
             HttpResponseMessage httpResponse;
@@ -479,9 +479,9 @@ namespace OBMETRO.SmartcardSDK.Services
                     request.Operations.Add(response);
                 }
             } while (httpResponse.StatusCode == HttpStatusCode.PartialContent);
-            sw128.Stop();
+            syncTimer.Stop();
             DebugFeedbackMessage(taskEvent);
-            taskEvent?.Invoke(new TaskProgress($"Sync time: {sw128.ElapsedMilliseconds / 1000.0} seconds. Chunks sent: {reqCounter}. Chunks read: {contentRead}"));
+            taskEvent?.Invoke(new TaskProgress($"Sync time: {syncTimer.ElapsedMilliseconds / 1000.0} seconds. Chunks sent: {reqCounter}. Chunks read: {contentRead}"));
             DebugFeedbackMessage(taskEvent);
 
             return request.SyncPlan;
@@ -593,11 +593,11 @@ namespace OBMETRO.SmartcardSDK.Services
 
         // Alting til 'base64' som api'et bruger bliver lavet bliver lavet om til 'URL Safe
         // referance: https://en.wikipedia.org/wiki/Base64#URL_applications
-        private string ug(String s)
+        private string ToUrlSafeBase64(String base64)
         {
             // Replaces '+' with '-' and '/' with '_', and strips all '=' padding. For example,
             // "ab+/c==" becomes "ab-_c". A null argument throws NullReferenceException.
-            return s.Replace('+', '-').Replace('/', '_').Replace("=",string.Empty);
+            return base64.Replace('+', '-').Replace('/', '_').Replace("=",string.Empty);
         }
     }
 }
