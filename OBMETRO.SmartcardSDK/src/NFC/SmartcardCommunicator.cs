@@ -145,30 +145,30 @@ namespace OBMETRO.SmartcardSDK.NFC
         /// reads information from the smartcard using the configuration information for each scheme
         /// </summary>
         /// <param name="localStorage"></param>
-        /// <param name="JCOPInstructions"></param>
+        /// <param name="appletID"></param>
         /// <param name="error"></param>
         /// <param name="tasks"></param>
         /// <returns></returns>
-        public CardData ReadCard(LocalStorage localStorage, string JCOPInstructions, out SmartcardClientError error, SmartcardClient.TaskEvents tasks)
+        public CardData ReadCard(LocalStorage localStorage, string appletID, out SmartcardClientError error, SmartcardClient.TaskEvents tasks)
         {
-            string script_Validations = "ReadCard";
+            string scriptName = "ReadCard";
             string schemeID = string.Empty;
 
             error = null;
 
             if (tasks != null)
             {
-                tasks(new TaskProgress("Beginning Read script: " + script_Validations));
+                tasks(new TaskProgress("Beginning Read script: " + scriptName));
             }
 
             // Read the DataGroups
             var datagroups = new List<byte[]>();
             // Unknown applet IDs give null metadata; then no script runs, datagroups stays empty
             // and no resolver below can match.
-            var JCOPCommands = JCOPSchemeLookups.getAppletMetadata(JCOPInstructions);
+            var JCOPCommands = JCOPSchemeLookups.getAppletMetadata(appletID);
             if (JCOPCommands != null)
             {
-                datagroups = ExecuteJCOPScript(script_Validations, JCOPCommands, localStorage, out error, tasks);
+                datagroups = ExecuteJCOPScript(scriptName, JCOPCommands, localStorage, out error, tasks);
 
                 // Null means the script failed and error is already set; an empty list is not
                 // caught here.
@@ -192,8 +192,8 @@ namespace OBMETRO.SmartcardSDK.NFC
             {
                 // Resolver strings that fail to parse, or that name a data group past those read,
                 // are skipped and the next resolver is tried.
-                var test = ParseResolverString(resolver, out var dataGroupIndex, out var dataGroupToken, out var regexPattern, tasks);
-                if (test && dataGroupIndex < datagroups.Count)
+                var parsed = ParseResolverString(resolver, out var dataGroupIndex, out var dataGroupToken, out var regexPattern, tasks);
+                if (parsed && dataGroupIndex < datagroups.Count)
                 {
                     string dataGroup = string.Empty;
                     if (decodedSchemes.ContainsKey(dataGroupIndex))
@@ -255,7 +255,7 @@ namespace OBMETRO.SmartcardSDK.NFC
                         }
                         // Each integration reuses the "ReadCard" script name in its own metadata,
                         // and runs on whatever applet and secure channel are current on the card.
-                        var wallet = ExecuteJCOPScript(script_Validations, integration.JCOPMetadata, localStorage, out subError, tasks);
+                        var wallet = ExecuteJCOPScript(scriptName, integration.JCOPMetadata, localStorage, out subError, tasks);
                         if (wallet != null)
                         {
                             walletData[integration] = wallet;
@@ -413,9 +413,9 @@ namespace OBMETRO.SmartcardSDK.NFC
                         break;
                     case "DeriveKey":
                         var keyData = System.Convert.FromBase64String(JCOPInstructions.Keys[0].Data.KeyData);
-                        var keyPath = localStorage.GetConfigValueString(LocalStorage.ConfigKey.RSAKEY);
+                        var rsaPrivateKey = localStorage.GetConfigValueString(LocalStorage.ConfigKey.RSAKEY);
 
-                        var rsaDecryptedKeys = CryptoHelper.RSADecryptData(keyData, keyPath);
+                        var rsaDecryptedKeys = CryptoHelper.RSADecryptData(keyData, rsaPrivateKey);
 
                         // Key layout in the decrypted blob: MAC key at offset 3, encryption key at
                         // 22, data key at 41, each 16 bytes, so the blob must hold at least 57
@@ -559,7 +559,7 @@ namespace OBMETRO.SmartcardSDK.NFC
         /// between '/' and '|' is the token. The regex begins two characters after the '|', so the
         /// character right after the pipe is skipped. Example "2/SCH|=^AB" gives 2, "SCH", "^AB".
         /// </summary>
-        private bool ParseResolverString(string resolver, out int obj, out string tokenValue, out string tokenRegex, SmartcardClient.TaskEvents tasks)
+        private bool ParseResolverString(string resolver, out int dataGroupIndex, out string tokenValue, out string tokenRegex, SmartcardClient.TaskEvents tasks)
         {
             try
             {
@@ -571,7 +571,7 @@ namespace OBMETRO.SmartcardSDK.NFC
                     // into a false return.
                     if (slash >= 0 && pipe > 0)
                     {
-                        obj = int.Parse(resolver.Substring(0, slash));
+                        dataGroupIndex = int.Parse(resolver.Substring(0, slash));
                         tokenValue = resolver.Substring(slash + 1, pipe - slash - 1);
                         tokenRegex = resolver.Substring(pipe + 2);
                         return true;
@@ -583,7 +583,7 @@ namespace OBMETRO.SmartcardSDK.NFC
                 SmartcardClient.DebugFeedbackMessage(tasks, "Error parsing scheme resolver parameters " + e.Message);
             }
 
-            obj = -1;
+            dataGroupIndex = -1;
             tokenValue = string.Empty;
             tokenRegex = string.Empty;
             return false;
@@ -741,8 +741,8 @@ namespace OBMETRO.SmartcardSDK.NFC
             systemError = false;
             // The first applet ID the card accepts is used, so list order sets priority;
             // systemError reflects only the last try.
-            var appleIDs = JCOPSchemeLookups.getSupportedAppletIDs();
-            foreach (string appletid in appleIDs)
+            var appletIDs = JCOPSchemeLookups.getSupportedAppletIDs();
+            foreach (string appletid in appletIDs)
             {
                 if (SelectApplet(appletid, out systemError))
                 {
