@@ -145,8 +145,8 @@ namespace OBMETRO.SmartcardSDK.Public
                     DebugFeedbackMessage(taskEvents, "No internet?  Exception thrown: " + ex.Message);
 
                     DebugFeedbackMessage(taskEvents, "Exception type info: " + ex.StackTrace);
-                    if (ex is HTTPErrorException ex1)
-                        errorType = GetClientErrorType(ex1);
+                    if (ex is HTTPErrorException httpEx)
+                        errorType = GetClientErrorType(httpEx);
 
                     // A 407 can arrive wrapped as an HttpRequestException around a WebException
                     // rather than as HTTPErrorException, so both shapes are checked for the proxy
@@ -919,7 +919,7 @@ namespace OBMETRO.SmartcardSDK.Public
                 bool supportedConnectivity = false;
                 // Detection happens before any sync so the applet AID can go with the upload.
                 var appletDetails = cardComms.findSupportedApplet(out supportedConnectivity);
-                MemoryStream cplcBlob = null;
+                MemoryStream cardJsonStream = null;
                 JCOPMetadata metadata = null;
                 if (appletDetails != null)
                 {
@@ -1002,8 +1002,8 @@ namespace OBMETRO.SmartcardSDK.Public
                             var metadataNvBytes = metadata.NVBytesStandard;
                    
                             // Get the raw card data
-                            cplcBlob = cardComms.readJCOPCardAsJson(metadataNvBytes);
-                            rcResult.CardData = JsonConvert.DeserializeObject<CardData>(System.Text.Encoding.UTF8.GetString(cplcBlob.ToArray()));
+                            cardJsonStream = cardComms.readJCOPCardAsJson(metadataNvBytes);
+                            rcResult.CardData = JsonConvert.DeserializeObject<CardData>(System.Text.Encoding.UTF8.GetString(cardJsonStream.ToArray()));
                         }
                         catch (SmartcardClientException ex)
                         {
@@ -1097,11 +1097,11 @@ namespace OBMETRO.SmartcardSDK.Public
                     FeedbackMessage(taskEvents, "Has format {schemeid:cipherbase64}");
 
                     // if malformed V2 QR (not just the V1 format passed through) then this will fail
-                    dynamic vl = Newtonsoft.Json.JsonConvert.DeserializeObject(readParams.QRCodeString);
+                    dynamic qrJson = Newtonsoft.Json.JsonConvert.DeserializeObject(readParams.QRCodeString);
                     // In V2 JSON, "e" holds the encrypted Base64 payload and "c" holds the scheme
                     // ID.
-                    var encBase64Payload = (string)(((dynamic)vl).e);
-                    var schemeIdentifier = (string)(((dynamic)vl).c);
+                    var encBase64Payload = (string)qrJson.e;
+                    var schemeIdentifier = (string)qrJson.c;
                     var scheme = storage.GetSchemeInfo(schemeIdentifier);
 
                     if (String.IsNullOrEmpty(encBase64Payload))
@@ -1331,8 +1331,8 @@ namespace OBMETRO.SmartcardSDK.Public
                 FeedbackMessage(taskEvents, "Exited card search with error - " + ex.Message);
 
                 var errorType = SmartcardClientError.SmartcardClientErrorType.INTERNAL_ERROR;
-                if (ex is HTTPErrorException ex1)
-                    errorType = GetClientErrorType(ex1);
+                if (ex is HTTPErrorException httpEx)
+                    errorType = GetClientErrorType(httpEx);
                 
                 internalError = new SmartcardClientError() { ErrorType = errorType, Exception = ex as SmartcardClientException == null ? new SmartcardClientException(ex) : (SmartcardClientException)ex };
             }
@@ -1372,9 +1372,9 @@ namespace OBMETRO.SmartcardSDK.Public
                 FeedbackMessage(taskEvents, "Exited card integration search with error - " + ex.Message);
 
                 var errorType = SmartcardClientError.SmartcardClientErrorType.INTERNAL_ERROR;
-                var ex1 = ex as HTTPErrorException;
-                if (ex1 != null)
-                    errorType = GetClientErrorType(ex1);
+                var httpEx = ex as HTTPErrorException;
+                if (httpEx != null)
+                    errorType = GetClientErrorType(httpEx);
 
                 internalError = new SmartcardClientError() { ErrorType = errorType, Exception = ex as SmartcardClientException == null ? new SmartcardClientException(ex) : (SmartcardClientException)ex };
             }
