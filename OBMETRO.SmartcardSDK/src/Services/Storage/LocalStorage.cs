@@ -249,10 +249,10 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
             return col.Exists(x => x.Identifier.Equals(name));
         }
 
-        public void SetIntegration(DBIntegrationInfo int2)
+        public void SetIntegration(DBIntegrationInfo integration)
         {
             var col = localStorageDatabase.GetCollection<DBIntegrationInfo>(TB_DOWNLOADEDINTEGRATION);
-            col.Upsert(int2);
+            col.Upsert(integration);
             col.EnsureIndex(x => x.Identifier);
         }
 
@@ -286,11 +286,11 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         /// Keeps only the integrations named in the list and deletes the rest; an empty list
         /// deletes them all.
         /// </summary>
-        public void DeleteOtherIntegrations(List<string> SchemeIds)
+        public void DeleteOtherIntegrations(List<string> IntegrationIds)
         {
             var delete = localStorageDatabase.GetCollection<DBIntegrationInfo>(TB_DOWNLOADEDINTEGRATION)
                 .FindAll()
-                .Where(x => !SchemeIds.Contains(x.Identifier))
+                .Where(x => !IntegrationIds.Contains(x.Identifier))
                 .Select(x => x.Identifier)
                 .ToList();
             foreach (var s in delete)
@@ -298,10 +298,10 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
                 DeleteIntegrationInfo(s);
             }
         }
-        public void DeleteIntegrationInfo(string sName)
+        public void DeleteIntegrationInfo(string intName)
         {
             var col = localStorageDatabase.GetCollection<DBIntegrationInfo>(TB_DOWNLOADEDINTEGRATION);
-            col.DeleteMany(x => x.Identifier.Equals(sName));
+            col.DeleteMany(x => x.Identifier.Equals(intName));
         }
 
         /// <summary>
@@ -337,10 +337,10 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         /// <summary>
         /// Looks the resource up by its Guid Id and returns null when none matches.
         /// </summary>
-        public DBRenderResource GetRenderResource(Guid sName)
+        public DBRenderResource GetRenderResource(Guid id)
         {
             var col = localStorageDatabase.GetCollection<DBRenderResource>(TB_RENDERRESOURCES);
-            var result = col.FindOne(x => x.Id.Equals(sName));
+            var result = col.FindOne(x => x.Id.Equals(id));
             return result;
         }
 
