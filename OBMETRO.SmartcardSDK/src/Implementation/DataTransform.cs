@@ -46,8 +46,8 @@ namespace OBMETRO.SmartcardSDK.Implementation
             if (integrationData != null)
             {
                 CardDataIntegration cardDataIntegration;
-                List<byte[]> intData;
-                CardDataBlock block2;
+                List<byte[]> integrationBlocks;
+                CardDataBlock integrationBlock;
                 foreach (var integration in integrationData.Keys)
                 {
                     cardDataIntegration = new CardDataIntegration()
@@ -56,20 +56,20 @@ namespace OBMETRO.SmartcardSDK.Implementation
                         DataBlocks = new List<CardDataBlock>(),
                     };
 
-                    intData = integrationData[integration];
+                    integrationBlocks = integrationData[integration];
 
                     // Integrations without a data schema are left out of the result entirely.
                     if (integration.DataSchema != null)
                     {
                         foreach (var dataBlockInfo in integration.DataSchema.DataBlocks)
                         {
-                            block2 = new CardDataBlock
+                            integrationBlock = new CardDataBlock
                             {
                                 Index = dataBlockInfo.Index,
                                 Type = dataBlockInfo.Type,
-                                Data = Convert.ToBase64String(intData[dataBlockInfo.Index])
+                                Data = Convert.ToBase64String(integrationBlocks[dataBlockInfo.Index])
                             };
-                            cardDataIntegration.DataBlocks.Add(block2);
+                            cardDataIntegration.DataBlocks.Add(integrationBlock);
                         }
                         cardData.Integrations.Add(cardDataIntegration);
                     }
