@@ -118,9 +118,9 @@ namespace OBMETRO.SmartcardSDK.Crypto
             }
         }
 
-        public static byte[] RSADecryptData(byte[] rgNonce, string PublicKeyString)
+        public static byte[] RSADecryptData(byte[] rgNonce, string PrivateKeyJson)
         {
-            using (RSA rsa = ImportFromRSAKeyJson(PublicKeyString))
+            using (RSA rsa = ImportFromRSAKeyJson(PrivateKeyJson))
             {
                 return rsa.Decrypt(rgNonce, RSAEncryptionPadding.Pkcs1);
             }
