@@ -37,11 +37,11 @@ namespace OBMETRO.SmartcardSDK.Implementation
         /// <summary>
         /// Holds a placeholder value until it is set.
         /// </summary>
-        static String virculadaapikey = "YOUR_API_KEY";
+        static String dalradexapikey = "YOUR_API_KEY";
         public static String DALRADEX_APIKEY
         {
-            get { return virculadaapikey; }
-            set { virculadaapikey = value; }
+            get { return dalradexapikey; }
+            set { dalradexapikey = value; }
         }
 
         /// <summary>
