@@ -53,13 +53,13 @@ namespace OBMETRO.SmartcardSDK.NFC
 
 
         /// <summary>
-        /// The arguments are value then key; a duplicate key throws.
+        /// The arguments are the scheme ID then its resolver; a duplicate resolver throws.
         /// </summary>
-        public static void addSchemeResolver(String value,string key)
+        public static void addSchemeResolver(String schemeID, string resolver)
         {
-            schemeResolvers.Add(key, value);
+            schemeResolvers.Add(resolver, schemeID);
 
-            schemeResolverIDs.Add(key);
+            schemeResolverIDs.Add(resolver);
         }
 
         public static List<string> getSchemeResolvers()
@@ -67,10 +67,10 @@ namespace OBMETRO.SmartcardSDK.NFC
             return schemeResolverIDs;
         }
 
-        public static string getSchemeID(string key)
+        public static string getSchemeID(string resolver)
         {
             string val = null;
-            schemeResolvers.TryGetValue(key, out val);
+            schemeResolvers.TryGetValue(resolver, out val);
             return val;
         }
 
