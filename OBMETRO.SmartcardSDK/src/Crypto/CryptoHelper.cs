@@ -31,16 +31,14 @@ namespace OBMETRO.SmartcardSDK.Crypto
         {
             byte[] data = Convert.FromBase64String(encrypted);
             var plaintext = Decrypt(SessionKey, IV, data);
-            var text = Encoding.UTF8.GetString(plaintext,0,plaintext.Length);
-            return text;
+            return Encoding.UTF8.GetString(plaintext,0,plaintext.Length);
         }
 
         public static string DecodeAndDecrypt(byte[] SessionKey, byte[] IV, string encrypted)
         {
             byte[] data = Convert.FromBase64String(encrypted);
             var plaintext = Decrypt(SessionKey, IV, data);
-            var text = Encoding.UTF8.GetString(plaintext, 0, plaintext.Length);
-            return text;
+            return Encoding.UTF8.GetString(plaintext, 0, plaintext.Length);
         }
 
         public static void GenerateRSAKeyPair(int Strength, out string publicKey, out string privateKey)

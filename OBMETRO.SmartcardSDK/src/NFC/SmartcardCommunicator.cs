@@ -512,7 +512,7 @@ namespace OBMETRO.SmartcardSDK.NFC
                     case "SelectIssuerSecurityDomain":
                         cmd = GPCommands.Abstractions.CommandBase<GPCommands.SelectCommand, GPCommands.ISelectCommandScopePicker>.Build.SelectIssuerSecurityDomain().AsApdu();
                         // The reply is neither checked nor stored.
-                        var issuerResult = SendCommand(cmd);
+                        SendCommand(cmd);
                         break;
                     case "GetKeyInformationTemplate":
                         // GET DATA for tag 9F7F, sent in plain text with Le 0.

@@ -973,8 +973,7 @@ namespace OBMETRO.SmartcardSDK.Public
                     catch (Exception ex)
                     {
                         FeedbackMessage(taskEvents, "Exited card sync with error - " + ex.Message);
-                        SmartcardClientException wex = (ex as SmartcardClientException) == null ? new SmartcardClientException(ex) : (SmartcardClientException)ex;
-                        cardSyncException = wex;
+                        cardSyncException = (ex as SmartcardClientException) == null ? new SmartcardClientException(ex) : (SmartcardClientException)ex;
 
                         if (syncOptions == SyncOptions.SYNC_ONLY)
                         {

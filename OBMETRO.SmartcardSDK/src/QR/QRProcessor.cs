@@ -507,8 +507,7 @@ namespace OBMETRO.SmartcardSDK.QR
                 }
 
 
-                CardData cardData = DataTransform.TransformCardData(scheme, primaryAppData, dataStoreDict, null);
-                return cardData;
+                return DataTransform.TransformCardData(scheme, primaryAppData, dataStoreDict, null);
             }
             catch (Exception e)
             {

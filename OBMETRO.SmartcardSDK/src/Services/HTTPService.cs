@@ -114,9 +114,7 @@ namespace OBMETRO.SmartcardSDK.Services
             var response = await GetHttpClient(noAuth).PostAsJsonAsync(address, request);
             if (response.IsSuccessStatusCode)
             {
-                TResponse responseObject = await response.Content.ReadAsAsync<TResponse>();
-
-                return responseObject;
+                return await response.Content.ReadAsAsync<TResponse>();
             }
             else
             {

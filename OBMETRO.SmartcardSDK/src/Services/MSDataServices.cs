@@ -95,40 +95,35 @@ namespace OBMETRO.SmartcardSDK.Services
             string remoteUrl = _serverURL + ConfigSettings.MS_APP_METADATA_ROUTE + appIdentifier;
             var url = new UriBuilder(remoteUrl).Uri;
 
-            var response = await GetAsync<AppsResponse>(url);
-            return response;
+            return await GetAsync<AppsResponse>(url);
         }
 
         internal async Task<SchemesResponse> GetSchemes()
         {
             var url = new UriBuilder(_serverURL + ConfigSettings.MS_SCHEMES_ROUTE).Uri;
 
-            var response = await GetAsync<SchemesResponse>(url);
-            return response;
+            return await GetAsync<SchemesResponse>(url);
         }
 
         internal async Task<HardwareTypesResponse> GetSchemeHardwareTypes(string schemeId)
         {
             var url = new UriBuilder($"{_serverURL}{ConfigSettings.MS_SCHEMES_ROUTE}/{schemeId}/hardwaretypes").Uri;
 
-            var response = await GetAsync<HardwareTypesResponse>(url);
-            return response;
+            return await GetAsync<HardwareTypesResponse>(url);
         }
 
         internal async Task<DBSchemeInfo> GetSchemeInfoAll(string schemeId)
         {
             var url = new UriBuilder($"{_serverURL}{ConfigSettings.MS_SCHEMES_ROUTE}/{schemeId}/schemeinfoall").Uri;
 
-            var response = await GetAsync<DBSchemeInfo>(url);
-            return response;
+            return await GetAsync<DBSchemeInfo>(url);
         }
 
         internal async Task<string> GetJCOPDetails(string jcopAid)
         {
             var url = new UriBuilder($"{_serverURL}{ConfigSettings.MS_SCHEMES_ROUTE}/{jcopAid}/jcopinfo").Uri;
 
-            var response = await GetAsync<string>(url);
-            return response;
+            return await GetAsync<string>(url);
         }
 
         internal async Task<DBSchemeRenderData> GetSchemeRenderData(string schemeId, string hardwareId = null)
@@ -138,8 +133,7 @@ namespace OBMETRO.SmartcardSDK.Services
             string hardwareIdAdd = null == hardwareId ? string.Empty : $"?hardwareId={hardwareId}";
             var url = new UriBuilder($"{_serverURL}{ConfigSettings.MS_SCHEMES_ROUTE}/{schemeId}/renderconfig{hardwareIdAdd}").Uri;
 
-            var response = await GetAsync<DBSchemeRenderData>(url);
-            return response;
+            return await GetAsync<DBSchemeRenderData>(url);
         }
 
         internal async Task<RenderDataResponse> GetRenderData(string cardType, bool getDefaultRenderData = false)
@@ -157,8 +151,7 @@ namespace OBMETRO.SmartcardSDK.Services
             }
 
             var url = new UriBuilder(_serverURL + renderDataUrl).Uri;
-            var response = await GetAsync<RenderDataResponse>(url);
-            return response;
+            return await GetAsync<RenderDataResponse>(url);
         }
 
         /// <summary>
@@ -563,32 +556,27 @@ namespace OBMETRO.SmartcardSDK.Services
         {
             var url = new UriBuilder(_serverURL + ConfigSettings.MS_INTEGRATIONS_ROUTE).Uri;
 
-            var integrations = await GetAsync<IntegrationsResponse>(url);
-            return integrations;
+            return await GetAsync<IntegrationsResponse>(url);
         }
 
         public async Task<DBIntegrationInfo> GetIntegration(string integrationId)
         {
             var url = new UriBuilder($"{_serverURL}{ConfigSettings.MS_INTEGRATIONS_ROUTE}/{integrationId}").Uri;
-            var response = await GetAsync<DBIntegrationInfo>(url);
-
-            return response;
+            return await GetAsync<DBIntegrationInfo>(url);
         }
 
         public async Task<HardwareTypesResponse> GetIntegrationHardwareTypes(string integrationId)
         {
             var url = new UriBuilder($"{_serverURL}{ConfigSettings.MS_INTEGRATIONS_ROUTE}/{integrationId}/hardwaretypes").Uri;
 
-            var response = await GetAsync<HardwareTypesResponse>(url);
-            return response;
+            return await GetAsync<HardwareTypesResponse>(url);
         }
 
         public async Task<JCOPMetadata> GetIntegrationJCOPMetadata(string integrationId)
         {
             var url = new UriBuilder($"{_serverURL}{ConfigSettings.MS_INTEGRATIONS_ROUTE}/{integrationId}/jcopinfo").Uri;
 
-            var response = await GetAsync<JCOPMetadata>(url);
-            return response;
+            return await GetAsync<JCOPMetadata>(url);
         }
 
         // Alting til 'base64' som api'et bruger bliver lavet bliver lavet om til 'URL Safe

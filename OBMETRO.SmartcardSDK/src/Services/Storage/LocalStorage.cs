@@ -173,8 +173,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
                 return null;
             }
             var col = localStorageDatabase.GetCollection<DBSchemeInfo>(TB_DOWNLOADEDSCHEMES);
-            var result = col.FindOne(x => x.Identifier.Equals(sName));
-            return result;
+            return col.FindOne(x => x.Identifier.Equals(sName));
         }
 
         /// <summary>
@@ -263,8 +262,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
                 return null;
             }
             var col = localStorageDatabase.GetCollection<DBIntegrationInfo>(TB_DOWNLOADEDINTEGRATION);
-            var result = col.FindOne(x => x.Identifier.Equals(intName));
-            return result;
+            return col.FindOne(x => x.Identifier.Equals(intName));
         }
 
         public List<DBIntegrationInfo> GetIntegrationList()
@@ -318,8 +316,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         public DBSchemeRenderData GetSchemeRenderData(string sName)
         {
             var col = localStorageDatabase.GetCollection<DBSchemeRenderData>(TB_SCHEMERENDERDATA);
-            var result = col.FindOne(x => x.SchemeId.Equals(sName));
-            return result;
+            return col.FindOne(x => x.SchemeId.Equals(sName));
         }
         public void DeleteSchemeRenderData(string sName)
         {
@@ -340,8 +337,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         public DBRenderResource GetRenderResource(Guid id)
         {
             var col = localStorageDatabase.GetCollection<DBRenderResource>(TB_RENDERRESOURCES);
-            var result = col.FindOne(x => x.Id.Equals(id));
-            return result;
+            return col.FindOne(x => x.Id.Equals(id));
         }
 
         public int GetRenderResourceCount()
