@@ -54,8 +54,7 @@ namespace OBMETRO.SmartcardSDK.Extensions
                 throw new ArgumentException("the length of hex strings needs to be a multiple of two");
             }
 
-            return
-            System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(System.Linq.Enumerable.Range(0, hex.Length), x => x % 2 == 0), x => Convert.ToByte(hex.Substring(x, 2), 16)));
+            return Enumerable.Range(0, hex.Length).Where(x => x % 2 == 0).Select(x => Convert.ToByte(hex.Substring(x, 2), 16)).ToArray();
         }
 
         /// <summary>
