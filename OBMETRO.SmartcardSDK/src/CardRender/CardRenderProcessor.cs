@@ -11,7 +11,7 @@ using OBMETRO.SmartcardSDK.Services.Storage.Models;
 namespace OBMETRO.SmartcardSDK.CardRender
 {
     /// <summary>
-    /// Примитивный процессор рендеринга карт эмитента
+    /// Simple processor that renders the issuer's cards
     /// </summary>
     internal partial class CardRenderProcessor
     {
