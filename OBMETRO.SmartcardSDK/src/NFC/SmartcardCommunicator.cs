@@ -12,7 +12,6 @@ using OBMETRO.SmartcardSDK.Services.Storage;
 using OBMETRO.SmartcardSDK.Public.Models;
 using OBMETRO.SmartcardSDK.Crypto;
 using System.Text.RegularExpressions;
-using OBMETRO.SmartcardSDK.Public.Flags;
 
 using Iso7816;
 

@@ -1,4 +1,3 @@
-using OBMETRO.Core;
 
 using LiteDB;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using OBMETRO.Core;
 
 namespace OBMETRO.SmartcardSDK.Services.Storage.Models
 {

@@ -1,6 +1,5 @@
 using System;
 
-using OBMETRO.Core;
 using OBMETRO.SmartcardSDK.Models;
 
 using LiteDB;

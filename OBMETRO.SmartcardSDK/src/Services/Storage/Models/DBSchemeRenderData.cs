@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using OBMETRO.Core;
 using LiteDB;
 
 namespace OBMETRO.SmartcardSDK.Services.Storage.Models

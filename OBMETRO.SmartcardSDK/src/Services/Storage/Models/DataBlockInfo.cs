@@ -1,6 +1,5 @@
 using System;
 
-using OBMETRO.Core;
 
 namespace OBMETRO.SmartcardSDK.Services.Storage.Models
 {

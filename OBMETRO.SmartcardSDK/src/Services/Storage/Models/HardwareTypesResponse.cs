@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using OBMETRO.Core;
 
 namespace OBMETRO.SmartcardSDK.Services.Storage.Models
 {
