@@ -55,11 +55,11 @@ namespace OBMETRO.SmartcardSDK.Services
                     uri += get(-1525167268) + ConfigSettings.PROXYPORT;
                 }
 
-                var credentialCache = new NetworkCredential(ConfigSettings.PROXYUSER, ConfigSettings.PROXYPASSWORD);
+                var proxyCredentials = new NetworkCredential(ConfigSettings.PROXYUSER, ConfigSettings.PROXYPASSWORD);
                 var proxy = new OBMETROWebProxy
                 {
                     ProxyURL = uri,
-                    Credentials = credentialCache,
+                    Credentials = proxyCredentials,
                 };
 
                 // Credentials are sent up front rather than waiting for a proxy challenge.
