@@ -300,9 +300,9 @@ namespace OBMETRO.SmartcardSDK.Services
                     // APDUs are sent in the order the server listed them, and one response is
                     // added per command. The count and order of ApduResponses must therefore match
                     // ApduCommands. A card exception propagates and aborts the whole sync.
-                    foreach (byte[] hexApduCommand in operation.ApduCommands)
+                    foreach (byte[] apduCommand in operation.ApduCommands)
                     {
-                        ResponseApdu retapdu = ResponseApdu.Parse(cardComms.SendCommand(hexApduCommand));
+                        ResponseApdu retapdu = ResponseApdu.Parse(cardComms.SendCommand(apduCommand));
                         // Add as response in conversation.
                         response.ApduResponses.Add((byte[])retapdu);
                     }
@@ -444,12 +444,12 @@ namespace OBMETRO.SmartcardSDK.Services
                         Name = operation.Name,
                         Transaction = operation.Transaction,
                     };
-                    foreach (byte[] hexApduCommand in operation.ApduCommands)
+                    foreach (byte[] apduCommand in operation.ApduCommands)
                     {
                         // The match below compares this exact space-separated hex text. Any extra
                         // byte, such as a trailing Le, changes the string and falls through to the
                         // default answer.
-                        String apduAsString = hexApduCommand.ToHex(" ").ToUpper();
+                        String apduAsString = apduCommand.ToHex(" ").ToUpper();
                         taskEvent?.Invoke(new TaskProgress($"send: {apduAsString}"));
                         // Every command that matches neither case below gets the response parsed
                         // from these three zero bytes.
