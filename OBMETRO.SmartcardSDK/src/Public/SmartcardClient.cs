@@ -395,8 +395,8 @@ namespace OBMETRO.SmartcardSDK.Public
             var sdkVersionBlock = Assembly.GetAssembly(typeof(SmartcardClient)).GetName().Version;
 
             ConnectionStatus status = ConnectionStatus.UNKNOWN;
-            var msServerMsg = false;
-            var dalradexServerMsg = false;
+            var msServerReachable = false;
+            var dalradexServerReachable = false;
             try
             {
                 try
@@ -405,7 +405,7 @@ namespace OBMETRO.SmartcardSDK.Public
                     // A throwaway client with no key is enough here, since only reachability of
                     // Hello is tested.
                     await (new MSDataServices(null)).Hello();
-                    msServerMsg = true;
+                    msServerReachable = true;
                     FeedbackMessage(taskEvents, "Checked successfully");
                 }
                 catch (HTTPErrorException ex)
@@ -418,7 +418,7 @@ namespace OBMETRO.SmartcardSDK.Public
                     // This uses the stored API key and works before Init, when apiKey may still be
                     // null.
                     await (new DalradexDataServices(apiKey, null)).Ping();
-                    dalradexServerMsg = true;
+                    dalradexServerReachable = true;
                     FeedbackMessage(taskEvents, "Checked successfully");
                 }
                 catch (HTTPErrorException ex)
@@ -428,11 +428,11 @@ namespace OBMETRO.SmartcardSDK.Public
 
                 // One flag per service gives four outcomes: both up, both down, or one of them
                 // down.
-                if (msServerMsg && dalradexServerMsg)
+                if (msServerReachable && dalradexServerReachable)
                     status = ConnectionStatus.GOOD;
-                else if (!msServerMsg && !dalradexServerMsg)
+                else if (!msServerReachable && !dalradexServerReachable)
                     status = ConnectionStatus.UNAVAILABLE;
-                else if (!msServerMsg)
+                else if (!msServerReachable)
                     status = ConnectionStatus.NO_ONLINE_PHYSICAL;
                 else
                     status = ConnectionStatus.NO_ONLINE_VIRTUAL;
