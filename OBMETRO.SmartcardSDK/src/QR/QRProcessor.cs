@@ -37,7 +37,7 @@ namespace OBMETRO.SmartcardSDK.QR
             DALRADEX_V2 = 2
         }
 
-        static readonly Dictionary<string, string> SchemeIndex1 = new Dictionary<string, string>
+        static readonly Dictionary<string, string> SchemeIdsByQRScheme = new Dictionary<string, string>
         {
             { "MASCARDA", "MASCARDA" },
             { "IRMGMILTARIFF", "MASCARDA" },
@@ -46,7 +46,7 @@ namespace OBMETRO.SmartcardSDK.QR
             { "BATH", "BATH" }
         };
 
-        static readonly Dictionary<string, string> SchemeIndex2 = new Dictionary<string, string>
+        static readonly Dictionary<string, string> IntegrationIdsByAppletName = new Dictionary<string, string>
         {
             { "BSLNGMEMBERS", "BSL" }
         };
@@ -270,9 +270,9 @@ namespace OBMETRO.SmartcardSDK.QR
                 if (qrType == QRType.DALRADEX_V1)
                 {
                     // V1 codes carry the scheme only inside the payload, so scheme is resolved from
-                    // cs. Names missing from SchemeIndex1 are looked up as they stand.
+                    // cs. Names missing from SchemeIdsByQRScheme are looked up as they stand.
                     string schemeIndex = jsonValues.cs.ToUpper();
-                    scheme = storage.GetSchemeInfo(SchemeIndex1.ContainsKey(schemeIndex) ? SchemeIndex1[schemeIndex] : schemeIndex);
+                    scheme = storage.GetSchemeInfo(SchemeIdsByQRScheme.ContainsKey(schemeIndex) ? SchemeIdsByQRScheme[schemeIndex] : schemeIndex);
                 }
 
                 // Extract and verify signature
@@ -482,9 +482,9 @@ namespace OBMETRO.SmartcardSDK.QR
                         {
                             string appletName = applet.appletName ?? applet.appletLoadName;
                             if (appletName == null) continue;
-                            // Applet names are mapped through SchemeIndex2 before matching against
+                            // Applet names are mapped through IntegrationIdsByAppletName before matching against
                             // the scheme's integrations. Unmapped names are used unchanged.
-                            string mappedApplet = SchemeIndex2.ContainsKey(appletName) ? SchemeIndex2[appletName] : appletName;
+                            string mappedApplet = IntegrationIdsByAppletName.ContainsKey(appletName) ? IntegrationIdsByAppletName[appletName] : appletName;
 
                             if (scheme.Integrations.Contains(mappedApplet))
                             {
