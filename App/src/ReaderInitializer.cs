@@ -15,7 +15,7 @@ using CalleTec.Services.Utils;
 public static class ReaderInitializer
 {
     /// <summary>
-    /// The program's card reader communicator, restarted by jm(true, ...).
+    /// The program's card reader communicator, restarted by InitializeAsync(true, ...).
     /// </summary>
     public static ISmartCardCommunicator Communicator { get; set; }
 
@@ -26,7 +26,7 @@ public static class ReaderInitializer
     /// watched after a restart). A null taskEvents, context or initParams takes the program's own
     /// (progress to the log, the application data folder, the app.config settings).
     /// </summary>
-    public static async Task<SmartcardClientResult<InitResult>> jm(bool restartReaders, SmartcardClient.TaskEvents taskEvents, Context context, InitParams initParams)
+    public static async Task<SmartcardClientResult<InitResult>> InitializeAsync(bool restartReaders, SmartcardClient.TaskEvents taskEvents, Context context, InitParams initParams)
     {
         var configOptions = new Dictionary<string, string>()
         {

@@ -13,7 +13,7 @@ namespace App.Views
             base.OnStartup(e);
             ShutdownMode = ShutdownMode.OnMainWindowClose;
 
-            var initResult = await ReaderInitializer.jm(false, null, null, null);
+            var initResult = await ReaderInitializer.InitializeAsync(false, null, null, null);
 
             // Without the SDK the manual check cannot load its schemes, so the main window opens on
             // the settings page (with its restart button) and the error is shown over it.

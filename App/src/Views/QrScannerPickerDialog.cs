@@ -4,8 +4,8 @@ using Microsoft.Win32;
 namespace App.Views
 {
     /// <summary>
-    /// Lets the user pick the installed QR scanner program. After ShowDialog, aod() is the picked
-    /// program (null when cancelled) and aoe() its full path.
+    /// Lets the user pick the installed QR scanner program. After ShowDialog, GetPickedScanner() is
+    /// the picked program (null when cancelled) and GetPickedScannerPath() its full path.
     /// </summary>
     public sealed class QrScannerPickerDialog
     {
@@ -19,12 +19,12 @@ namespace App.Views
             return picked;
         }
 
-        public FileInfo aod()
+        public FileInfo GetPickedScanner()
         {
             return pickedScanner;
         }
 
-        public string aoe()
+        public string GetPickedScannerPath()
         {
             return pickedScanner?.FullName;
         }

@@ -145,11 +145,11 @@ namespace App.Views
 
                 scannerInstalledWindow.ShowDialog();
 
-                // The picked path is stored only when aod() returns non-null. It is persisted
-                // straight to ConfigSettings, so it does not depend on settingsLoaded.
-                if (scannerInstalledWindow.aod() != null)
+                // The picked path is stored only when GetPickedScanner() returns non-null. It is
+                // persisted straight to ConfigSettings, so it does not depend on settingsLoaded.
+                if (scannerInstalledWindow.GetPickedScanner() != null)
                 {
-                    qrScannerPath = scannerInstalledWindow.aoe();
+                    qrScannerPath = scannerInstalledWindow.GetPickedScannerPath();
                     ConfigSettings.ConfiguredQRScannerPath = qrScannerPath;
                     RemoveQrScannerButton.Visibility = Visibility.Visible;
                     // Only one QR entry is ever added. Picking a scanner again keeps the existing
@@ -332,7 +332,7 @@ namespace App.Views
                 GetBackAction().Invoke(this, new MessageOptions(UiStrings.yk()));
 
 
-                var restartResult = await ReaderInitializer.jm(true, null, null, null);
+                var restartResult = await ReaderInitializer.InitializeAsync(true, null, null, null);
                 if (!restartResult.Success)
                 {
                     // Used for any error type not listed below.
@@ -509,7 +509,7 @@ namespace App.Views
         private void ShowSupportDialog()
         {
             var supportDialog = new SupportDialog(Window.GetWindow(this));
-            supportDialog.ant();
+            supportDialog.ShowSupportDetails();
         }
     }
 }

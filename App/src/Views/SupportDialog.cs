@@ -22,7 +22,7 @@ namespace App.Views
         /// <summary>
         /// Shows the dialog modally and returns once the user closed it.
         /// </summary>
-        public bool? ant()
+        public bool? ShowSupportDetails()
         {
             var okButton = new Button() { Content = "OK", MinWidth = 75, IsDefault = true, HorizontalAlignment = HorizontalAlignment.Right, Margin = new Thickness(0, 15, 0, 0) };
             okButton.Click += (s, e) => Close();
