@@ -15,7 +15,6 @@ using CalleTec.Model;
 using CalleTec.Services;
 using CalleTec.Services.Utils;
 using CommonServiceLocator;
-using wx = CalleTec.Model;
 
 public sealed partial class CardScanManager
 {
@@ -125,7 +124,7 @@ public sealed partial class CardScanManager
         Logger.WriteLog("Calling ReadCardByQRCode:  " + readParams.QRCodeString);
         result = await SmartcardClient.ReadCardByQRCode(readParams);
 
-        wx.BRARIVELAppletData outputRec = null;
+        BRARIVELAppletData outputRec = null;
 
         if (result.Success)
         {
@@ -233,7 +232,7 @@ public sealed partial class CardScanManager
         return outputRec;
     }
 
-    public wx.BRARIVELAppletData CreateFromCardData(CardData result, string qrCode, DateTime swipeDate,
+    public BRARIVELAppletData CreateFromCardData(CardData result, string qrCode, DateTime swipeDate,
       bool syncAttempted, bool offlineRead, ReceiveCardDataEventArgs readEvent)
     {
         var outputRec = CardDataParser.CreateAppletData(result, qrCode, CardScanStatus.Written);
@@ -263,7 +262,7 @@ public sealed partial class CardScanManager
         return outputRec;
     }
 
-    public wx.BRARIVELAppletData CreateFromQRCodeMember(QRCodeMemberInfo result,
+    public BRARIVELAppletData CreateFromQRCodeMember(QRCodeMemberInfo result,
       string qrCode, CardScanStatus status,
       DateTime swipeDate, bool offlineRead, string rejectedMessage)
     {
@@ -325,7 +324,7 @@ public sealed partial class CardScanManager
         this.cardScanService.MarkCardScanAsViewed(id);
     }
 
-    public static void RenderCardImages(CardData cardData, wx.BRARIVELAppletData outputRec)
+    public static void RenderCardImages(CardData cardData, BRARIVELAppletData outputRec)
     {
         var renderResult = SmartcardClient.RenderCard(
             new RenderCardParams()
