@@ -18,7 +18,7 @@ using CommonServiceLocator;
 
 public sealed partial class CardScanManager
 {
-    private RecordEventHandler cardDataStore;
+    private RecordEventHandler messageHandler;
     private SimpleNotifier scanNotifier;
     private ResetNotifier refreshNotifier;
     private readonly CalleTec.Services.ICardScanService cardScanService;
@@ -39,14 +39,14 @@ public sealed partial class CardScanManager
         this.StartRetryPendingThread();
     }
 
-    public RecordEventHandler GetCardDataStore()
+    public RecordEventHandler GetMessageHandler()
     {
-        return this.cardDataStore;
+        return this.messageHandler;
     }
 
-    public void SetCardDataStore(RecordEventHandler value)
+    public void SetMessageHandler(RecordEventHandler value)
     {
-        this.cardDataStore = value;
+        this.messageHandler = value;
     }
 
     public SimpleNotifier GetScanNotifier()
@@ -106,14 +106,14 @@ public sealed partial class CardScanManager
     {
         SmartcardClientResult<ReadCardByQRCodeResult> result;
 
-        // active is true when there is no connection or when offline mode is forced; a null
-        // forceOffline counts as not forced. The drift warning below is only offered when active
+        // offline is true when there is no connection or when offline mode is forced; a null
+        // forceOffline counts as not forced. The drift warning below is only offered when offline
         // is false.
-        bool active = !CardDataParser.IsInternetConnected() || ((forceOffline != null) && (forceOffline.Value));
+        bool offline = !CardDataParser.IsInternetConnected() || ((forceOffline != null) && (forceOffline.Value));
         ReadCardByQRCodeParams readParams = new ReadCardByQRCodeParams()
         {
             QRCodeString = cardDataTag,
-            ForceOfflineMode = active,
+            ForceOfflineMode = offline,
             CardReadInfo = new CardReadInfo()
             {
                 ReaderName = ConfigSettings.ReaderName,
@@ -144,7 +144,7 @@ public sealed partial class CardScanManager
                            ConfigSettings.DalradexTimeDriftThresholdSeconds * 1000L;
 
                         string message;
-                        if (!active && !dalradexWarningShowing && vircadaTimeWarning)
+                        if (!offline && !dalradexWarningShowing && vircadaTimeWarning)
                         {
                             // The flag is set here and never cleared, so each manager shows the
                             // date-format message at most once. Later invalid CSNs get the plain
@@ -161,14 +161,14 @@ public sealed partial class CardScanManager
                         outputRec = this.CreateFromQRCodeMember(
                             result.Result.QRCodeMemberInfo, cardDataTag,
                             CardScanStatus.RejectedInvalidCsn, DateTime.UtcNow, false, null);
-                        this.GetCardDataStore().Invoke(this,
+                        this.GetMessageHandler().Invoke(this,
                             new MessageOptions(message, MessageKeys.CardRejectedTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         break;
                     case enumQRCodeResult.SERVER_REJECTED:
                         outputRec = this.CreateFromQRCodeMember(
                             result.Result.QRCodeMemberInfo, cardDataTag,
                             CardScanStatus.RejectedInvalidCsn, DateTime.UtcNow, false, result.Result.RejectedMessage);
-                        this.GetCardDataStore().Invoke(this,
+                        this.GetMessageHandler().Invoke(this,
                             new MessageOptions(MessageKeys.MemberBlocked, MessageKeys.CardRejectedTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         break;
                     // With member info, the scan is saved as WriteFailed, which puts it in the
@@ -181,12 +181,12 @@ public sealed partial class CardScanManager
                             outputRec = this.CreateFromQRCodeMember(
                                 result.Result.QRCodeMemberInfo, cardDataTag,
                                 CardScanStatus.WriteFailed, DateTime.UtcNow, true, result.Result.RejectedMessage);
-                            this.GetCardDataStore().Invoke(this,
+                            this.GetMessageHandler().Invoke(this,
                                 new MessageOptions(MessageKeys.SendBrarivelData(), MessageKeys.SendBrarivelDataTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         }
                         else
                         {
-                            this.GetCardDataStore().Invoke(this,
+                            this.GetMessageHandler().Invoke(this,
                                 new MessageOptions(MessageKeys.UnableToDetermineBrarivelData(), MessageKeys.UnableToDetermineBrarivelDataTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         }
 
@@ -195,7 +195,7 @@ public sealed partial class CardScanManager
                         outputRec = this.CreateFromQRCodeMember(
                             result.Result.QRCodeMemberInfo, cardDataTag,
                             CardScanStatus.WriteFailed, DateTime.UtcNow, true, result.Result.RejectedMessage);
-                        this.GetCardDataStore().Invoke(this,
+                        this.GetMessageHandler().Invoke(this,
                             new MessageOptions(MessageKeys.SendBrarivelData(), MessageKeys.SendBrarivelDataTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         break;
                     case enumQRCodeResult.CardHasNotBeenBiometrified:
@@ -204,12 +204,12 @@ public sealed partial class CardScanManager
                             outputRec = this.CreateFromQRCodeMember(
                                 result.Result.QRCodeMemberInfo, cardDataTag,
                                 CardScanStatus.WriteFailed, DateTime.UtcNow, true, result.Result.RejectedMessage);
-                            this.GetCardDataStore().Invoke(this,
+                            this.GetMessageHandler().Invoke(this,
                                 new MessageOptions(MessageKeys.SendBrarivelData(), MessageKeys.SendBrarivelDataTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         }
                         else
                         {
-                            this.GetCardDataStore().Invoke(this,
+                            this.GetMessageHandler().Invoke(this,
                                 new MessageOptions(MessageKeys.CardNotBiometrified(), MessageKeys.CardNotBiometrifiedTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
                         }
 
@@ -224,7 +224,7 @@ public sealed partial class CardScanManager
         else
         {
             // An unsuccessful call notifies the user and stores nothing.
-            this.GetCardDataStore().Invoke(this,
+            this.GetMessageHandler().Invoke(this,
                 new MessageOptions(MessageKeys.UnknownErrorReadingCard(), MessageKeys.UnknownErrorReadingCardTitle(), true, true, null, null, NotificationTypes.NotificationLevel.Info));
             outputRec = null;
         }

@@ -48,7 +48,7 @@ namespace App.Views
 
             // Created after the locator, which registers the card scan service it resolves.
             cardScanManager = new CardScanManager();
-            cardScanManager.SetCardDataStore(ShowMessage);
+            cardScanManager.SetMessageHandler(ShowMessage);
             cardScanManager.SetRefreshNotifier(ScansChanged);
             cardScanManager.PurgeOldScans();
 
