@@ -68,17 +68,18 @@ static partial class CardDataParser
     /// </summary>
     public static BRARIVELAppletData CreateAppletData(CardData card, string qrText, CardScanStatus cardScanStatus)
     {
-        string uni;
-        return ParseCardData(card, qrText, cardScanStatus, out uni);
+        string verificationKey;
+        return ParseCardData(card, qrText, cardScanStatus, out verificationKey);
     }
    
     /// <summary>
-    /// Builds the applet data from the card blocks; uni receives the base64 of the personal text
-    /// (without the print-date field) followed by the trimmed photo base64, in that order.
+    /// Builds the applet data from the card blocks; verificationKey receives the base64 of the
+    /// personal text (without the print-date field) followed by the trimmed photo base64, in that
+    /// order.
     /// </summary>
-    public static BRARIVELAppletData ParseCardData(CardData card, string qrText, CardScanStatus cardScanStatus, out string uni)
+    public static BRARIVELAppletData ParseCardData(CardData card, string qrText, CardScanStatus cardScanStatus, out string verificationKey)
     {
-        uni = string.Empty;
+        verificationKey = string.Empty;
         BRARIVELAppletData brariVelAppletData = new BRARIVELAppletData();
 
         brariVelAppletData.SchemeId = card.Scheme.Identifier;
@@ -113,12 +114,12 @@ static partial class CardDataParser
                     brariVelAppletData.ExpiryDateStr = ExtractValue(plainText, SMART_ExpiryDate, true);
 
                     DateTime resultDate = DateTime.MinValue;
-                    var IsList = false;
+                    var isExactDate = false;
                     // The expiry is kept only when a listed format matches; otherwise ExpiryDate
                     // stays unset and the rendered expiry falls back to the raw string.
-                    if (DateTryParse(brariVelAppletData.ExpiryDateStr, out resultDate, out IsList))
+                    if (DateTryParse(brariVelAppletData.ExpiryDateStr, out resultDate, out isExactDate))
                     {
-                        if (IsList)
+                        if (isExactDate)
                         {
                             brariVelAppletData.ExpiryDate = resultDate;
                         }
@@ -149,7 +150,7 @@ static partial class CardDataParser
                     DateTime resultDate2 = DateTime.MinValue;
 
 
-                    if (DateTryParse(brariVelAppletData.PrintDateStr, out resultDate2, out IsList))
+                    if (DateTryParse(brariVelAppletData.PrintDateStr, out resultDate2, out isExactDate))
                     {
                         { brariVelAppletData.PrintDate = resultDate2; }
                     }
@@ -227,10 +228,9 @@ static partial class CardDataParser
                     // Get Full Plain Text for Verification
 
                     fullPlainText = plainText.Replace(SMART_DataFieldStartCharacter + SMART_PrintDate + SMART_Seperator + brariVelAppletData.PrintDateStr + SMART_DataFieldSeperator, string.Empty);
-                    byte[] temp2 = Encoding.UTF8.GetBytes(fullPlainText);
                     // The print-date field (marker, value and separator) is cut out before
                     // encoding, so the verification string does not depend on it.
-                    uni = uni + Convert.ToBase64String(temp2);
+                    verificationKey = verificationKey + Convert.ToBase64String(Encoding.UTF8.GetBytes(fullPlainText));
 
                     #endregion
 
@@ -244,7 +244,7 @@ static partial class CardDataParser
             if (photoCard != null)
             {
                 brariVelAppletData.PhotoBytes = Convert.FromBase64String(photoCard.Data);
-                uni = uni + photoCard.Data.Trim();
+                verificationKey = verificationKey + photoCard.Data.Trim();
             }
 
 
