@@ -48,6 +48,6 @@ static partial class CardDataParser
 
     // Identifiers of the integrations kept as third-party applet data: the CITB course results and
     // the ticket services applet.
-    public const string SMART_ApplicationCustomised_App2Name = "CTB";
+    public const string SMART_CitbApplicationName = "CTB";
     public const string SMART_TicketServicesApplicationName = "TicketServices";
 }

@@ -205,7 +205,7 @@ static partial class CardDataParser
 
                         // The key uses the lower-cased name with combining marks stripped, while
                         // the _name entry keeps the name as written.
-                        fieldName = RemoveRegexMatches(pair[0]).ToLower();
+                        fieldName = RemoveCombiningMarks(pair[0]).ToLower();
 
                         dictList.Add(string.Format(SMART_CustomField_Prefix + "{0}_{1}_name", icount, fieldName), pair[0]);
 
@@ -259,7 +259,7 @@ static partial class CardDataParser
                     {
                         // Only these two identifiers are kept, and only the first data block of
                         // each is decoded as UTF-8 text.
-                        if (integration.Identifier.Equals(SMART_ApplicationCustomised_App2Name) || integration.Identifier.Equals(SMART_TicketServicesApplicationName))
+                        if (integration.Identifier.Equals(SMART_CitbApplicationName) || integration.Identifier.Equals(SMART_TicketServicesApplicationName))
                         {
                             string val = string.Empty;
                             if (integration.DataBlocks != null)
@@ -548,7 +548,7 @@ static partial class CardDataParser
     /// </summary>
     /// <param name="inputString">The input string</param>
     /// <returns>non-accented string</returns>
-    public static string RemoveRegexMatches(string inputString)
+    public static string RemoveCombiningMarks(string inputString)
     {
 
         // Only separate combining marks are removed; a precomposed accented letter is kept as it

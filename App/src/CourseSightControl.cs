@@ -23,7 +23,7 @@ public sealed class CourseSightControl : UserControl
         set
         {
             cardData = value;
-            appletList.ItemsSource = value?.ThirdPartyAppletsData?.Where(a => a.AppletName != CardDataParser.SMART_ApplicationCustomised_App2Name).ToList();
+            appletList.ItemsSource = value?.ThirdPartyAppletsData?.Where(a => a.AppletName != CardDataParser.SMART_CitbApplicationName).ToList();
         }
     }
 }
