@@ -40,10 +40,10 @@ namespace App.Views
 
 		private void OnBrowseClick(object sender, RoutedEventArgs e)
 		{
-			string text = null;
-			if (CardDataParser.TryPickFolder(exportPathBox.Text, out text))
+			string folder = null;
+			if (CardDataParser.TryPickFolder(exportPathBox.Text, out folder))
 			{
-				exportPathBox.Text = text;
+				exportPathBox.Text = folder;
 			}
 			UpdateExportButton();
 		}
@@ -71,8 +71,8 @@ namespace App.Views
 				if (!CalleTec.Model.ConfigSettings.DontShowExportConfirmation)
 				{
 					// A null result (closed without choosing) cancels, just like false.
-					bool? flag = new ConfirmDialog(default(CalleTec.Data.ConfirmationMode)).ShowDialog();
-					if (!flag.HasValue || !flag.Value)
+					bool? confirmed = new ConfirmDialog(default(CalleTec.Data.ConfirmationMode)).ShowDialog();
+					if (!confirmed.HasValue || !confirmed.Value)
 					{
 						return;
 					}
@@ -91,16 +91,16 @@ namespace App.Views
 			statusLabel.Content = string.Empty;
 			// The file-name stamp uses unpadded parts. For 9:07:03 the hour, minute and second
 			// become 9, 7 and 3.
-			string text = exportTime.Day.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Month.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Year.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Hour.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Minute.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Second.ToString();
+			string fileStamp = exportTime.Day.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Month.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Year.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Hour.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Minute.ToString() + ResourceLookup.ft(-1382233740) + exportTime.Second.ToString();
 			if (isPartialExport)
 			{
 				// Partial exports get an extra suffix in the file name.
-				text += ResourceLookup.ft(-1382233748);
+				fileStamp += ResourceLookup.ft(-1382233748);
 			}
 			try
 			{
 				// Writes the header line, then one line per successful card.
-				string text2 = ResourceLookup.ft(-1382233765) + Environment.NewLine;
+				string exportText = ResourceLookup.ft(-1382233765) + Environment.NewLine;
 				foreach (BRARIVELAppletData card in cards)
 				{
 					if (!card.Successful)
@@ -109,131 +109,131 @@ namespace App.Views
 					}
 					// Each field sits between the same opening and closing lookup strings. Title,
 					// initial and surname share one field.
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.Title + ResourceLookup.ft(-1382249978) + card.Initial + ResourceLookup.ft(-1382249978) + card.Surname + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.IssuedBy + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.RegNo + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.Title + ResourceLookup.ft(-1382249978) + card.Initial + ResourceLookup.ft(-1382249978) + card.Surname + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.IssuedBy + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.RegNo + ResourceLookup.ft(-1382234021);
 					// Month-end expiries use their own format string. A missing expiry leaves the
 					// field empty.
 					if (card.MonthEndExpiryDate)
 					{
 						DateTime? expiryDate = card.ExpiryDate;
-						text2 = text2 + ResourceLookup.ft(-1382234013) + (expiryDate.HasValue ? expiryDate.GetValueOrDefault().ToString(ResourceLookup.ft(-1382249569)) : null) + ResourceLookup.ft(-1382234021);
+						exportText = exportText + ResourceLookup.ft(-1382234013) + (expiryDate.HasValue ? expiryDate.GetValueOrDefault().ToString(ResourceLookup.ft(-1382249569)) : null) + ResourceLookup.ft(-1382234021);
 					}
 					else
 					{
 						DateTime? expiryDate = card.ExpiryDate;
-						text2 = text2 + ResourceLookup.ft(-1382234013) + (expiryDate.HasValue ? expiryDate.GetValueOrDefault().ToString(ResourceLookup.ft(-1382249540)) : null) + ResourceLookup.ft(-1382234021);
+						exportText = exportText + ResourceLookup.ft(-1382234013) + (expiryDate.HasValue ? expiryDate.GetValueOrDefault().ToString(ResourceLookup.ft(-1382249540)) : null) + ResourceLookup.ft(-1382234021);
 					}
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.Type + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.Type + ResourceLookup.ft(-1382234021);
 					// Successful cards must have PrintDate. A null here throws, and the whole
 					// export ends in the catch block.
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.PrintDate.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382234021);
-					text2 += ResourceLookup.ft(-1382234013);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.PrintDate.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382234021);
+					exportText += ResourceLookup.ft(-1382234013);
 					if (card.CardQualifications != null)
 					{
 						// Qualifications are sorted by name. An expiry is appended only when one
 						// is present.
-						List<CalleTec.Model.CardQualification> list = (from data in card.CardQualifications
+						List<CalleTec.Model.CardQualification> sortedQualifications = (from data in card.CardQualifications
 							orderby data.QualName
 							select data).ToList();
-						string text3 = string.Empty;
-						foreach (CalleTec.Model.CardQualification item in list)
+						string qualifications = string.Empty;
+						foreach (CalleTec.Model.CardQualification qualification in sortedQualifications)
 						{
-							string text4 = text3;
-							string qualName = item.QualName;
-							DateTime? expiryDate = item.ExpiryDate;
-							string str;
+							string text4 = qualifications;
+							string qualName = qualification.QualName;
+							DateTime? expiryDate = qualification.ExpiryDate;
+							string expirySuffix;
 							if (!expiryDate.HasValue)
 							{
-								str = string.Empty;
+								expirySuffix = string.Empty;
 							}
 							else
 							{
 								string str2 = ResourceLookup.ft(-1382238833);
-								DateTime? expiryDate2 = item.ExpiryDate;
-								str = str2 + expiryDate2.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382238728);
+								DateTime? expiryDate2 = qualification.ExpiryDate;
+								expirySuffix = str2 + expiryDate2.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382238728);
 							}
-							text3 = text4 + qualName + str + ResourceLookup.ft(-1382239170);
+							qualifications = text4 + qualName + expirySuffix + ResourceLookup.ft(-1382239170);
 						}
-						if (text3.Length > 0)
+						if (qualifications.Length > 0)
 						{
 							// Drops the final two characters after the last item.
-							text3 = text3.Substring(0, text3.Length - 2);
+							qualifications = qualifications.Substring(0, qualifications.Length - 2);
 						}
-						text2 = text2 + text3 + ResourceLookup.ft(-1382234021);
+						exportText = exportText + qualifications + ResourceLookup.ft(-1382234021);
 					}
 					else
 					{
-						text2 += ResourceLookup.ft(-1382234021);
+						exportText += ResourceLookup.ft(-1382234021);
 					}
-					text2 += ResourceLookup.ft(-1382234013);
-					string text5 = string.Empty;
+					exportText += ResourceLookup.ft(-1382234013);
+					string tests = string.Empty;
 					if (card.Tests != null)
 					{
-						foreach (string item2 in card.Tests)
+						foreach (string test in card.Tests)
 						{
-							text5 = text5 + item2 + ResourceLookup.ft(-1382239170);
+							tests = tests + test + ResourceLookup.ft(-1382239170);
 						}
-						if (text5.Length > 0)
+						if (tests.Length > 0)
 						{
-							text5 = text5.Substring(0, text5.Length - 2);
+							tests = tests.Substring(0, tests.Length - 2);
 						}
 					}
-					text2 = text2 + text5 + ResourceLookup.ft(-1382234021);
+					exportText = exportText + tests + ResourceLookup.ft(-1382234021);
 					// The serial number column and the two columns below are exclusive. A prefixed
 					// serial fills this column, and the others fill the sync and online columns.
-					text2 = text2 + ResourceLookup.ft(-1382234013) + (CardDataParser.StartsWithExpectedPrefix(card.SerialNumber) ? card.SerialNumber : string.Empty) + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.Foil + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.Top + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.Bottom + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + (CardDataParser.StartsWithExpectedPrefix(card.SerialNumber) ? string.Empty : card.SyncAttempted.ToString()) + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + (CardDataParser.StartsWithExpectedPrefix(card.SerialNumber) ? string.Empty : (!card.OfflineRead).ToString()) + ResourceLookup.ft(-1382234021);
-					text2 = text2 + ResourceLookup.ft(-1382234013) + card.SwipeDateTimeLocal.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382249978) + card.SwipeDateTimeLocal.ToLongTimeString() + ResourceLookup.ft(-1382234021);
-					text2 += ResourceLookup.ft(-1382234013);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + (CardDataParser.StartsWithExpectedPrefix(card.SerialNumber) ? card.SerialNumber : string.Empty) + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.Foil + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.Top + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.Bottom + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + (CardDataParser.StartsWithExpectedPrefix(card.SerialNumber) ? string.Empty : card.SyncAttempted.ToString()) + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + (CardDataParser.StartsWithExpectedPrefix(card.SerialNumber) ? string.Empty : (!card.OfflineRead).ToString()) + ResourceLookup.ft(-1382234021);
+					exportText = exportText + ResourceLookup.ft(-1382234013) + card.SwipeDateTimeLocal.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382249978) + card.SwipeDateTimeLocal.ToLongTimeString() + ResourceLookup.ft(-1382234021);
+					exportText += ResourceLookup.ft(-1382234013);
 					// The offline-updated swipe time is written only for prefixed serials.
 					if (card.OfflineUpdatedSwipeDateTimeLocal.HasValue && CardDataParser.StartsWithExpectedPrefix(card.SerialNumber))
 					{
-						text2 = text2 + card.OfflineUpdatedSwipeDateTimeLocal.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382249978) + card.OfflineUpdatedSwipeDateTimeLocal.Value.ToLongTimeString();
+						exportText = exportText + card.OfflineUpdatedSwipeDateTimeLocal.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382249978) + card.OfflineUpdatedSwipeDateTimeLocal.Value.ToLongTimeString();
 					}
-					text2 += ResourceLookup.ft(-1382234021);
-					text2 += ResourceLookup.ft(-1382234013);
-					string text6 = string.Empty;
+					exportText += ResourceLookup.ft(-1382234021);
+					exportText += ResourceLookup.ft(-1382234013);
+					string customFields = string.Empty;
 					if (card.CustomDataFields != null)
 					{
 						// Keys with one prefix hold the value. The partner entry, under the other
 						// prefix with the same suffix, must exist or the indexer throws
 						// KeyNotFoundException.
-						foreach (KeyValuePair<string, string> item3 in from i in card.CustomDataFields
+						foreach (KeyValuePair<string, string> customField in from i in card.CustomDataFields
 							where i.Key.StartsWith(ResourceLookup.ft(-1382250292))
 							select i)
 						{
-							string value = item3.Value;
-							string str2 = card.CustomDataFields[ResourceLookup.ft(-1382248661) + item3.Key.Replace(ResourceLookup.ft(-1382250292), string.Empty)];
-							text6 = text6 + value + ResourceLookup.ft(-1382238779) + str2 + ResourceLookup.ft(-1382239170);
+							string value = customField.Value;
+							string partnerValue = card.CustomDataFields[ResourceLookup.ft(-1382248661) + customField.Key.Replace(ResourceLookup.ft(-1382250292), string.Empty)];
+							customFields = customFields + value + ResourceLookup.ft(-1382238779) + partnerValue + ResourceLookup.ft(-1382239170);
 						}
 					}
-					if (text6.Length > 0)
+					if (customFields.Length > 0)
 					{
-						text6 = text6.Substring(0, text6.Length - 2);
+						customFields = customFields.Substring(0, customFields.Length - 2);
 					}
-					text2 = text2 + text6 + ResourceLookup.ft(-1382234021);
-					string str3 = exportTime.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382249978) + exportTime.ToLongTimeString();
+					exportText = exportText + customFields + ResourceLookup.ft(-1382234021);
+					string exportTimeText = exportTime.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382249978) + exportTime.ToLongTimeString();
 					// Offline reads get an extra marker after the export time.
 					if (card.OfflineRead)
 					{
-						str3 += ResourceLookup.ft(-1382234028);
+						exportTimeText += ResourceLookup.ft(-1382234028);
 					}
-					text2 = text2 + ResourceLookup.ft(-1382234013) + str3 + ResourceLookup.ft(-1382234013);
-					text2 += Environment.NewLine;
+					exportText = exportText + ResourceLookup.ft(-1382234013) + exportTimeText + ResourceLookup.ft(-1382234013);
+					exportText += Environment.NewLine;
 				}
 				// Remembered for the open-file button.
 				exportFolder = CalleTec.Model.ConfigSettings.HistoryExportLocation;
-				exportFileName = ResourceLookup.ft(-1382233926) + text + ResourceLookup.ft(-1382233947);
+				exportFileName = ResourceLookup.ft(-1382233926) + fileStamp + ResourceLookup.ft(-1382233947);
 				// With no location, nothing is written and the open button stays hidden.
 				if (!string.IsNullOrEmpty(CalleTec.Model.ConfigSettings.HistoryExportLocation))
 				{
 					// File.WriteAllText overwrites any file of the same name.
-					File.WriteAllText(CalleTec.Model.ConfigSettings.HistoryExportLocation + ResourceLookup.ft(-1382233968) + exportFileName, text2);
+					File.WriteAllText(CalleTec.Model.ConfigSettings.HistoryExportLocation + ResourceLookup.ft(-1382233968) + exportFileName, exportText);
 					statusLabel.Content = UiStrings.sg() + ResourceLookup.ft(-1382249978) + exportFileName;
 					openFileButton.Visibility = Visibility.Visible;
 				}
@@ -242,13 +242,13 @@ namespace App.Views
 			catch (Exception ex)
 			{
 				CalleTec.Services.Utils.Logger.LogException(ex);
-				string text3 = UiStrings.aak() + ResourceLookup.ft(-1382249978) + CalleTec.Model.ConfigSettings.HistoryExportLocation;
+				string errorMessage = UiStrings.aak() + ResourceLookup.ft(-1382249978) + CalleTec.Model.ConfigSettings.HistoryExportLocation;
 				// Appends an extra hint when the exception message contains the lookup text.
 				if (ex.Message.Contains(ResourceLookup.ft(-1382233976)))
 				{
-					text3 = text3 + ResourceLookup.ft(-1382234920) + UiStrings.ri();
+					errorMessage = errorMessage + ResourceLookup.ft(-1382234920) + UiStrings.ri();
 				}
-				global::ConfirmDialog errorDialog = new global::ConfirmDialog(UiStrings.qv(), text3, shouldShowLogMessageButton: false, null, null);
+				global::ConfirmDialog errorDialog = new global::ConfirmDialog(UiStrings.qv(), errorMessage, shouldShowLogMessageButton: false, null, null);
 				errorDialog.ShowDialog();
 			}
 			// The window closes whether or not the export succeeded.
