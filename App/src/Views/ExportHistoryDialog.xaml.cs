@@ -139,8 +139,6 @@ namespace App.Views
 						string qualifications = string.Empty;
 						foreach (CalleTec.Model.CardQualification qualification in sortedQualifications)
 						{
-							string text4 = qualifications;
-							string qualName = qualification.QualName;
 							DateTime? expiryDate = qualification.ExpiryDate;
 							string expirySuffix;
 							if (!expiryDate.HasValue)
@@ -149,11 +147,9 @@ namespace App.Views
 							}
 							else
 							{
-								string str2 = ResourceLookup.ft(-1382238833);
-								DateTime? expiryDate2 = qualification.ExpiryDate;
-								expirySuffix = str2 + expiryDate2.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382238728);
+								expirySuffix = ResourceLookup.ft(-1382238833) + expiryDate.Value.ToString(ResourceLookup.ft(-1382249540)) + ResourceLookup.ft(-1382238728);
 							}
-							qualifications = text4 + qualName + expirySuffix + ResourceLookup.ft(-1382239170);
+							qualifications = qualifications + qualification.QualName + expirySuffix + ResourceLookup.ft(-1382239170);
 						}
 						if (qualifications.Length > 0)
 						{
@@ -266,11 +262,10 @@ namespace App.Views
 		/// </summary>
 		private void UpdateExportButton()
 		{
-			bool value = true;
 			if (exportPathBox.Text != string.Empty)
 			{
 				bool? isChecked = protectDataCheckBox.IsChecked;
-				if (isChecked.GetValueOrDefault() == value && isChecked.HasValue)
+				if (isChecked.GetValueOrDefault() && isChecked.HasValue)
 				{
 					exportButton.IsEnabled = true;
 					return;
