@@ -11,9 +11,9 @@ public sealed partial class DisplayScreen
     {
         get
         {
-            foreach (var by in System.Windows.Forms.Screen.AllScreens)
+            foreach (var screen in System.Windows.Forms.Screen.AllScreens)
             {
-                yield return new DisplayScreen(by);
+                yield return new DisplayScreen(screen);
             }
         }
     }

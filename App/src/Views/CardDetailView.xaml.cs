@@ -137,14 +137,14 @@ namespace App.Views
 			if (value != null)
 			{
 				byte[] array = null;
-				if (value is string buffer)
+				if (value is string base64Text)
 				{
 					// Text that is not valid Base64 throws FormatException here.
-					array = System.Convert.FromBase64String(buffer);
+					array = System.Convert.FromBase64String(base64Text);
 				}
-				else if (value is byte[] array2)
+				else if (value is byte[] bytes)
 				{
-					array = array2;
+					array = bytes;
 				}
 				if (array != null && array.Length != 0)
 				{

@@ -103,7 +103,7 @@ namespace App.Views
                     // SchemeId is therefore not unique in the list.
                     if (singleSchemeInfo.SchemeId.Equals("SSSTS"))
                     {
-                        string JOIC = "iVBORw0KGgoAAAANSUhEUgAAAFwAAABGCAYAAACqx7BsAAABhGlDQ1BJQ0MgcHJvZmlsZQAAKJF9kT1Iw0AcxV/TSoi0CAqKZAhSXVoQFXGUKhbBQmkrtOpgcukXNDEkKS6OgmvBwY/FqoOLs64OroIg+AHi5uak6CIl/i8ptIjx4Lgf7+497t4BQr3MVKtrHFA1W0/FY2I2tyr6XuGHgCAiGJWZZcyl00l4jq97uvi6i/As73N/joCSNxnoE4ljDMOyiTeIpzdtg/M+cZgVZYX4nHjMogsSP3JddvmNc8lhgWeGrUxqnjhMLBY7WO5gVrRU4inisKLqlC9kXVY4bzjrlRpr3ZO/MJjXVtJcTzWCOJaQQAoiZNRQRgU2IrTqpFikcT7m4R9y/Alyk8lVBiPHAqpQITl+8D/43a1ZmJxwk4IxoPvFcT5GAd8u0Kw7zvex4zRPgOAzcKW1/dUGMPtJer2tRY+AgW3g4rqtyXvA5Q4QejIkU3KkIE3hLwC8n9E35YDBW6B3ze2tdY7TByBDXaVugINDYKxE2ase7+7p7O3fM63+fgAKLXKRJ2fbzgAAAAlwSFlzAAAuIwAALiMBeKU/dgAAAAd0SU1FB+QJGg8zList3MAAAAZdEVYdENvbW1lbnQAQ3JlYXRlZCB3aXRoIEdJTVBXgQ4XAAADvUlEQVR42u2bTWxMURTH/6MzRft6S1sMYtFgQXVQ3UqlrCwlGhZIq1oTH8HCgiABEcI6xEKTsRBhQSKMz5KkQw0hmDZB2TSmtslovQgdOo0aZT4sTt7JbVLvzJt53ZCn97yZ3P8959w579y5950BxrWNMJ3AcmA1UCFv9QEngID8LtEMlANz5cfIP8Zv4DuwCdgtTptv+NE2QqXAYWCVLky+fAUGgUFgGHgNpIAfwFcR+ABMEic9G/Dh09sIfQI8CDOvBSqBCplFJ5AEhsaITRYYDxSLg+xAEpgF9ABvgd7aRqgE2ANcAzyMJt8A3ANuAZ5isGWAQWygV/q6rroRShfuMro5A5wHrgB9kpOdwFxgrQVbNZAGUsBb+QyUAbuAhMx4C5AAbmQZ6yIBzBd+zQEemRRd+TdHvrPOPuVz0WEs/HGGaIMqzyUMm34pDuid2qdoqmbcYZxro4ypNcGeaUexC78LKLEofgUErQhsCd8ATOWIpNMJzCugyDW5FAFZPQ4UJSnABs/LsWVRRAY8z8lKAIBax4sCbMUCPGmHGM+1ihonHCQD94BPEaYt2vlKTZM8qMBrOO8DNTzX/vkLTWB7XNEZbUXafSCE+TfULyA0HkmqvAA/dcFbZb2O0AKD+aojavArcwkDjMClsI3mUj9bCXcCEwyIqy6YFQC7FUhQgNU4ndHAEFAOzAWmOUCBE44DUwrQ/D9gK0AeAl1yrMwG7nbxyXwaJBtBuDf/AO02DtD8Oot0CcImX1MUENAVfrG4gJAaVUzGNuDnP59GcGUEvQo9jtAnTZojyg5QspkZkMARWZO3wFDY/qRz3kxZJs4aUKRJQIniDz4ArsSEX6GVxLONsE+O5SYcroCnFCFNMSIy9I8d3NOdUBeQVoXkzWG+I+6WeyWPRzRNchh+h+op7s8F2lzAReU8AWQ5i6dW4Vc4QPQAAabKeU+Uu1Y1sAa/uOVWaC/wZz8zqpFcvgZs5j/ymnpe9r7e1UaNIB8DtkbsWAFEqceTx05mAOswjsgK/d9C4p3vpXqB3WNmFJEHwHhglH8Hsxhg1J2xZLXThZuL/8tlRM+HgONCDRALeFFKVqL8/8VEGePlpX0ROAa8D/A8RDN/aSHwhCthQ3Y3bihM6c2oxSHKV70eSKI8/HgL3AFusbepIyXzdcBSHFLIa06RMnLEeR6UCdKE8/l3LNJJ0AsshUIzVgEhwgcTupECT7pGxCdEzWMrfh/qhbAYuAE8j3FZK8oh5ThwI84gun2EbbCvnAN60VN8Pv5ltlIZ0Iz+NsudQb7shkIzqnG8AVsL8xuerywD1gMHgEso38iPyHM/EBilDAL/5Xi9f6h/V/5vzAMQOTUlWIUDXQAAAABJRU5ErkJggg==";
+                        string stsLogo = "iVBORw0KGgoAAAANSUhEUgAAAFwAAABGCAYAAACqx7BsAAABhGlDQ1BJQ0MgcHJvZmlsZQAAKJF9kT1Iw0AcxV/TSoi0CAqKZAhSXVoQFXGUKhbBQmkrtOpgcukXNDEkKS6OgmvBwY/FqoOLs64OroIg+AHi5uak6CIl/i8ptIjx4Lgf7+497t4BQr3MVKtrHFA1W0/FY2I2tyr6XuGHgCAiGJWZZcyl00l4jq97uvi6i/As73N/joCSNxnoE4ljDMOyiTeIpzdtg/M+cZgVZYX4nHjMogsSP3JddvmNc8lhgWeGrUxqnjhMLBY7WO5gVrRU4inisKLqlC9kXVY4bzjrlRpr3ZO/MJjXVtJcTzWCOJaQQAoiZNRQRgU2IrTqpFikcT7m4R9y/Alyk8lVBiPHAqpQITl+8D/43a1ZmJxwk4IxoPvFcT5GAd8u0Kw7zvex4zRPgOAzcKW1/dUGMPtJer2tRY+AgW3g4rqtyXvA5Q4QejIkU3KkIE3hLwC8n9E35YDBW6B3ze2tdY7TByBDXaVugINDYKxE2ase7+7p7O3fM63+fgAKLXKRJ2fbzgAAAAlwSFlzAAAuIwAALiMBeKU/dgAAAAd0SU1FB+QJGg8zList3MAAAAZdEVYdENvbW1lbnQAQ3JlYXRlZCB3aXRoIEdJTVBXgQ4XAAADvUlEQVR42u2bTWxMURTH/6MzRft6S1sMYtFgQXVQ3UqlrCwlGhZIq1oTH8HCgiABEcI6xEKTsRBhQSKMz5KkQw0hmDZB2TSmtslovQgdOo0aZT4sTt7JbVLvzJt53ZCn97yZ3P8959w579y5950BxrWNMJ3AcmA1UCFv9QEngID8LtEMlANz5cfIP8Zv4DuwCdgtTptv+NE2QqXAYWCVLky+fAUGgUFgGHgNpIAfwFcR+ABMEic9G/Dh09sIfQI8CDOvBSqBCplFJ5AEhsaITRYYDxSLg+xAEpgF9ABvgd7aRqgE2ANcAzyMJt8A3ANuAZ5isGWAQWygV/q6rroRShfuMro5A5wHrgB9kpOdwFxgrQVbNZAGUsBb+QyUAbuAhMx4C5AAbmQZ6yIBzBd+zQEemRRd+TdHvrPOPuVz0WEs/HGGaIMqzyUMm34pDuid2qdoqmbcYZxro4ypNcGeaUexC78LKLEofgUErQhsCd8ATOWIpNMJzCugyDW5FAFZPQ4UJSnABs/LsWVRRAY8z8lKAIBax4sCbMUCPGmHGM+1ihonHCQD94BPEaYt2vlKTZM8qMBrOO8DNTzX/vkLTWB7XNEZbUXafSCE+TfULyA0HkmqvAA/dcFbZb2O0AKD+aojavArcwkDjMClsI3mUj9bCXcCEwyIqy6YFQC7FUhQgNU4ndHAEFAOzAWmOUCBE44DUwrQ/D9gK0AeAl1yrMwG7nbxyXwaJBtBuDf/AO02DtD8Oot0CcImX1MUENAVfrG4gJAaVUzGNuDnP59GcGUEvQo9jtAnTZojyg5QspkZkMARWZO3wFDY/qRz3kxZJs4aUKRJQIniDz4ArsSEX6GVxLONsE+O5SYcroCnFCFNMSIy9I8d3NOdUBeQVoXkzWG+I+6WeyWPRzRNchh+h+op7s8F2lzAReU8AWQ5i6dW4Vc4QPQAAabKeU+Uu1Y1sAa/uOVWaC/wZz8zqpFcvgZs5j/ymnpe9r7e1UaNIB8DtkbsWAFEqceTx05mAOswjsgK/d9C4p3vpXqB3WNmFJEHwHhglH8Hsxhg1J2xZLXThZuL/8tlRM+HgONCDRALeFFKVqL8/8VEGePlpX0ROAa8D/A8RDN/aSHwhCthQ3Y3bihM6c2oxSHKV70eSKI8/HgL3AFusbepIyXzdcBSHFLIa06RMnLEeR6UCdKE8/l3LNJJ0AsshUIzVgEhwgcTupECT7pGxCdEzWMrfh/qhbAYuAE8j3FZK8oh5ThwI84gun2EbbCvnAN60VN8Pv5ltlIZ0Iz+NsudQb7shkIzqnG8AVsL8xuerywD1gMHgEso38iPyHM/EBilDAL/5Xi9f6h/V/5vzAMQOTUlWIUDXQAAAABJRU5ErkJggg==";
                         // Only the fields set here are carried over. IsEnabled and IsDefault are
                         // not copied from the source entry.
                         SchemeInfo tempInfo = new SchemeInfo
@@ -111,8 +111,8 @@ namespace App.Views
                             SchemeId = singleSchemeInfo.SchemeId,
                             SchemeName = "Swipe?? Spark",
                             ShortName = "STS",
-                            Logo = JOIC,
-                            LogoThumbnail = JOIC,
+                            Logo = stsLogo,
+                            LogoThumbnail = stsLogo,
                             SupportNumber = singleSchemeInfo.SupportNumber
                         };
                         response.Add(tempInfo);
@@ -234,14 +234,14 @@ namespace App.Views
         private List<BRARIVELAppletData> ConvertSearchResults(List<CardData> searchResult)
         {
             List<BRARIVELAppletData> brariVelAppletList = new List<BRARIVELAppletData>();
-            HashSet<string> hashSet = new HashSet<string>();
+            HashSet<string> seenKeys = new HashSet<string>();
             foreach (CardData cardData in searchResult)
             {
-                string str = string.Empty;
-                BRARIVELAppletData brariVelAppletData = CardDataParser.ParseCardData(cardData, null, CardScanStatus.EMPTY, out str);
-                if (!hashSet.Contains(str))
+                string verificationKey = string.Empty;
+                BRARIVELAppletData brariVelAppletData = CardDataParser.ParseCardData(cardData, null, CardScanStatus.EMPTY, out verificationKey);
+                if (!seenKeys.Contains(verificationKey))
                 {
-                    hashSet.Add(str);
+                    seenKeys.Add(verificationKey);
                     if (string.IsNullOrEmpty(brariVelAppletData.CancelledDateStr))
                     {
                         // Marks the card as a manual, online, already-viewed read. SwipeDateTime
