@@ -7,7 +7,7 @@ public sealed partial class DisplayScreen
     /// <summary>
     /// Lazy: each enumeration reads AllScreens again and builds new wrappers.
     /// </summary>
-    public static IEnumerable<DisplayScreen> Bounds
+    public static IEnumerable<DisplayScreen> AllScreens
     {
         get
         {

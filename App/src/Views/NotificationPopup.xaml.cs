@@ -17,7 +17,7 @@ namespace App.Views
     {
         readonly System.Windows.Threading.DispatcherTimer _timer;
         private int _tickCounter;
-        private int _maxSeconds = 40;
+        private int _maxTicks = 40;
 
         public NotificationPopup(Window OwnerWindow)
         {
@@ -26,7 +26,7 @@ namespace App.Views
             _timer = new System.Windows.Threading.DispatcherTimer();
 
             _timer.Tick += _timer_Tick;
-            // Ticks are 100 ms, so _maxSeconds counts ticks. 40 ticks is about 4 seconds on
+            // Ticks are 100 ms, so the 40 ticks of _maxTicks are about 4 seconds on
             // screen.
             _timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
 
@@ -75,10 +75,10 @@ namespace App.Views
             double opDec = 0;
             if (_tickCounter <= 7)
                 opDec = 0.1;
-            else if (_tickCounter >= _maxSeconds - 7)
+            else if (_tickCounter >= _maxTicks - 7)
                 opDec = -0.1;
             rootBorder.Opacity += opDec;
-            if (_tickCounter >= _maxSeconds)
+            if (_tickCounter >= _maxTicks)
             {
                 Close();
                 _timer.Stop();
@@ -90,7 +90,7 @@ namespace App.Views
             ConfigSettings.ShowScanAnotherCard = false;
             // Jumps to the fade-out start, so the popup fades over the next seven ticks and then
             // closes.
-            _tickCounter = _maxSeconds - 7;
+            _tickCounter = _maxTicks - 7;
         }
        
 
