@@ -12,7 +12,7 @@ namespace App.Views
 {
 	public sealed partial class CardDetailView : UserControl
 	{
-		public static readonly DependencyProperty CardDataProperty = DependencyProperty.Register(ResourceLookup.ft(-1382240144), typeof(BRARIVELAppletData), typeof(CardDetailView), new PropertyMetadata((PropertyChangedCallback)null));
+		public static readonly DependencyProperty CardDataProperty = DependencyProperty.Register(ResourceLookup.ft(-1382240144), typeof(BRARIVELAppletData), typeof(CardDetailView), new PropertyMetadata(null));
 
 		private string statusText;
 
