@@ -43,7 +43,7 @@ namespace App.Views
             settingsPage.DataContext = locator.SettingsPage;
 
             manualCheckPage.SetCardSelectedHandler((sender, args) => ScansChanged());
-            settingsPage.SetBackAction(ShowMessage);
+            settingsPage.SetMessageAction(ShowMessage);
             settingsPage.SetCloseAction(CloseMessage);
 
             // Created after the locator, which registers the card scan service it resolves.

@@ -21,7 +21,7 @@ namespace App.Views
     /// </summary>
     public sealed partial class SettingsPage : UserControl, IDismissable
     {
-        private RecordEventHandler backAction;
+        private RecordEventHandler messageAction;
         private SimpleNotifier closeAction;
 
         /// <summary>
@@ -46,14 +46,14 @@ namespace App.Views
             new RetentionOption() {Description = UiStrings.ld(), RetentionPeriod = RetentionOption.Period.OnStartup},
             new RetentionOption() {Description = UiStrings.lc(), RetentionPeriod = RetentionOption.Period.Daily},
         };
-        public RecordEventHandler GetBackAction()
+        public RecordEventHandler GetMessageAction()
         {
-            return backAction;
+            return messageAction;
         }
 
-        public void SetBackAction(RecordEventHandler action)
+        public void SetMessageAction(RecordEventHandler action)
         {
-            backAction = action;
+            messageAction = action;
         }
 
         public SimpleNotifier GetCloseAction()
@@ -288,9 +288,9 @@ namespace App.Views
             {
                 ShowBusy();
 
-                // The back action shows the message first. The close action in finally always
+                // The message action shows the message first. The close action in finally always
                 // dismisses it, even if UpdateSchemes throws.
-                GetBackAction().Invoke(this, new MessageOptions(UiStrings.xw()));
+                GetMessageAction().Invoke(this, new MessageOptions(UiStrings.xw()));
                 
 
                 await GetViewModel().UpdateSchemes();
@@ -329,7 +329,7 @@ namespace App.Views
                 }
 
                 BusyOverlay.Visibility = Visibility.Visible;
-                GetBackAction().Invoke(this, new MessageOptions(UiStrings.yk()));
+                GetMessageAction().Invoke(this, new MessageOptions(UiStrings.yk()));
 
 
                 var restartResult = await ReaderInitializer.InitializeAsync(true, null, null, null);
@@ -357,9 +357,9 @@ namespace App.Views
                             break;
                     }
 
-                    // The error is passed through the back action with true as the third argument.
+                    // The error goes through the message action with true as the third argument.
                     // The close action in finally runs after it.
-                    GetBackAction().Invoke(this, new MessageOptions(errorMessage, UiStrings.qv(), true));
+                    GetMessageAction().Invoke(this, new MessageOptions(errorMessage, UiStrings.qv(), true));
 
                     // Log
                     RayGunLogger.Send(restartResult.Error);
