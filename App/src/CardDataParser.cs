@@ -113,21 +113,21 @@ static partial class CardDataParser
                     brariVelAppletData.LogoID = ExtractValue(plainText, SMART_EmployerLogo, true);
                     brariVelAppletData.ExpiryDateStr = ExtractValue(plainText, SMART_ExpiryDate, true);
 
-                    DateTime resultDate = DateTime.MinValue;
+                    DateTime expiryDate = DateTime.MinValue;
                     var isExactDate = false;
                     // The expiry is kept only when a listed format matches; otherwise ExpiryDate
                     // stays unset and the rendered expiry falls back to the raw string.
-                    if (DateTryParse(brariVelAppletData.ExpiryDateStr, out resultDate, out isExactDate))
+                    if (DateTryParse(brariVelAppletData.ExpiryDateStr, out expiryDate, out isExactDate))
                     {
                         if (isExactDate)
                         {
-                            brariVelAppletData.ExpiryDate = resultDate;
+                            brariVelAppletData.ExpiryDate = expiryDate;
                         }
                         else
                         {
                             // Moves the parsed date to the last day of its month, so any day in
                             // February of a leap year becomes the 29th.
-                            brariVelAppletData.ExpiryDate = new DateTime(resultDate.Year, resultDate.Month, 1).AddMonths(1).AddDays(-1);
+                            brariVelAppletData.ExpiryDate = new DateTime(expiryDate.Year, expiryDate.Month, 1).AddMonths(1).AddDays(-1);
                         }
 
                     }
@@ -147,12 +147,12 @@ static partial class CardDataParser
                     brariVelAppletData.Bottom = ExtractValue(plainText, SMART_PrintedBottom, true);
                     brariVelAppletData.PrintDateStr = ExtractValue(plainText, SMART_PrintDate, true);
 
-                    DateTime resultDate2 = DateTime.MinValue;
+                    DateTime printDate = DateTime.MinValue;
 
 
-                    if (DateTryParse(brariVelAppletData.PrintDateStr, out resultDate2, out isExactDate))
+                    if (DateTryParse(brariVelAppletData.PrintDateStr, out printDate, out isExactDate))
                     {
-                        { brariVelAppletData.PrintDate = resultDate2; }
+                        { brariVelAppletData.PrintDate = printDate; }
                     }
 
                     // Both markers must be present or ExtractValue returns null; a field that is
@@ -382,29 +382,29 @@ static partial class CardDataParser
             {
                 // Each builder wraps all qualifications in square brackets with no separator; a
                 // null expiry adds nothing.
-                StringBuilder sbqualification1 = new StringBuilder();
-                StringBuilder sbqualification2 = new StringBuilder();
-                StringBuilder sbqualification3 = new StringBuilder();
+                StringBuilder qualificationBuilder = new StringBuilder();
+                StringBuilder expiryBuilder = new StringBuilder();
+                StringBuilder longExpiryBuilder = new StringBuilder();
 
-                sbqualification1.Append('[');
-                sbqualification2.Append('[');
-                sbqualification3.Append('[');
+                qualificationBuilder.Append('[');
+                expiryBuilder.Append('[');
+                longExpiryBuilder.Append('[');
 
                 foreach (CardQualification qualification in brariVelAppletData.CardQualifications)
                 {
-                    sbqualification1.Append("" + qualification.Text + "");
-                    sbqualification2.Append("" + qualification.ExpiryDate?.ToString("dd/MM/yy") + "");
-                    sbqualification3.Append("" + qualification.ExpiryDate?.ToString("dd/MM/yyyy") + "");
+                    qualificationBuilder.Append("" + qualification.Text + "");
+                    expiryBuilder.Append("" + qualification.ExpiryDate?.ToString("dd/MM/yy") + "");
+                    longExpiryBuilder.Append("" + qualification.ExpiryDate?.ToString("dd/MM/yyyy") + "");
                 }
 
 
-                sbqualification1.Append(']');
-                sbqualification2.Append(']');
-                sbqualification3.Append(']');
+                qualificationBuilder.Append(']');
+                expiryBuilder.Append(']');
+                longExpiryBuilder.Append(']');
 
-                brariVelAppletData.RenderData.Add("$Qualification", sbqualification1.ToString());
-                brariVelAppletData.RenderData.Add("$QualificationExpiryDate", sbqualification2.ToString());
-                brariVelAppletData.RenderData.Add("$QualificationExpiryDateLong", sbqualification3.ToString());
+                brariVelAppletData.RenderData.Add("$Qualification", qualificationBuilder.ToString());
+                brariVelAppletData.RenderData.Add("$QualificationExpiryDate", expiryBuilder.ToString());
+                brariVelAppletData.RenderData.Add("$QualificationExpiryDateLong", longExpiryBuilder.ToString());
             }
         }
 
