@@ -25,7 +25,7 @@ namespace App.Views
         private SimpleNotifier closeAction;
 
         /// <summary>
-        /// 扫描器安装路径
+        /// The QR scanner's install path
         /// </summary>
         private string qrScannerPath;
 

@@ -579,7 +579,7 @@ namespace OBMETRO.SmartcardSDK.Services
             return await GetAsync<JCOPMetadata>(url);
         }
 
-        // Alting til 'base64' som api'et bruger bliver lavet bliver lavet om til 'URL Safe
+        // All the 'base64' that the API uses is turned into 'URL safe' base64
         // referance: https://en.wikipedia.org/wiki/Base64#URL_applications
         private string ToUrlSafeBase64(String base64)
         {
