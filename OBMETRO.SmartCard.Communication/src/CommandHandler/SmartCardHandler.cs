@@ -389,50 +389,50 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
                         foreach (var ds in appletMetadata.XMLDataStores)
                         {
-                            List<byte> oose = new List<byte>(ds.Length);
+                            List<byte> storeBytes = new List<byte>(ds.Length);
                             var datastoreSizeResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreSize(ds.ID));
                             // The block count comes from a 9000 size reply with data; any other reply
                             // counts no blocks. Block indexes are cast to a byte, so they only run
                             // from 0 to 255.
                             var usedBlocks = datastoreSizeResponse != null && datastoreSizeResponse.IsValid && datastoreSizeResponse.StatusWord == 0x9000 && datastoreSizeResponse.HasData ? UsedBlocks(datastoreSizeResponse.GetData()) : 0;
-                            for (int i3 = 0; i3 < usedBlocks; i3++)
+                            for (int blockIndex = 0; blockIndex < usedBlocks; blockIndex++)
                             {
-                                var oi = (byte)i3;
+                                var block = (byte)blockIndex;
 
-                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, oi));
+                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, block));
                                 // A block that fails is skipped with no error, and the record is
                                 // built from the blocks that did succeed.
                                 if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
                                 {
                                     _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Read data block"));
-                                    oose.AddRange(readResponse.GetData());
+                                    storeBytes.AddRange(readResponse.GetData());
                                 }
                             }
-                            var xml = oose.ToArray();
+                            var xml = storeBytes.ToArray();
                             // The joined blocks are decoded as ASCII. Bytes above 0x7F become '?'.
-                            var string9 = Encoding.ASCII.GetString(xml, 0, xml.Length);
-                            xmls.Add(string9);
+                            var xmlText = Encoding.ASCII.GetString(xml, 0, xml.Length);
+                            xmls.Add(xmlText);
                         }
 
                         foreach (var ds in appletMetadata.PhotoDataStores)
                         {
-                            List<byte> oose = new List<byte>(ds.Length);
+                            List<byte> storeBytes = new List<byte>(ds.Length);
 
                             var datastoreSizeResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreSize(ds.ID));
                             var usedBlocks = datastoreSizeResponse != null && datastoreSizeResponse.IsValid && datastoreSizeResponse.StatusWord == 0x9000 && datastoreSizeResponse.HasData ? UsedBlocks(datastoreSizeResponse.GetData()) : 0;
-                            for (int i3 = 0; i3 < usedBlocks; i3++)
+                            for (int blockIndex = 0; blockIndex < usedBlocks; blockIndex++)
                             {
-                                var oi = (byte)i3;
+                                var block = (byte)blockIndex;
 
-                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, oi));
+                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, block));
                                 if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
                                 {
                                     _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Read image block"));
-                                    oose.AddRange(readResponse.GetData());
+                                    storeBytes.AddRange(readResponse.GetData());
                                 }
                             }
                             // Photo bytes are returned as base64 rather than decoded as text.
-                            var image = Convert.ToBase64String(oose.ToArray());
+                            var image = Convert.ToBase64String(storeBytes.ToArray());
                             photos.Add(image);
                         }
                     }
@@ -467,49 +467,49 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Started Read Third Party Applet Data"));
 
-            List<byte> oosb = new List<byte>();
+            List<byte> appletNameBuffer = new List<byte>();
             // This call uses the T0 follow-up handling. The applet name bytes returned here become
             // AppletName.
             var aidResponse = SendAPDU(SmartCardCommandFactory.GetAppletName());
             if (aidResponse != null && aidResponse.IsValid && aidResponse.StatusWord == 0x9000 && aidResponse.HasData)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Got Applet name"));
-                oosb.AddRange(aidResponse.GetData());
+                appletNameBuffer.AddRange(aidResponse.GetData());
             }
             else
             {
                 _smartCardCommunicator.ReportError(null, new ReportErrorEventArgs(Reader.ReaderName, "Unable to get applet name"));
                 return;
             }
-            var array3 = oosb.ToArray();
+            var appletNameBytes = appletNameBuffer.ToArray();
 
             foreach (var ds in appletMetadata.XMLDataStores)
             {
-                List<byte> oose = new List<byte>(ds.Length);
+                List<byte> storeBytes = new List<byte>(ds.Length);
                 var datastoreSizeResponse = SendAPDU(SmartCardCommandFactory.GetDatastoreSize(ds.ID));
                 var usedBlocks = datastoreSizeResponse != null && datastoreSizeResponse.IsValid && datastoreSizeResponse.StatusWord == 0x9000 && datastoreSizeResponse.HasData ? UsedBlocks(datastoreSizeResponse.GetData()) : 0;
-                for (int i3 = 0; i3 < usedBlocks; i3++)
+                for (int blockIndex = 0; blockIndex < usedBlocks; blockIndex++)
                 {
-                    var oi = (byte)i3;
+                    var block = (byte)blockIndex;
 
-                    var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, oi));
-                    // A data part of exactly 2 bytes counts as the end marker. Setting i3 to 100
+                    var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, block));
+                    // A data part of exactly 2 bytes counts as the end marker. Setting blockIndex to 100
                     // stops the loop when there are at most 101 blocks. That block is still
                     // appended below; a block whose read fails or ends in an error status is not.
                     if (readResponse != null && readResponse.IsValid && readResponse.HasData && readResponse.GetData().Length - 2 == 0)
                     {
                         _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Read data block"));
-                        i3 = 100;
+                        blockIndex = 100;
                     }
                     if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
-                        oose.AddRange(readResponse.GetData());
+                        storeBytes.AddRange(readResponse.GetData());
                 }
-                var xml = oose.ToArray();
-                var string9 = Encoding.ASCII.GetString(xml, 0, xml.Length);
-                xmls.Add(string9);
+                var xml = storeBytes.ToArray();
+                var xmlText = Encoding.ASCII.GetString(xml, 0, xml.Length);
+                xmls.Add(xmlText);
             }
 
-            var appName = Encoding.ASCII.GetString(array3, 0, array3.Length);
+            var appName = Encoding.ASCII.GetString(appletNameBytes, 0, appletNameBytes.Length);
             appletData = new ThirdPartyAppletData { XMLs = xmls, AppletName = appName };
         }
 
@@ -785,19 +785,19 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
         /// </summary>
         private int UsedBlocks(byte[] response)
         {
-            int i = 0;
-            for (int oi = 0; oi < response.Length; oi++)
+            int count = 0;
+            for (int index = 0; index < response.Length; index++)
             {
-                if (response[oi] != 0)
+                if (response[index] != 0)
                 {
-                    i++;
+                    count++;
                 }
                 else
                 {
-                    oi += 100;
+                    index += 100;
                 }
             }
-            return i;
+            return count;
         }
 
         /// <summary>
