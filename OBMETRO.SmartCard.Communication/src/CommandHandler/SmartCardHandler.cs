@@ -236,9 +236,9 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Initialised Update"));
 
-                var r = response.GetData();
+                var initialiseUpdateData = response.GetData();
 
-                byte[] hbp = new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 };
+                byte[] paddingBlock = new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 };
 
                 byte[] backHash = new byte[24];
 
@@ -246,9 +246,9 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 // bytes 14..19 (6), then an 0x80 pad block (8). That makes three full TDES blocks,
                 // so no padding mode is needed.
                 Array.Copy(challenge, 0, backHash, 0, 8);
-                Array.Copy(r, 12, backHash, 8, 2);
-                Array.Copy(r, 14, backHash, 10, 6);
-                Array.Copy(hbp, 0, backHash, 16, 8);
+                Array.Copy(initialiseUpdateData, 12, backHash, 8, 2);
+                Array.Copy(initialiseUpdateData, 14, backHash, 10, 6);
+                Array.Copy(paddingBlock, 0, backHash, 16, 8);
 
 
                 //Generate a SENC session key.
@@ -259,21 +259,21 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 var backValidation = tdesCipher.CreateEncryptor(GenerateSENCSessionKey(response.GetData(), appletMetadata.SessionTDESKey), new byte[8]).TransformFinalBlock(backHash, 0, backHash.Length);
 
                 //Check that the back validation matches what is sent in the data
-                var bigV = new byte[8];
-                var littleV = new byte[8];
+                var cardCryptogram = new byte[8];
+                var expectedCryptogram = new byte[8];
 
-                Array.Copy(r, 20, bigV, 0, 8);
+                Array.Copy(initialiseUpdateData, 20, cardCryptogram, 0, 8);
                 // With CBC and a zero IV, the last 8 bytes of the ciphertext (offset 16) act as
                 // the MAC over all three blocks. Only those 8 bytes are compared.
-                Array.Copy(backValidation, 16, littleV, 0, 8);
+                Array.Copy(backValidation, 16, expectedCryptogram, 0, 8);
 
-                if (bigV.SequenceEqual(littleV))
+                if (cardCryptogram.SequenceEqual(expectedCryptogram))
                 {
 
                     ////Do an additional stage to perform the external authenticate command.
-                    var azResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
+                    var authenticateResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
 
-                    if (azResponse != null && azResponse.IsValid && azResponse.StatusWord == 0x9000)
+                    if (authenticateResponse != null && authenticateResponse.IsValid && authenticateResponse.StatusWord == 0x9000)
                     {
                         _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Authenticated"));
 
@@ -351,16 +351,16 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Initialised Update"));
 
-                var r = response.GetData();
+                var initialiseUpdateData = response.GetData();
 
-                byte[] hbp = new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 };
+                byte[] paddingBlock = new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 };
 
                 byte[] backHash = new byte[24];
 
                 Array.Copy(challenge, 0, backHash, 0, 8);
-                Array.Copy(r, 12, backHash, 8, 2);
-                Array.Copy(r, 14, backHash, 10, 6);
-                Array.Copy(hbp, 0, backHash, 16, 8);
+                Array.Copy(initialiseUpdateData, 12, backHash, 8, 2);
+                Array.Copy(initialiseUpdateData, 14, backHash, 10, 6);
+                Array.Copy(paddingBlock, 0, backHash, 16, 8);
 
 
                 //Generate a SENC session key.
@@ -371,19 +371,19 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 var backValidation = tdesCipher.CreateEncryptor(GenerateSENCSessionKey(response.GetData(), appletMetadata.SessionTDESKey), new byte[8]).TransformFinalBlock(backHash, 0, backHash.Length);                
 
                 //Check that the back validation matches what is sent in the data
-                var bigV = new byte[8];
-                var littleV = new byte[8];
+                var cardCryptogram = new byte[8];
+                var expectedCryptogram = new byte[8];
 
-                Array.Copy(r, 20, bigV, 0, 8);
-                Array.Copy(backValidation, 16, littleV, 0, 8);
+                Array.Copy(initialiseUpdateData, 20, cardCryptogram, 0, 8);
+                Array.Copy(backValidation, 16, expectedCryptogram, 0, 8);
 
-                if (bigV.SequenceEqual(littleV))
+                if (cardCryptogram.SequenceEqual(expectedCryptogram))
                 {
 
                     ////Do an additional stage to perform the external authenticate command.
-                    var azResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
+                    var authenticateResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
 
-                    if (azResponse != null && azResponse.IsValid && azResponse.StatusWord == 0x9000)
+                    if (authenticateResponse != null && authenticateResponse.IsValid && authenticateResponse.StatusWord == 0x9000)
                     {
                         _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Authenticated"));
 
@@ -549,9 +549,9 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Initialised update"));
 
 
-                var azResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
+                var authenticateResponse = SendAPDU(SmartCardCommandFactory.AuthenticationStage2(challenge, response.GetData(), appletMetadata.SessionTDESKey, appletMetadata.MACTDesKey));
 
-                if (azResponse != null && azResponse.IsValid && azResponse.StatusWord == 0x9000)
+                if (authenticateResponse != null && authenticateResponse.IsValid && authenticateResponse.StatusWord == 0x9000)
                 {
                     _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Authenticated"));
                     return true;
@@ -808,20 +808,20 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
         {
             // The input block is 01 82, then reply bytes 12..13, then twelve zero bytes. It is 16
             // bytes, exactly two TDES blocks.
-            var sDatHB = new byte[16];
-            sDatHB[0] = 0x01;
-            sDatHB[1] = 0x82;
+            var derivationData = new byte[16];
+            derivationData[0] = 0x01;
+            derivationData[1] = 0x82;
             
-            var back2 = new byte[2];
-            Array.Copy(response, 12, back2, 0, 2);
+            var sequenceCounter = new byte[2];
+            Array.Copy(response, 12, sequenceCounter, 0, 2);
             
-            Array.Copy(back2, 0, sDatHB, 2, 2);
+            Array.Copy(sequenceCounter, 0, derivationData, 2, 2);
             
             for (int i = 4; i < 16; i++)
             {
-                sDatHB[i] = 0;
+                derivationData[i] = 0;
             }
-            byte[] newback = null;
+            byte[] encryptedDerivation = null;
             try
             {
                 //Generate a SENC session key.
@@ -829,9 +829,9 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 tdesCipher.Mode = CipherMode.CBC;
                 tdesCipher.Padding = PaddingMode.None;
 
-                // Any exception from key setup or encryption is swallowed and newback stays null.
+                // Any exception from key setup or encryption is swallowed and encryptedDerivation stays null.
                 // The Array.Copy below then throws.
-                newback = tdesCipher.CreateEncryptor(sessionTDESKey, new byte[8]).TransformFinalBlock(sDatHB, 0, sDatHB.Length);
+                encryptedDerivation = tdesCipher.CreateEncryptor(sessionTDESKey, new byte[8]).TransformFinalBlock(derivationData, 0, derivationData.Length);
             }
             catch (Exception)
             {
@@ -840,8 +840,8 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             // The 16-byte result is stretched to a 24-byte key laid out as K1 K2 K1, with the
             // first 8 bytes repeated at offset 16. Example: result A|B gives key A|B|A.
             var sENCSessionKey = new byte[24];
-            Array.Copy(newback, 0, sENCSessionKey, 0, 16);
-            Array.Copy(newback, 0, sENCSessionKey, 16, 8);
+            Array.Copy(encryptedDerivation, 0, sENCSessionKey, 0, 16);
+            Array.Copy(encryptedDerivation, 0, sENCSessionKey, 16, 8);
 
             return sENCSessionKey;
         }
