@@ -399,7 +399,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                             {
                                 var block = (byte)blockIndex;
 
-                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, block));
+                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData(ds.ID, block));
                                 // A block that fails is skipped with no error, and the record is
                                 // built from the blocks that did succeed.
                                 if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
@@ -424,7 +424,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                             {
                                 var block = (byte)blockIndex;
 
-                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, block));
+                                var readResponse = SendAPDU(SmartCardCommandFactory.ReadData(ds.ID, block));
                                 if (readResponse != null && readResponse.IsValid && readResponse.StatusWord == 0x9000 && readResponse.HasData)
                                 {
                                     _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Read image block"));
@@ -492,7 +492,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 {
                     var block = (byte)blockIndex;
 
-                    var readResponse = SendAPDU(SmartCardCommandFactory.ReadData((byte)ds.ID, block));
+                    var readResponse = SendAPDU(SmartCardCommandFactory.ReadData(ds.ID, block));
                     // A data part of exactly 2 bytes counts as the end marker. Setting blockIndex to 100
                     // stops the loop when there are at most 101 blocks. That block is still
                     // appended below; a block whose read fails or ends in an error status is not.
@@ -674,7 +674,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                         INS = apduCommandData.Instruction,
                         P1 = apduCommandData.Parameter1,
                         P2 = apduCommandData.Parameter2,
-                        Le = (int)apduCommandData.LengthExpected,
+                        Le = apduCommandData.LengthExpected,
                         Data = apduCommandData.TXData
                     };
                 }
@@ -701,7 +701,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                         INS = apduCommandData.Instruction,
                         P1 = apduCommandData.Parameter1,
                         P2 = apduCommandData.Parameter2,
-                        Le = (int)apduCommandData.LengthExpected
+                        Le = apduCommandData.LengthExpected
                     };
                 }
                 else
@@ -713,7 +713,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                         INS = apduCommandData.Instruction,
                         P1 = apduCommandData.Parameter1,
                         P2 = apduCommandData.Parameter2,
-                        Le = (int)apduCommandData.LengthIn
+                        Le = apduCommandData.LengthIn
                     };
                 }
             }
