@@ -623,11 +623,11 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Sent APDU"));
 
-            byte[] responseApduNoDataBytes = responseApdu.FullApdu;
+            byte[] responseApduBytes = responseApdu.FullApdu;
 
             try
             {
-                var returnApduNoDataBase64 = Convert.ToBase64String(responseApduNoDataBytes);
+                var returnApduNoDataBase64 = Convert.ToBase64String(responseApduBytes);
 
                 apdu.ReturnCommandEncoded = returnApduNoDataBase64;
             }
@@ -637,7 +637,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 return null;
             }
 
-            apdu.ReturnCommandHex = BitConverter.ToString(responseApduNoDataBytes).Replace("-", "");
+            apdu.ReturnCommandHex = BitConverter.ToString(responseApduBytes).Replace("-", "");
 
             return apdu;
         }
