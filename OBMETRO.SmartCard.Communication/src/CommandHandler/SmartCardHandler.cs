@@ -627,9 +627,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             try
             {
-                var returnApduNoDataBase64 = Convert.ToBase64String(responseApduBytes);
-
-                apdu.ReturnCommandEncoded = returnApduNoDataBase64;
+                apdu.ReturnCommandEncoded = Convert.ToBase64String(responseApduBytes);
             }
             catch (Exception ex)
             {
