@@ -412,10 +412,10 @@ namespace OBMETRO.SmartCard.Communication
                 {
                     ReportProgress(this, new ReportProgressEventArgs(readerName, "Selected applet"));
                     // Read first layer data
-                    List<string> firstLayerValues, firstLayerDescriptions;
+                    List<string> xmls, photos;
                     // Only the main applet's values; third-party data is gathered separately into
                     // thirdPartyAppletDatas.
-                    _smartCardHandler.ReadAppletData(appletMetadata, out firstLayerValues, out firstLayerDescriptions);
+                    _smartCardHandler.ReadAppletData(appletMetadata, out xmls, out photos);
                     ReportProgress(this, new ReportProgressEventArgs(readerName, "Read applet data"));
                     if (readThirdPartyAppletData)
                     {
@@ -508,7 +508,7 @@ namespace OBMETRO.SmartCard.Communication
                         var protocol = _smartCardHandler.GetReaderProtocol();
 
                         ReceiveAppletData(this,
-                            new ReceiveAppletDataEventArgs(readerName, serialNumber, appletName, firstLayerValues, firstLayerDescriptions, atr, mifareId,
+                            new ReceiveAppletDataEventArgs(readerName, serialNumber, appletName, xmls, photos, atr, mifareId,
                                 thirdPartyAppletDatas, protocol, receiveErrors));
                     }
                     else
