@@ -105,11 +105,11 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
         /// <summary>
         /// Runs the host side of the secure-channel handshake and returns the external authenticate
-        /// command. hostChallengeData must hold at least 28 bytes and hostChallenge at least 8, or
+        /// command. initialiseUpdateData must hold at least 28 bytes and hostChallenge at least 8, or
         /// Array.Copy throws. Throws CryptographicException when the card's cryptogram does not
         /// match.
         /// </summary>
-        public static ApduCommandData AuthenticationStage2(byte[] hostChallenge, byte[] hostChallengeData, byte[] sessionTDESKey, byte[] kMAC)
+        public static ApduCommandData AuthenticationStage2(byte[] hostChallenge, byte[] initialiseUpdateData, byte[] sessionTDESKey, byte[] kMAC)
         {
             byte[] key_diver_data = new byte[10];
             byte[] key_info = new byte[2];
@@ -119,11 +119,11 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             // Card response layout: 10 bytes of diversification data, 2 of key info, 2 of sequence
             // counter, 6 of card challenge, then the 8-byte card cryptogram at offset 20.
-            Array.Copy(hostChallengeData, 0, key_diver_data, 0, 10);
-            Array.Copy(hostChallengeData, 10, key_info, 0, 2);
-            Array.Copy(hostChallengeData, 12, sequence_counter, 0, 2);
-            Array.Copy(hostChallengeData, 14, card_challenge, 0, 6);
-            Array.Copy(hostChallengeData, 20, card_cryptogram, 0, 8);
+            Array.Copy(initialiseUpdateData, 0, key_diver_data, 0, 10);
+            Array.Copy(initialiseUpdateData, 10, key_info, 0, 2);
+            Array.Copy(initialiseUpdateData, 12, sequence_counter, 0, 2);
+            Array.Copy(initialiseUpdateData, 14, card_challenge, 0, 6);
+            Array.Copy(initialiseUpdateData, 20, card_cryptogram, 0, 8);
 
             ///////////////////////////
             // Deriving session keys //
