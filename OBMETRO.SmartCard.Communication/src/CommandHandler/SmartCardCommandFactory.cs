@@ -182,24 +182,24 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 Array.Copy(ks_eql_mac, 0, key_MAC_3DES_ECB, 16, 8);
             }
 
-            // Step 7 - Encrypting derivation data for Card Cryptogram
-            byte[] data_enc_java_card_crypt = new byte[24];
+            // Step 7 - Encrypting derivation data for Host Cryptogram
+            byte[] host_crypt_data = new byte[24];
 
             // 80 followed by seven zeros is a full padding block that ends the 16 bytes of
             // challenge data, giving 24 bytes for the CBC MAC.
             byte[] data_end = new byte[8] { 0x80, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
             // Order here is counter, card challenge, host challenge, the reverse of the check
             // below. The last 8 bytes of this result are what the host sends as its cryptogram.
-            Array.Copy(sequence_counter, 0, data_enc_java_card_crypt, 0, 2);
-            Array.Copy(card_challenge, 0, data_enc_java_card_crypt, 2, 6);
-            Array.Copy(hostChallenge, 0, data_enc_java_card_crypt, 8, 8);
-            Array.Copy(data_end, 0, data_enc_java_card_crypt, 16, 8);
+            Array.Copy(sequence_counter, 0, host_crypt_data, 0, 2);
+            Array.Copy(card_challenge, 0, host_crypt_data, 2, 6);
+            Array.Copy(hostChallenge, 0, host_crypt_data, 8, 8);
+            Array.Copy(data_end, 0, host_crypt_data, 16, 8);
 
             {
                 TripleDES des3_cbc = TripleDES.Create();
                 des3_cbc.Mode = CipherMode.CBC;
                 des3_cbc.Padding = PaddingMode.None;  // This must be none!
-                data_enc_java_card_crypt = des3_cbc.CreateEncryptor(key_ENC_3DES_ECB, new byte[8]).TransformFinalBlock(data_enc_java_card_crypt, 0, data_enc_java_card_crypt.Length);
+                host_crypt_data = des3_cbc.CreateEncryptor(key_ENC_3DES_ECB, new byte[8]).TransformFinalBlock(host_crypt_data, 0, host_crypt_data.Length);
             }
 
             // Verifying the cryptogram returned by the card
@@ -224,9 +224,9 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 throw new CryptographicException("Card cryptogram does not match.");
             }
 
-            // Final Card Cryptogram
-            byte[] card_crypt = new byte[8];
-            Array.Copy(data_enc_java_card_crypt, 16, card_crypt, 0, 8);
+            // Final Host Cryptogram
+            byte[] host_cryptogram = new byte[8];
+            Array.Copy(host_crypt_data, 16, host_cryptogram, 0, 8);
 
             // Calculating Host Cryptogram
 
@@ -239,7 +239,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             data_f[2] = 0x01;
             data_f[3] = 0x00;
             data_f[4] = 0x10;
-            Array.Copy(card_crypt, 0, data_f, 5, 8);
+            Array.Copy(host_cryptogram, 0, data_f, 5, 8);
             data_f[13] = 0x80;
             data_f[14] = 0x00;
             data_f[15] = 0x00;
@@ -278,7 +278,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             // Command data is the 8-byte host cryptogram followed by the 8-byte MAC, which is why
             // LengthIn is 0x10.
             byte[] data_critical = new byte[16];
-            Array.Copy(card_crypt, 0, data_critical, 0, 8);
+            Array.Copy(host_cryptogram, 0, data_critical, 0, 8);
             if (data_f_encd != null)
             {
                 Array.Copy(data_f_encd, 0, data_critical, 8, 8);
