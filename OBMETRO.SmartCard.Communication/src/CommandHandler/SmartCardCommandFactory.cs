@@ -142,44 +142,44 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             }
 
             // Step 2 - Encrypting derivation data with 3DES-CBC and zero IV
-            byte[] ks_eql = null;
+            byte[] session_enc_key = null;
             {
                 TripleDES des3_cbc = TripleDES.Create();
                 des3_cbc.Mode = CipherMode.CBC;
                 // The 16-byte derivation block is already two whole DES blocks; any padding would
                 // add a third block and change the derived key.
                 des3_cbc.Padding = PaddingMode.None;  // This must be none!
-                ks_eql = des3_cbc.CreateEncryptor(sessionTDESKey, new byte[8]).TransformFinalBlock(deriv_data_enc, 0, deriv_data_enc.Length);
+                session_enc_key = des3_cbc.CreateEncryptor(sessionTDESKey, new byte[8]).TransformFinalBlock(deriv_data_enc, 0, deriv_data_enc.Length);
             }
 
             // Step 3 - Making a 3DES ECB key for ENC
             byte[] key_ENC_3DES_ECB = new byte[24];
-            if (ks_eql != null)
+            if (session_enc_key != null)
             {
                 // The 16-byte derived key becomes a 24-byte key by repeating its first 8 bytes (K1
                 // K2 K1), which is the same as two-key 3DES.
-                Array.Copy(ks_eql, 0, key_ENC_3DES_ECB, 0, 16);
-                Array.Copy(ks_eql, 0, key_ENC_3DES_ECB, 16, 8);
+                Array.Copy(session_enc_key, 0, key_ENC_3DES_ECB, 0, 16);
+                Array.Copy(session_enc_key, 0, key_ENC_3DES_ECB, 16, 8);
             }
 
             // Step 4 - Prepare derivation data for Key MAC
             deriv_data_enc[1] = 0x01;
 
             // Step 5 - Encrypting derivation data for Key MAC
-            byte[] ks_eql_mac = null;
+            byte[] session_mac_key = null;
             {
                 TripleDES des3_cbc = TripleDES.Create();
                 des3_cbc.Mode = CipherMode.CBC;
                 des3_cbc.Padding = PaddingMode.None;  // This must be none!
-                ks_eql_mac = des3_cbc.CreateEncryptor(kMAC, new byte[8]).TransformFinalBlock(deriv_data_enc, 0, deriv_data_enc.Length);
+                session_mac_key = des3_cbc.CreateEncryptor(kMAC, new byte[8]).TransformFinalBlock(deriv_data_enc, 0, deriv_data_enc.Length);
             }
 
             // Step 6 - Making a 3DES ECB key for MAC
             byte[] key_MAC_3DES_ECB = new byte[24];
-            if (ks_eql_mac != null)
+            if (session_mac_key != null)
             {
-                Array.Copy(ks_eql_mac, 0, key_MAC_3DES_ECB, 0, 16);
-                Array.Copy(ks_eql_mac, 0, key_MAC_3DES_ECB, 16, 8);
+                Array.Copy(session_mac_key, 0, key_MAC_3DES_ECB, 0, 16);
+                Array.Copy(session_mac_key, 0, key_MAC_3DES_ECB, 16, 8);
             }
 
             // Step 7 - Encrypting derivation data for Host Cryptogram
