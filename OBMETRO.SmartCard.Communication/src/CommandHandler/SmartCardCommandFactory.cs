@@ -285,7 +285,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             }
 
             ApduCommandData ret = new ApduCommandData();
-            // 0x84 marks a secure-messaging class, which the MAC header at 206 also uses.
+            // 0x84 marks a secure-messaging class, which the MAC header above (data_f) also uses.
             ret.Class = 0x84;
             ret.Instruction = 0x82; //External Authenticate Command
             ret.Parameter1 = 0x01;
