@@ -1,4 +1,5 @@
-// Stand-in for the PC/SC wrapper's APDU classes (namespace PCSC.Iso7816) as 005 calls them:
+// Stand-in for the PC/SC wrapper's APDU classes (namespace PCSC.Iso7816) as
+// OBMETRO.SmartCard.Communication calls them:
 // short command APDUs of case 2 and 4 and the answers to them.
 using System;
 

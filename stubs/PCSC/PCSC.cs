@@ -1,6 +1,6 @@
-// Stand-in for the PC/SC wrapper library (namespace PCSC) as 005 and 006 call it. There is no
-// PC/SC service here: the context, reader and transmit calls go to SimulatedReader, one reader
-// device holding a simulated card loaded from a card file.
+// Stand-in for the PC/SC wrapper library (namespace PCSC) as OBMETRO.SmartCard.Communication and
+// OBMETRO.SmartcardSDK call it. There is no PC/SC service here: the context, reader and transmit
+// calls go to SimulatedReader, one reader device holding a simulated card loaded from a card file.
 using System;
 
 namespace PCSC
