@@ -11,7 +11,7 @@ using Xunit;
 namespace Security.Tests
 {
     /// <summary>
-    /// 005's SmartCardCommunicator over the simulated reader holding the card of
+    /// The communication library's SmartCardCommunicator over the simulated reader holding the card of
     /// stubs/PCSC/cards/card.json. The reader is one shared device, used by the SDK tests too, so these
     /// tests run in their collection.
     /// </summary>
