@@ -240,15 +240,15 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
                 byte[] paddingBlock = new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 };
 
-                byte[] backHash = new byte[24];
+                byte[] macInput = new byte[24];
 
                 // The 24-byte input is: host challenge (8 bytes), reply bytes 12..13 (2), reply
                 // bytes 14..19 (6), then an 0x80 pad block (8). That makes three full TDES blocks,
                 // so no padding mode is needed.
-                Array.Copy(challenge, 0, backHash, 0, 8);
-                Array.Copy(initialiseUpdateData, 12, backHash, 8, 2);
-                Array.Copy(initialiseUpdateData, 14, backHash, 10, 6);
-                Array.Copy(paddingBlock, 0, backHash, 16, 8);
+                Array.Copy(challenge, 0, macInput, 0, 8);
+                Array.Copy(initialiseUpdateData, 12, macInput, 8, 2);
+                Array.Copy(initialiseUpdateData, 14, macInput, 10, 6);
+                Array.Copy(paddingBlock, 0, macInput, 16, 8);
 
 
                 //Generate a SENC session key.
@@ -256,16 +256,16 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 tdesCipher.Mode = CipherMode.CBC;
                 tdesCipher.Padding = PaddingMode.None;
 
-                var backValidation = tdesCipher.CreateEncryptor(GenerateSENCSessionKey(response.GetData(), appletMetadata.SessionTDESKey), new byte[8]).TransformFinalBlock(backHash, 0, backHash.Length);
+                var macOutput = tdesCipher.CreateEncryptor(GenerateSENCSessionKey(response.GetData(), appletMetadata.SessionTDESKey), new byte[8]).TransformFinalBlock(macInput, 0, macInput.Length);
 
-                //Check that the back validation matches what is sent in the data
+                //Check that the MAC output matches what is sent in the data
                 var cardCryptogram = new byte[8];
                 var expectedCryptogram = new byte[8];
 
                 Array.Copy(initialiseUpdateData, 20, cardCryptogram, 0, 8);
                 // With CBC and a zero IV, the last 8 bytes of the ciphertext (offset 16) act as
                 // the MAC over all three blocks. Only those 8 bytes are compared.
-                Array.Copy(backValidation, 16, expectedCryptogram, 0, 8);
+                Array.Copy(macOutput, 16, expectedCryptogram, 0, 8);
 
                 if (cardCryptogram.SequenceEqual(expectedCryptogram))
                 {
@@ -355,12 +355,12 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
                 byte[] paddingBlock = new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 };
 
-                byte[] backHash = new byte[24];
+                byte[] macInput = new byte[24];
 
-                Array.Copy(challenge, 0, backHash, 0, 8);
-                Array.Copy(initialiseUpdateData, 12, backHash, 8, 2);
-                Array.Copy(initialiseUpdateData, 14, backHash, 10, 6);
-                Array.Copy(paddingBlock, 0, backHash, 16, 8);
+                Array.Copy(challenge, 0, macInput, 0, 8);
+                Array.Copy(initialiseUpdateData, 12, macInput, 8, 2);
+                Array.Copy(initialiseUpdateData, 14, macInput, 10, 6);
+                Array.Copy(paddingBlock, 0, macInput, 16, 8);
 
 
                 //Generate a SENC session key.
@@ -368,14 +368,14 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
                 tdesCipher.Mode = CipherMode.CBC;
                 tdesCipher.Padding = PaddingMode.None;
 
-                var backValidation = tdesCipher.CreateEncryptor(GenerateSENCSessionKey(response.GetData(), appletMetadata.SessionTDESKey), new byte[8]).TransformFinalBlock(backHash, 0, backHash.Length);                
+                var macOutput = tdesCipher.CreateEncryptor(GenerateSENCSessionKey(response.GetData(), appletMetadata.SessionTDESKey), new byte[8]).TransformFinalBlock(macInput, 0, macInput.Length);                
 
-                //Check that the back validation matches what is sent in the data
+                //Check that the MAC output matches what is sent in the data
                 var cardCryptogram = new byte[8];
                 var expectedCryptogram = new byte[8];
 
                 Array.Copy(initialiseUpdateData, 20, cardCryptogram, 0, 8);
-                Array.Copy(backValidation, 16, expectedCryptogram, 0, 8);
+                Array.Copy(macOutput, 16, expectedCryptogram, 0, 8);
 
                 if (cardCryptogram.SequenceEqual(expectedCryptogram))
                 {
