@@ -277,11 +277,11 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
 
             // Command data is the 8-byte host cryptogram followed by the 8-byte MAC, which is why
             // LengthIn is 0x10.
-            byte[] data_critical = new byte[16];
-            Array.Copy(host_cryptogram, 0, data_critical, 0, 8);
+            byte[] command_data = new byte[16];
+            Array.Copy(host_cryptogram, 0, command_data, 0, 8);
             if (data_f_encd != null)
             {
-                Array.Copy(data_f_encd, 0, data_critical, 8, 8);
+                Array.Copy(data_f_encd, 0, command_data, 8, 8);
             }
 
             ApduCommandData ret = new ApduCommandData();
@@ -291,7 +291,7 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             ret.Parameter1 = 0x01;
             ret.Parameter2 = 0x00;
             ret.LengthIn = 0x10;
-            ret.TXData = data_critical;
+            ret.TXData = command_data;
             ret.LengthExpected = 0x02;
 
             return ret;
