@@ -470,11 +470,11 @@ namespace OBMETRO.SmartCard.Communication.CommandHandler
             List<byte> appletNameBuffer = new List<byte>();
             // This call uses the T0 follow-up handling. The applet name bytes returned here become
             // AppletName.
-            var aidResponse = SendAPDU(SmartCardCommandFactory.GetAppletName());
-            if (aidResponse != null && aidResponse.IsValid && aidResponse.StatusWord == 0x9000 && aidResponse.HasData)
+            var appletNameResponse = SendAPDU(SmartCardCommandFactory.GetAppletName());
+            if (appletNameResponse != null && appletNameResponse.IsValid && appletNameResponse.StatusWord == 0x9000 && appletNameResponse.HasData)
             {
                 _smartCardCommunicator.ReportProgress(null, new ReportProgressEventArgs(Reader.ReaderName, "Got Applet name"));
-                appletNameBuffer.AddRange(aidResponse.GetData());
+                appletNameBuffer.AddRange(appletNameResponse.GetData());
             }
             else
             {
