@@ -12,14 +12,14 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
     {
         private LiteDatabase localStorageDatabase;
         private readonly string storageDBFileName;
-        private readonly string deviceID;
+        private readonly string password;
         /// <summary>
-        /// Opens or creates main.ls under the given folder, encrypted with deviceID as the LiteDB
-        /// password, so the same deviceID must be passed to read an existing file.
+        /// Opens or creates main.ls under the given folder, encrypted with the given LiteDB
+        /// password, so the same password must be passed to read an existing file.
         /// </summary>
-        public LocalStorage(string internalStoragePath, string deviceID)
+        public LocalStorage(string internalStoragePath, string password)
         {
-            this.deviceID = deviceID;
+            this.password = password;
             // A missing trailing slash is added so the file name joins cleanly, e.g. "data"
             // becomes "data/main.ls".
             if (internalStoragePath != null && !internalStoragePath.EndsWith("/"))
@@ -30,7 +30,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
             // path.
             Directory.CreateDirectory(internalStoragePath);
             storageDBFileName = internalStoragePath + "main.ls";
-            localStorageDatabase = new LiteDatabase("Filename=" + storageDBFileName + ";Password=" + deviceID);
+            localStorageDatabase = new LiteDatabase("Filename=" + storageDBFileName + ";Password=" + password);
         }
 
 
@@ -45,7 +45,7 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
             localStorageDatabase?.Dispose();
             // File.Delete does not throw when the file is already gone.
             File.Delete(storageDBFileName);
-            localStorageDatabase = new LiteDatabase("Filename=" + storageDBFileName + ";Password=" + deviceID);
+            localStorageDatabase = new LiteDatabase("Filename=" + storageDBFileName + ";Password=" + password);
         }
         public string GetConfigValueString(ConfigKey key)
         {
