@@ -473,11 +473,11 @@ namespace App.Views
         /// <summary>
         /// Closing the previous window first keeps at most one message window open.
         /// </summary>
-        public void ShowMessageWindow(string forLabel, string confirmMessage, string forImageSource)
+        public void ShowMessageWindow(string message, string iconPath, string cardIconPath)
         {
             messageWindow?.Close();
             SchemeOverlay.Visibility = Visibility.Visible;
-            messageWindow = new MessageWindow(Window.GetWindow(this), forLabel, NotificationTypes.NotificationLevel.Info, confirmMessage, forImageSource);
+            messageWindow = new MessageWindow(Window.GetWindow(this), message, NotificationTypes.NotificationLevel.Info, iconPath, cardIconPath);
             messageWindow.Show();
         }
 
