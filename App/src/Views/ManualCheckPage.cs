@@ -91,7 +91,7 @@ namespace App.Views
                 .ToList();
 
             List<SchemeInfo> schemeInfos = schemeResult.SchemeInfoList.Where(singleSchemeInfo => singleSchemeInfo.IsSearchable == true).ToList();
-            List<SchemeInfo> response = new List<SchemeInfo>();
+            List<SchemeInfo> offeredSchemes = new List<SchemeInfo>();
 
             foreach (SchemeInfo singleSchemeInfo in schemeInfos)
             {
@@ -106,7 +106,7 @@ namespace App.Views
                         string stsLogo = "iVBORw0KGgoAAAANSUhEUgAAAFwAAABGCAYAAACqx7BsAAABhGlDQ1BJQ0MgcHJvZmlsZQAAKJF9kT1Iw0AcxV/TSoi0CAqKZAhSXVoQFXGUKhbBQmkrtOpgcukXNDEkKS6OgmvBwY/FqoOLs64OroIg+AHi5uak6CIl/i8ptIjx4Lgf7+497t4BQr3MVKtrHFA1W0/FY2I2tyr6XuGHgCAiGJWZZcyl00l4jq97uvi6i/As73N/joCSNxnoE4ljDMOyiTeIpzdtg/M+cZgVZYX4nHjMogsSP3JddvmNc8lhgWeGrUxqnjhMLBY7WO5gVrRU4inisKLqlC9kXVY4bzjrlRpr3ZO/MJjXVtJcTzWCOJaQQAoiZNRQRgU2IrTqpFikcT7m4R9y/Alyk8lVBiPHAqpQITl+8D/43a1ZmJxwk4IxoPvFcT5GAd8u0Kw7zvex4zRPgOAzcKW1/dUGMPtJer2tRY+AgW3g4rqtyXvA5Q4QejIkU3KkIE3hLwC8n9E35YDBW6B3ze2tdY7TByBDXaVugINDYKxE2ase7+7p7O3fM63+fgAKLXKRJ2fbzgAAAAlwSFlzAAAuIwAALiMBeKU/dgAAAAd0SU1FB+QJGg8zList3MAAAAZdEVYdENvbW1lbnQAQ3JlYXRlZCB3aXRoIEdJTVBXgQ4XAAADvUlEQVR42u2bTWxMURTH/6MzRft6S1sMYtFgQXVQ3UqlrCwlGhZIq1oTH8HCgiABEcI6xEKTsRBhQSKMz5KkQw0hmDZB2TSmtslovQgdOo0aZT4sTt7JbVLvzJt53ZCn97yZ3P8959w579y5950BxrWNMJ3AcmA1UCFv9QEngID8LtEMlANz5cfIP8Zv4DuwCdgtTptv+NE2QqXAYWCVLky+fAUGgUFgGHgNpIAfwFcR+ABMEic9G/Dh09sIfQI8CDOvBSqBCplFJ5AEhsaITRYYDxSLg+xAEpgF9ABvgd7aRqgE2ANcAzyMJt8A3ANuAZ5isGWAQWygV/q6rroRShfuMro5A5wHrgB9kpOdwFxgrQVbNZAGUsBb+QyUAbuAhMx4C5AAbmQZ6yIBzBd+zQEemRRd+TdHvrPOPuVz0WEs/HGGaIMqzyUMm34pDuid2qdoqmbcYZxro4ypNcGeaUexC78LKLEofgUErQhsCd8ATOWIpNMJzCugyDW5FAFZPQ4UJSnABs/LsWVRRAY8z8lKAIBax4sCbMUCPGmHGM+1ihonHCQD94BPEaYt2vlKTZM8qMBrOO8DNTzX/vkLTWB7XNEZbUXafSCE+TfULyA0HkmqvAA/dcFbZb2O0AKD+aojavArcwkDjMClsI3mUj9bCXcCEwyIqy6YFQC7FUhQgNU4ndHAEFAOzAWmOUCBE44DUwrQ/D9gK0AeAl1yrMwG7nbxyXwaJBtBuDf/AO02DtD8Oot0CcImX1MUENAVfrG4gJAaVUzGNuDnP59GcGUEvQo9jtAnTZojyg5QspkZkMARWZO3wFDY/qRz3kxZJs4aUKRJQIniDz4ArsSEX6GVxLONsE+O5SYcroCnFCFNMSIy9I8d3NOdUBeQVoXkzWG+I+6WeyWPRzRNchh+h+op7s8F2lzAReU8AWQ5i6dW4Vc4QPQAAabKeU+Uu1Y1sAa/uOVWaC/wZz8zqpFcvgZs5j/ymnpe9r7e1UaNIB8DtkbsWAFEqceTx05mAOswjsgK/d9C4p3vpXqB3WNmFJEHwHhglH8Hsxhg1J2xZLXThZuL/8tlRM+HgONCDRALeFFKVqL8/8VEGePlpX0ROAa8D/A8RDN/aSHwhCthQ3Y3bihM6c2oxSHKV70eSKI8/HgL3AFusbepIyXzdcBSHFLIa06RMnLEeR6UCdKE8/l3LNJJ0AsshUIzVgEhwgcTupECT7pGxCdEzWMrfh/qhbAYuAE8j3FZK8oh5ThwI84gun2EbbCvnAN60VN8Pv5ltlIZ0Iz+NsudQb7shkIzqnG8AVsL8xuerywD1gMHgEso38iPyHM/EBilDAL/5Xi9f6h/V/5vzAMQOTUlWIUDXQAAAABJRU5ErkJggg==";
                         // Only the fields set here are carried over. IsEnabled and IsDefault are
                         // not copied from the source entry.
-                        SchemeInfo tempInfo = new SchemeInfo
+                        SchemeInfo stsScheme = new SchemeInfo
                         {
                             SchemeId = singleSchemeInfo.SchemeId,
                             SchemeName = "Swipe?? Spark",
@@ -115,10 +115,10 @@ namespace App.Views
                             LogoThumbnail = stsLogo,
                             SupportNumber = singleSchemeInfo.SupportNumber
                         };
-                        response.Add(tempInfo);
+                        offeredSchemes.Add(stsScheme);
 
                         string mica = "iVBORw0KGgoAAAANSUhEUgAAAFwAAABYCAMAAABvMiJHAAAAA3NCSVQICAjb4U/gAAACJVBMVEVHcEwFBgUFBwAGBwAHBwAHCAAIBwAIBwAIBwAIBwAIBwAIBwAIBwEFBgUGBwEGBwEGBwEGBwEFBQQFBgQGBwAHBwAIBwAIBwAIBwAEBQQAAAAIBwAIBwEHBwEvLy4FBgUIBwAIBwAIBwAJBwAHBwAHBwAHBwAIBwAHBwAEBAQHBwAIBwAIBwAJBwAIBwAIBwAIBwAHBwAHBwAIBwAIBwAICAgIBwAFBQQLCwsJBwAHBwAHCAAIBwAIBwEIBwAEBQQHBwAFBQUAAAAFBwAGBwAICAkEBQQJCAoIBwAICAcFBQUFBgUFBQUGBQYICAkIBwcFBQUIBwEGBwEHBwAIBwAIBwAIBwAIBwAGBwAEBAQNCwoIBgYTEhISEBAICAcHBwcJCAoPDQ0HBwcICAQIBwEHBwAIBwAGBwEFBQUFBQUHBwAJCAsICAgQDQ0PDQ8FBgUHBwEEBQQMDA0HBwAHBwQNCwoICAQICAgHBAQXFBUPDAwHCAcEBQQICAcJCA0TERIKCQkFBQUGBgUJCAoGBwYICQgJCAoSEA0HBwgICAQICAoJCAcQDg8FBQUECQkQDQwECQgICAoHBwcFBQcFBgUIBwgHCQgICAgTEBESEBAHBwcLCQoHBwcNCwwEBAUJCQkKCgsJCAoHBwYJCAoPDxICAgcFBQUJCAsHCAYGBAUECQkHBwgODA0ICAgHBwcEBAQOCwwLCQoICQkPDQsGBwYXFBUJCAkFBAQHBwUKCgsJCgoHCAcLCQoEBAUGBwYJCQwLCwsKCwsFBgYECAYiHh8gHB4VEhMNCwwWEhQpJCYRDQ4ICAcNDA0JBwYoIycWEhMwKiwQDwMMCgUAAAD6V4kWAAAAxXRSTlMA9+cD5wiM6caa2Q6VIiS08pNULmDjSarEMOsmp/iDyXfjQ8289wYJrfO/AUfINpg25sJMuSkO1x4i+acKyAfXXwmw0YoPpqE57NPDM5hS7nsbhFatRZW0FUmywAIVJTQ+yN/LtNnW7VCk6G2c4wsg29p9+vqCYNs6p4QSkO34CCqGhueiJ8vveP2JiYHw+h+AAfTra/Tr8GCnqrXCX7WqQ9uA7NrX6CEIkCc3a50rSJR0EBEAABXzSURBVHja7ZyL3yQrVtC7iKgYxDdiogkQ3ABjwiNhE4gY181N4hUioYSosGsQuhkN2WS3gQWCO0J0rwiOCCiMIogiIViQgCgsiYj4H/rrz71fdfWr6lH19PTMnfpx+5t6nHPq/M7vVH/1qIf2PAXwnCc/6OHeaiyS5p/83CU9ruPxw3/60og/+Lynez7QSHf+9Hsuv70/+KOfiPjZ5z9U/qg1fejKH/f9218sOfY9n/PUR/reSgyy9RQDfe8phiHJFlMM8b2nGIIsWkwxxLc8xTAk2WKKIb7sKYYhyRZTDPEnPMUwJNliiiH+1FMMQ5ItphjiL3iKYUiyxRRD/OanGIYkW0wxxN/0FMOQZIsphvg7nmIYkmwxxRB/z1MMQ5ItphjiH3iKYUiyxRRD/FNPMQxJtphiiH/mKYYhyRZTDPEXPMUwJNliiiH+pKcYhiRbTDHEX/cUw5Bkiy2F+HxPMQxJtthSiM/0FMMQLVyYrziZ5HxPMQxJtthSiM/zFMMQLSQ3XtB9JFtsKcQfe4phiBaSGy/rPpJNthDiD32bYQh7phYuZdQ9JJtsIcQ3fpthCBfm526K+9hCiKVhyf3Ee86F+y3754QfaldtCcQX6O46i+otMRLi4/9GGEKH4ucQH3xC95FssIUQO8OQ+0p49p0ZMpuC9qE2FeK7v9UwpEPwfYgPf2t3kGywhRC/gCGdgu9CfNdKdx/JBlsI8Yc/3jCkU/CHEF+BIZ2CP4X4zsfrPs4QrAibTZvhoxU2e1QadTF4IeIjX9zt4blPIT6CId0yuF9BfMc/24V8bAL/6NcQH/+O7iLZYAshPvytXUm+M2X3ukVw/500cfR4DtlEiE/evdvCsz8KcQrXxs9C7Xr8Wgq1W3G6iGSDLYT45G61eQDZKwnxt56AENBfMRDiU5BiO8YDPHceOTqUqb8b8XFuNNchalgExN//Fyhl/xoE+Db0msD92OMApHlL/TJCOC8FmUiL9wPyZjHt2DMBMQURlLXv7n5PLYqUQXNo/SDmzIopCoNF9WMI8bmf3Uvynelrf4AQn0FYDyDixGGIj0O4T6Oio+09SA8xfweszyTw2dfgIxDqF8AvEhEuXywR4YU/hSilMRDiuKurpRAfbxjCXsqn/Asq6O/8bxjKBqJmg1DfQfZG3D1UmXLWJqXffAbY5Kfwj0B8oqs4uOy2wO9nf+Pq8Twi7OBAyC8gSRu7YeggVP+K8YMêJcz/CsqJ/8XD6EyINa2FGLyMrPq1B8tHBGe1w8ai+b7FAJm/hkP2r0F80LWVED9Y+I123t9QTGKHT0D4SIQPW3gMgz8PyBsO+OPzaD5pI11rIf5y3vPhwHPn2IAiUF1QQIkfw6QnUDUUoqPfQCiby5xJhJ+MyGVuiH+3JL36VY+xY9znwYMNlIBtUelR0ABqyCIi28seIvn8B3A04DayIzqYpQxYC5Du8wyo/Q3xkQkZNv0WQhIFvAtR6AWEDke4AqET4FYAZwDxfQD68RcQFIH6QeAjEe6Fpf48UN8F5ZPiTDHWFFTfghCJ66sQP3ERfjO/cjn0cftb6KViGNQ1gPomxA9c3Cb5qnPJ/I6WWWZY+KOA3sKAfh5jNwz9LaC+EWsD9fPA9iXEh1zxo/DDgIQU8DYYEzEDyf7NCJ//OUjfA9fjAPzQv4MoZdAoaoAQIXo9xCfnXN2mX3W6hPhNrI+k9L0g/FX06itItjM8+ksgvqs8c9A5aB+LcVHooKHrIVoAX2K6COq/AfHJL+FI/HAkvgSifAFC+QoCfRmN+wqAvgZ1d2SXGmL8BEU9isk8hQivtxDi82kd8HU5VvdaCOob4'][;--have fun: it's devilishly obfuscated :)";
-                        SchemeInfo tempInfo1 = new SchemeInfo
+                        SchemeInfo micaScheme = new SchemeInfo
                         {
                             SchemeId = singleSchemeInfo.SchemeId,
                             SchemeName = "M.I.C.A-Spark",
@@ -127,18 +127,18 @@ namespace App.Views
                             LogoThumbnail = mica,
                             SupportNumber = singleSchemeInfo.SupportNumber
                         };
-                        response.Add(tempInfo1);
+                        offeredSchemes.Add(micaScheme);
                     }
                     else
                     {
-                        response.Add(singleSchemeInfo);
+                        offeredSchemes.Add(singleSchemeInfo);
                     }
                 }
             }
             // List.Sort is not stable, so the two entries built from one source scheme share a
             // SchemeId and may come out in either order. string.Compare here is culture-sensitive.
-            response.Sort((x, y) => string.Compare(x.SchemeId, y.SchemeId));
-            GetViewModel().SchemeInfoList = response;
+            offeredSchemes.Sort((x, y) => string.Compare(x.SchemeId, y.SchemeId));
+            GetViewModel().SchemeInfoList = offeredSchemes;
             // A default is picked only while nothing is selected, so the user's choice survives
             // later Dismiss calls. The SDK's scheme list marks no scheme as default, so the first
             // scheme of the sorted list is the default.
