@@ -141,30 +141,30 @@ namespace App.Views
             try
             {
                 ShowBusy();
-                var scannerInstalledWindow = new QrScannerPickerDialog();
+                var scannerPicker = new QrScannerPickerDialog();
 
-                scannerInstalledWindow.ShowDialog();
+                scannerPicker.ShowDialog();
 
                 // The picked path is stored only when GetPickedScanner() returns non-null. It is
                 // persisted straight to ConfigSettings, so it does not depend on settingsLoaded.
-                if (scannerInstalledWindow.GetPickedScanner() != null)
+                if (scannerPicker.GetPickedScanner() != null)
                 {
-                    qrScannerPath = scannerInstalledWindow.GetPickedScannerPath();
+                    qrScannerPath = scannerPicker.GetPickedScannerPath();
                     ConfigSettings.ConfiguredQRScannerPath = qrScannerPath;
                     RemoveQrScannerButton.Visibility = Visibility.Visible;
                     // Only one QR entry is ever added. Picking a scanner again keeps the existing
                     // entry.
-                    var qrReader = GetViewModel().QRCardReaders.Exists(i => i.ReaderType == CardReaderType.Qr);
-                    if (!qrReader)
+                    var hasQrReader = GetViewModel().QRCardReaders.Exists(i => i.ReaderType == CardReaderType.Qr);
+                    if (!hasQrReader)
                     {
-                        var qrCardReader = GetViewModel().QRCardReaders;
-                        qrCardReader.Add(new CardReader()
+                        var qrCardReaders = GetViewModel().QRCardReaders;
+                        qrCardReaders.Add(new CardReader()
                         {
                             Name = UiStrings.sa(),
                             Status = string.Empty,
                             ReaderType = CardReaderType.Qr
                         });
-                        GetViewModel().QRCardReaders = qrCardReader;
+                        GetViewModel().QRCardReaders = qrCardReaders;
                     }
                     // List<T> raises no change notification, so the list is refreshed by hand
                     // after Add or RemoveAll.
@@ -188,10 +188,10 @@ namespace App.Views
                 {
                     qrScannerPath = string.Empty;
                     RemoveQrScannerButton.Visibility = Visibility.Collapsed;
-                    var qrCardReader = GetViewModel().QRCardReaders;
+                    var qrCardReaders = GetViewModel().QRCardReaders;
                     // Removes every QR-type entry, not just the first one.
-                    qrCardReader.RemoveAll(i => i.ReaderType == CardReaderType.Qr);
-                    GetViewModel().QRCardReaders = qrCardReader;
+                    qrCardReaders.RemoveAll(i => i.ReaderType == CardReaderType.Qr);
+                    GetViewModel().QRCardReaders = qrCardReaders;
                     // Persists the empty scanner path. This happens only once settingsLoaded is
                     // true.
                     WriteSettings();
@@ -230,7 +230,7 @@ namespace App.Views
                 {
                     // Taken before writing and compared afterwards. If any field in the snapshot
                     // changed, the support dialog is shown.
-                    var configInfo = GetSettingsSnapshot();
+                    var settingsBefore = GetSettingsSnapshot();
                     // An indeterminate (null) box counts as unchecked. Because this box is
                     // inverted, null enables NFC offline mode.
                     ConfigSettings.NFCOfflineModeEnabled = !NfcOfflineCheckBox.IsChecked.HasValue || !NfcOfflineCheckBox.IsChecked.Value;
@@ -244,7 +244,7 @@ namespace App.Views
                     // Inverted like the NFC box, so null sets SkipWelcome to true.
                     ConfigSettings.SkipWelcome = !SkipWelcomeCheckBox.IsChecked.HasValue || !SkipWelcomeCheckBox.IsChecked.Value;
                     ConfigSettings.ShowScanAnotherCard = ShowScanAnotherCheckBox.IsChecked.HasValue && ShowScanAnotherCheckBox.IsChecked.Value;
-                    if (!configInfo.Equals(GetSettingsSnapshot()))
+                    if (!settingsBefore.Equals(GetSettingsSnapshot()))
                     {
                         Dispatcher.Invoke(ShowSupportDialog);
                     }
