@@ -449,11 +449,11 @@ namespace App.Views
         /// <param name="e"></param>
         private void ScrollViewer_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            ScrollViewer scv = (ScrollViewer)sender;
+            ScrollViewer scrollViewer = (ScrollViewer)sender;
             // Delta is positive when the wheel turns up. Subtracting it scrolls up, e.g. one
             // 120-unit notch moves 120 pixels. Handled stops the inner ListViews from taking the
             // wheel.
-            scv.ScrollToVerticalOffset(scv.VerticalOffset - e.Delta);
+            scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset - e.Delta);
             e.Handled = true;
         }
 
