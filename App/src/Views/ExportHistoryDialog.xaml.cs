@@ -71,7 +71,7 @@ namespace App.Views
 				if (!CalleTec.Model.ConfigSettings.DontShowExportConfirmation)
 				{
 					// A null result (closed without choosing) cancels, just like false.
-					bool? confirmed = new ConfirmDialog(default(CalleTec.Data.ConfirmationMode)).ShowDialog();
+					bool? confirmed = new ConfirmDialog(CalleTec.Data.ConfirmationMode.RenewCard).ShowDialog();
 					if (!confirmed.HasValue || !confirmed.Value)
 					{
 						return;
