@@ -203,9 +203,8 @@ namespace App.Views
 							where i.Key.StartsWith(ResourceLookup.ft(-1382250292))
 							select i)
 						{
-							string value = customField.Value;
 							string partnerValue = card.CustomDataFields[ResourceLookup.ft(-1382248661) + customField.Key.Replace(ResourceLookup.ft(-1382250292), string.Empty)];
-							customFields = customFields + value + ResourceLookup.ft(-1382238779) + partnerValue + ResourceLookup.ft(-1382239170);
+							customFields = customFields + customField.Value + ResourceLookup.ft(-1382238779) + partnerValue + ResourceLookup.ft(-1382239170);
 						}
 					}
 					if (customFields.Length > 0)
