@@ -238,13 +238,13 @@ static partial class CardDataParser
             }
        
 
-            var photoCard = card.Scheme.DataBlocks.FirstOrDefault(block => block.Type == SMART_Photo);
+            var photoBlock = card.Scheme.DataBlocks.FirstOrDefault(block => block.Type == SMART_Photo);
 
 
-            if (photoCard != null)
+            if (photoBlock != null)
             {
-                brariVelAppletData.PhotoBytes = Convert.FromBase64String(photoCard.Data);
-                verificationKey = verificationKey + photoCard.Data.Trim();
+                brariVelAppletData.PhotoBytes = Convert.FromBase64String(photoBlock.Data);
+                verificationKey = verificationKey + photoBlock.Data.Trim();
             }
 
 
