@@ -180,8 +180,7 @@ static partial class CardDataParser
                                 // Drops the first six characters of each trimmed entry; an entry
                                 // shorter than that throws, is skipped silently, and one of
                                 // exactly six gives an empty test.
-                                string resultTest = item.Trim().Substring(6);
-                                brariVelAppletData.Tests.Add(resultTest);
+                                brariVelAppletData.Tests.Add(item.Trim().Substring(6));
                             }
                             catch (Exception)
                             {
@@ -582,7 +581,7 @@ static partial class CardDataParser
         {
             // Used only as a probe: if the path cannot be read, is missing or is null, the dialog
             // opens in Documents.
-            DirectorySecurity sec = new DirectoryInfo(path).GetAccessControl();
+            new DirectoryInfo(path).GetAccessControl();
             dir = path;
         }
         catch(Exception)
