@@ -72,12 +72,12 @@ namespace App.Views
         private void _timer_Tick(object sender, EventArgs e)
         {
             _tickCounter += 1;
-            double opDec = 0;
+            double opacityStep = 0;
             if (_tickCounter <= 7)
-                opDec = 0.1;
+                opacityStep = 0.1;
             else if (_tickCounter >= _maxTicks - 7)
-                opDec = -0.1;
-            rootBorder.Opacity += opDec;
+                opacityStep = -0.1;
+            rootBorder.Opacity += opacityStep;
             if (_tickCounter >= _maxTicks)
             {
                 Close();
