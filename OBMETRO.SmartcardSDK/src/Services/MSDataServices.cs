@@ -136,15 +136,15 @@ namespace OBMETRO.SmartcardSDK.Services
             return await GetAsync<DBSchemeRenderData>(url);
         }
 
-        internal async Task<RenderDataResponse> GetRenderData(string cardType, bool getDefaultRenderData = false)
+        internal async Task<RenderDataResponse> GetRenderData(string deltaToken, bool getDefaultRenderData = false)
         {
-            // A null cardType requests the route without a card-type segment.
-            string cardTypeAdd = cardType == null ? string.Empty : $"/{cardType}";
-            string renderDataUrl = $"{ConfigSettings.MS_RENDER_DATA_ROUTE}{cardTypeAdd}";
+            // A null deltaToken requests the route without a delta-token segment.
+            string deltaTokenAdd = deltaToken == null ? string.Empty : $"/{deltaToken}";
+            string renderDataUrl = $"{ConfigSettings.MS_RENDER_DATA_ROUTE}{deltaTokenAdd}";
             if (getDefaultRenderData)
             {
                 // Appends a timestamp query parameter so every request for default render data has
-                // a distinct URL. If cardType itself brought a "?" into the route, the parameter
+                // a distinct URL. If deltaToken itself brought a "?" into the route, the parameter
                 // is joined with "&" instead.
                 renderDataUrl += renderDataUrl.Contains("?") ? "&" : "?";
                 renderDataUrl += $"ts={DateTime.UtcNow.Ticks}";
