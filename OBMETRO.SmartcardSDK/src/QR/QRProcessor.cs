@@ -24,7 +24,7 @@ namespace OBMETRO.SmartcardSDK.QR
     {
         private static byte[] key = null;
         private static byte[] payload = null;
-        private static byte[] sigKeyIV = null;
+        private static byte[] keyIV = null;
         private static byte[] exp = null;
         private static byte[] mod = null;
 
@@ -73,14 +73,14 @@ namespace OBMETRO.SmartcardSDK.QR
             payload = data;
         }
 
-        static byte[] getSigKeyIV()
+        static byte[] getKeyIV()
         {
-            return sigKeyIV;
+            return keyIV;
         }
 
-        static void setSigKeyIV(byte[] data)
+        static void setKeyIV(byte[] data)
         {
-            sigKeyIV = data;
+            keyIV = data;
         }
 
         static byte[] getExp()
@@ -136,7 +136,7 @@ namespace OBMETRO.SmartcardSDK.QR
 
                 string privateKey = storage.GetConfigValueString(LocalStorage.ConfigKey.RSAKEY);
 
-                setSigKeyIV(Convert.FromBase64String(ksAESKey.IV));
+                setKeyIV(Convert.FromBase64String(ksAESKey.IV));
                 // The key and IV set here are used together to decrypt the QR content. The payload
                 // key set on the next line is used only later, for the card data returned by the
                 // service.
@@ -218,7 +218,7 @@ namespace OBMETRO.SmartcardSDK.QR
                         // they hold the keys of the last scheme tried, whether or not it decoded.
                         getKeySet(storage, schemeInfo);
 
-                        decodedQR = CryptoHelper.DecodeAndDecrypt(getKey(), getSigKeyIV(), encodedQRContent);
+                        decodedQR = CryptoHelper.DecodeAndDecrypt(getKey(), getKeyIV(), encodedQRContent);
 
                         if (decodedQR.StartsWith(STRINGS.STR_0a8920bbb083a06e7d9ee6b448436bec))
                             break;
@@ -232,7 +232,7 @@ namespace OBMETRO.SmartcardSDK.QR
             {
                 debugFeedbackDelegate?.Invoke(new TaskProgress(STRINGS.STR_733ba0a51130444fcc9bd514b8a53e37 + scheme.Identifier));
                 getKeySet(storage, scheme);
-                decodedQR = CryptoHelper.DecodeAndDecrypt(getKey(), getSigKeyIV(), encodedQRContent);
+                decodedQR = CryptoHelper.DecodeAndDecrypt(getKey(), getKeyIV(), encodedQRContent);
             }
 
             return decodedQR;
@@ -271,8 +271,8 @@ namespace OBMETRO.SmartcardSDK.QR
                 {
                     // V1 codes carry the scheme only inside the payload, so scheme is resolved from
                     // cs. Names missing from SchemeIdsByQRScheme are looked up as they stand.
-                    string schemeIndex = jsonValues.cs.ToUpper();
-                    scheme = storage.GetSchemeInfo(SchemeIdsByQRScheme.ContainsKey(schemeIndex) ? SchemeIdsByQRScheme[schemeIndex] : schemeIndex);
+                    string qrScheme = jsonValues.cs.ToUpper();
+                    scheme = storage.GetSchemeInfo(SchemeIdsByQRScheme.ContainsKey(qrScheme) ? SchemeIdsByQRScheme[qrScheme] : qrScheme);
                 }
 
                 // Extract and verify signature
