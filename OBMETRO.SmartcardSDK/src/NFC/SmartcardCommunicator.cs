@@ -181,7 +181,7 @@ namespace OBMETRO.SmartcardSDK.NFC
             var schemeResolvers = JCOPSchemeLookups.getSchemeResolvers();
             // Caches each data group's ASCII decoding by index so several resolvers reading the
             // same group decode it only once.
-            var decodedSchemes = new Dictionary<int, string>();
+            var decodedDataGroups = new Dictionary<int, string>();
             bool schemeDetected = false;
 
 
@@ -195,14 +195,14 @@ namespace OBMETRO.SmartcardSDK.NFC
                 if (parsed && dataGroupIndex < datagroups.Count)
                 {
                     string dataGroup = string.Empty;
-                    if (decodedSchemes.ContainsKey(dataGroupIndex))
+                    if (decodedDataGroups.ContainsKey(dataGroupIndex))
                     {
-                        dataGroup = decodedSchemes[dataGroupIndex];
+                        dataGroup = decodedDataGroups[dataGroupIndex];
                     }
                     else
                     {
                         dataGroup = Encoding.ASCII.GetString(datagroups[dataGroupIndex]);
-                        decodedSchemes.Add(dataGroupIndex, dataGroup);
+                        decodedDataGroups.Add(dataGroupIndex, dataGroup);
                     }
                     // Returns empty when the token is absent and null when the terminator is
                     // missing; a null value matches no resolver.
@@ -243,14 +243,14 @@ namespace OBMETRO.SmartcardSDK.NFC
             Dictionary<DBIntegrationInfo, List<byte[]>> walletData = new Dictionary<DBIntegrationInfo, List<byte[]>>();
             if (scheme.Integrations != null)
             {
-                foreach (var integratedCard in scheme.Integrations)
+                foreach (var integrationId in scheme.Integrations)
                 {
-                    var integration = localStorage.GetIntegration(integratedCard);
+                    var integration = localStorage.GetIntegration(integrationId);
                     if (integration?.JCOPMetadata != null)
                     {
                         if (tasks != null)
                         {
-                            tasks(new TaskProgress("Reading integration: " + integratedCard));
+                            tasks(new TaskProgress("Reading integration: " + integrationId));
                         }
                         // Each integration reuses the "ReadCard" script name in its own metadata,
                         // and runs on whatever applet and secure channel are current on the card.
@@ -262,11 +262,11 @@ namespace OBMETRO.SmartcardSDK.NFC
                         }
                         else if (subError != null)
                         {
-                            SmartcardClient.DebugFeedbackMessage(tasks, "Error reading integration: " + integratedCard + " Error: " + subError.ErrorType);
+                            SmartcardClient.DebugFeedbackMessage(tasks, "Error reading integration: " + integrationId + " Error: " + subError.ErrorType);
                         }
                         else if (tasks != null)
                         {
-                            tasks(new TaskProgress("No error found reading integration: " + integratedCard));
+                            tasks(new TaskProgress("No error found reading integration: " + integrationId));
                         }
                     }
                 }
@@ -558,7 +558,7 @@ namespace OBMETRO.SmartcardSDK.NFC
         /// between '/' and '|' is the token. The regex begins two characters after the '|', so the
         /// character right after the pipe is skipped. Example "2/SCH|=^AB" gives 2, "SCH", "^AB".
         /// </summary>
-        private bool ParseResolverString(string resolver, out int dataGroupIndex, out string tokenValue, out string tokenRegex, SmartcardClient.TaskEvents tasks)
+        private bool ParseResolverString(string resolver, out int dataGroupIndex, out string token, out string tokenRegex, SmartcardClient.TaskEvents tasks)
         {
             try
             {
@@ -571,7 +571,7 @@ namespace OBMETRO.SmartcardSDK.NFC
                     if (slash >= 0 && pipe > 0)
                     {
                         dataGroupIndex = int.Parse(resolver.Substring(0, slash));
-                        tokenValue = resolver.Substring(slash + 1, pipe - slash - 1);
+                        token = resolver.Substring(slash + 1, pipe - slash - 1);
                         tokenRegex = resolver.Substring(pipe + 2);
                         return true;
                     }
@@ -583,12 +583,12 @@ namespace OBMETRO.SmartcardSDK.NFC
             }
 
             dataGroupIndex = -1;
-            tokenValue = string.Empty;
+            token = string.Empty;
             tokenRegex = string.Empty;
             return false;
         }
 
-        private static string extractTokenValue(string card, string token)
+        private static string extractTokenValue(string dataGroup, string token)
         {
             try
             {
@@ -596,11 +596,11 @@ namespace OBMETRO.SmartcardSDK.NFC
                 // it.
                 string loc = "&loc=" + token + "&loc_val";
                 string terminator = "&f_schemes";
-                if (card.IndexOf(loc) == -1)
+                if (dataGroup.IndexOf(loc) == -1)
                 {
                     return string.Empty;
                 }
-                return card.Substring(card.IndexOf(loc) + loc.Length, card.IndexOf(terminator, card.IndexOf(loc) + loc.Length) - (card.IndexOf(loc) + loc.Length));
+                return dataGroup.Substring(dataGroup.IndexOf(loc) + loc.Length, dataGroup.IndexOf(terminator, dataGroup.IndexOf(loc) + loc.Length) - (dataGroup.IndexOf(loc) + loc.Length));
             }
             catch (Exception)
             {
