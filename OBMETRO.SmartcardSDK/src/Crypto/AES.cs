@@ -25,8 +25,8 @@ namespace OBMETRO.SmartcardSDK.Crypto
 
             using (var ms = new MemoryStream())
             {
-                using (var webstream = new CryptoStream(ms, cryptoTransform, CryptoStreamMode.Write))
-                    webstream.Write(data, 0, data.Length);
+                using (var cryptoStream = new CryptoStream(ms, cryptoTransform, CryptoStreamMode.Write))
+                    cryptoStream.Write(data, 0, data.Length);
                 return ms.ToArray();
             }
         }

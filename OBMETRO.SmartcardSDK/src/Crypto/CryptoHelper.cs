@@ -108,34 +108,34 @@ namespace OBMETRO.SmartcardSDK.Crypto
             return Convert.ToBase64String(rsa.ExportX509().ToArray());
         }
 
-        public static byte[] RSAEncryptData(byte[] rgNonce, string PrivateKeyJson)
+        public static byte[] RSAEncryptData(byte[] data, string PrivateKeyJson)
         {
             using (RSA rsa = ImportFromRSAKeyJson(PrivateKeyJson))
             {
-                return rsa.Encrypt(rgNonce, RSAEncryptionPadding.Pkcs1);
+                return rsa.Encrypt(data, RSAEncryptionPadding.Pkcs1);
             }
         }
 
-        public static byte[] RSADecryptData(byte[] rgNonce, string PrivateKeyJson)
+        public static byte[] RSADecryptData(byte[] data, string PrivateKeyJson)
         {
             using (RSA rsa = ImportFromRSAKeyJson(PrivateKeyJson))
             {
-                return rsa.Decrypt(rgNonce, RSAEncryptionPadding.Pkcs1);
+                return rsa.Decrypt(data, RSAEncryptionPadding.Pkcs1);
             }
         }
 
         public static string GetRandomString(int length)
         {
             const string charset = Obfuscation.SmartDeviceId.Charset_Cryptographfy_CryptoHelper_ALoB712D8f87d21klk99WEEED_ASDn81klJSSKSS_ASD90A79D;
-            var asciiOrder = GetRandomBytes(length);
-            var sb = new char[length];
-            for (int i = 0; i < sb.Length; i++)
+            var randomBytes = GetRandomBytes(length);
+            var chars = new char[length];
+            for (int i = 0; i < chars.Length; i++)
             {
-                int pos = asciiOrder[i] % charset.Length;
-                sb[i] = charset[pos];
+                int pos = randomBytes[i] % charset.Length;
+                chars[i] = charset[pos];
             }
 
-            return new string(sb);
+            return new string(chars);
         }
 
         static byte[] GetRandomBytes(int length)

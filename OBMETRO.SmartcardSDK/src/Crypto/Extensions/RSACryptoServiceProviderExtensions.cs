@@ -15,9 +15,9 @@ namespace OBMETRO.SmartcardSDK.Crypto.Extensions
 
             var modulus = TLV.Build(TLV.IntegerTag, new byte[] { 0 }.Concat(parameters.Modulus).ToList());
             var exponent = TLV.Build(TLV.IntegerTag, parameters.Exponent);
-            var rsakey = new byte[] { 0x30, 0x0D, 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01, 0x05, 0x00 };
+            var rsaAlgorithmIdentifier = new byte[] { 0x30, 0x0D, 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01, 0x05, 0x00 };
 
-            return TLV.Build(TLV.SequenceTag, rsakey, TLV.Build(TLV.BitStringTag, new byte[] { 0x00 }, TLV.Build(TLV.SequenceTag, modulus, exponent))).ToArray();
+            return TLV.Build(TLV.SequenceTag, rsaAlgorithmIdentifier, TLV.Build(TLV.BitStringTag, new byte[] { 0x00 }, TLV.Build(TLV.SequenceTag, modulus, exponent))).ToArray();
         }
     }
 }
