@@ -506,10 +506,8 @@ namespace OBMETRO.SmartcardSDK.Public
                     try
                     {
                         // calculate the card checksums and send that to server to compare with expectations
-                        var checkSumNVSize = metadata.NVBytesStandard;
-                        
                         // it's possible that there are some cards (Dec 2025 UAT cards) that don't have full privileges but are valid - fallback on default function that will # get those details and return them anyway (so this will attempt twice, but at least end up with the data regardless)
-                        checkSumList = cardComms.calculateJCOPCheckSums(checkSumNVSize, true); 
+                        checkSumList = cardComms.calculateJCOPCheckSums(metadata.NVBytesStandard, true); 
                     }
                     catch (SmartcardClientException ex)
                     {
@@ -567,8 +565,7 @@ namespace OBMETRO.SmartcardSDK.Public
                 FeedbackMessage(taskEvents, "Downloading card data");
 
                 // now the card is returning data that's possibly valid, send that raw data (chipset-ID, CPLC, checksums) to the smartcard server to identify which card scheme it matches
-                var cardData = await dataServices.GetValidatedCardData(validatedCard.AID, validatedCard.CPLC, validatedCard.AppletCheckSums);
-                rcResult.CardData = cardData;
+                rcResult.CardData = await dataServices.GetValidatedCardData(validatedCard.AID, validatedCard.CPLC, validatedCard.AppletCheckSums);
                 rcResult.CardSynced = rcResult.CardData != null;
 
                 // Card data for a scheme not cached locally is refused, since rendering and lookup
@@ -857,8 +854,7 @@ namespace OBMETRO.SmartcardSDK.Public
                         {
                             FeedbackMessage(taskEvents, "Downloading card data");
 
-                            var cardData = await dataServices.GetSyncCardData(syncCardId.Value);
-                            rcResult.CardData = cardData;
+                            rcResult.CardData = await dataServices.GetSyncCardData(syncCardId.Value);
 
                             if (rcResult.CardData != null && storage.SchemeExists(rcResult.CardData.Scheme.Identifier) == false)
                             {
@@ -956,8 +952,7 @@ namespace OBMETRO.SmartcardSDK.Public
                             FeedbackMessage(taskEvents, "Downloading card data");
 
                             // now the card is returning data that's possibly valid, send that raw data (chipset-ID, CPLC, checksums) to the smartcard server to identify which card scheme it matches
-                            var cardData = await dataServices.GetSyncCardData(syncCardId.Value);
-                            rcResult.CardData = cardData;
+                            rcResult.CardData = await dataServices.GetSyncCardData(syncCardId.Value);
 
                             if (rcResult.CardData != null && storage.SchemeExists(rcResult.CardData.Scheme.Identifier) == false) // there's a chance it's a card that doesn't use a configured scheme but returns data anyway
                             {
@@ -998,10 +993,8 @@ namespace OBMETRO.SmartcardSDK.Public
                     {
                         try
                         {
-                            var metadataNvBytes = metadata.NVBytesStandard;
-                   
                             // Get the raw card data
-                            cardJsonStream = cardComms.readJCOPCardAsJson(metadataNvBytes);
+                            cardJsonStream = cardComms.readJCOPCardAsJson(metadata.NVBytesStandard);
                             rcResult.CardData = JsonConvert.DeserializeObject<CardData>(System.Text.Encoding.UTF8.GetString(cardJsonStream.ToArray()));
                         }
                         catch (SmartcardClientException ex)
@@ -1235,7 +1228,6 @@ namespace OBMETRO.SmartcardSDK.Public
                         LastSyncErrorCode = ParseSyncErrorCode(storage.GetConfigValueString(scheme.Identifier + LocalStorage.ConfigKey._SCHEME_SYNC_ERRORCODE.ToString())),
                         IsSearchable = scheme.IsSearchable,
                     };
-                    var lastSyncError = storage.GetConfigValueString(scheme.Identifier + LocalStorage.ConfigKey._SCHEME_SYNC_ERRORMSG.ToString());
                     result.SchemeInfoList.Add(schemeInfo);
                 }
             }

@@ -450,8 +450,7 @@ namespace OBMETRO.SmartcardSDK.QR
                 List<CardDataDataStore> xmlDataStores = parsedResponse.primaryApplet.xmlDataStores;
                 if (xmlDataStores != null && xmlDataStores.Count > 0)
                 {
-                    byte[] data = Convert.FromBase64String(xmlDataStores[0].dataStore);
-                    primaryAppData.Add(data);
+                    primaryAppData.Add(Convert.FromBase64String(xmlDataStores[0].dataStore));
                 }
                 else
                 {
@@ -461,9 +460,7 @@ namespace OBMETRO.SmartcardSDK.QR
                 List<CardDataDataStore> imageDataStores = parsedResponse.primaryApplet.imageDataStores;
                 if (imageDataStores != null && imageDataStores.Count > 0)
                 {
-                    byte[] data = Convert.FromBase64String(imageDataStores[0].dataStore);
-
-                    primaryAppData.Add(data);
+                    primaryAppData.Add(Convert.FromBase64String(imageDataStores[0].dataStore));
                 }
                 else
                 {

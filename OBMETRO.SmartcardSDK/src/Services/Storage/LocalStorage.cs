@@ -198,9 +198,8 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
             var col = localStorageDatabase.GetCollection<DBSchemeInfo>(TB_DOWNLOADEDSCHEMES);
             // Only schemes with a StaticQRRegex set are returned.
             var lstQueried = col.Find(x => x.StaticQRRegex != null);
-            var lstRes = lstQueried.ToList();//need to explicitly force query, for some reason sometimes
+            return lstQueried.ToList();//need to explicitly force query, for some reason sometimes
                                              //queries happen after database dispose (in web applications)
-            return lstRes;
         }
 
         /// <summary>
