@@ -210,17 +210,17 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         {
             // The ids are collected into a list first so no delete runs while the collection is
             // still being enumerated.
-            var delete = localStorageDatabase.GetCollection<DBSchemeInfo>(TB_DOWNLOADEDSCHEMES)
+            var schemeIdsToDelete = localStorageDatabase.GetCollection<DBSchemeInfo>(TB_DOWNLOADEDSCHEMES)
                 .FindAll()
                 .Where(x => !SchemeIds.Contains(x.Identifier))
                 .Select(x => x.Identifier)
                 .ToList();
-            foreach (var s in delete)
+            foreach (var schemeId in schemeIdsToDelete)
             {
-                DeleteSchemeInfo(s);
+                DeleteSchemeInfo(schemeId);
                 // Render data is stored apart from the scheme info, keyed by SchemeId, so it has
                 // to be removed as well.
-                DeleteSchemeRenderData(s);
+                DeleteSchemeRenderData(schemeId);
             }
         }
 
@@ -285,14 +285,14 @@ namespace OBMETRO.SmartcardSDK.Services.Storage
         /// </summary>
         public void DeleteOtherIntegrations(List<string> IntegrationIds)
         {
-            var delete = localStorageDatabase.GetCollection<DBIntegrationInfo>(TB_DOWNLOADEDINTEGRATION)
+            var integrationIdsToDelete = localStorageDatabase.GetCollection<DBIntegrationInfo>(TB_DOWNLOADEDINTEGRATION)
                 .FindAll()
                 .Where(x => !IntegrationIds.Contains(x.Identifier))
                 .Select(x => x.Identifier)
                 .ToList();
-            foreach (var s in delete)
+            foreach (var integrationId in integrationIdsToDelete)
             {
-                DeleteIntegrationInfo(s);
+                DeleteIntegrationInfo(integrationId);
             }
         }
         public void DeleteIntegrationInfo(string intName)
