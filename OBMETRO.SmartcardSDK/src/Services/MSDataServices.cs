@@ -92,8 +92,7 @@ namespace OBMETRO.SmartcardSDK.Services
 
         internal async Task<AppsResponse> GetAppMetadata(string appIdentifier)
         {
-            string remoteUrl = _serverURL + ConfigSettings.MS_APP_METADATA_ROUTE + appIdentifier;
-            var url = new UriBuilder(remoteUrl).Uri;
+            var url = new UriBuilder(_serverURL + ConfigSettings.MS_APP_METADATA_ROUTE + appIdentifier).Uri;
 
             return await GetAsync<AppsResponse>(url);
         }
@@ -483,8 +482,7 @@ namespace OBMETRO.SmartcardSDK.Services
         internal async Task<CardData> GetSyncCardData(Guid syncPlan)
         {
             // MS_PICC_DATA_ROUTE is a format string, and the SyncPlan GUID fills its placeholder.
-            string remoteUrl = _serverURL + String.Format(ConfigSettings.MS_PICC_DATA_ROUTE, syncPlan);
-            var url = new UriBuilder(remoteUrl).Uri;
+            var url = new UriBuilder(_serverURL + String.Format(ConfigSettings.MS_PICC_DATA_ROUTE, syncPlan)).Uri;
 
             var response = await GetAsync<SmartcardsLastSeenDataResponse>(url);
             return response.Data;
@@ -492,8 +490,7 @@ namespace OBMETRO.SmartcardSDK.Services
 
         internal async Task<CardData> GetValidatedCardData(string pAID, byte[] cplc, List<byte[]> appletChecksums)
         {
-            string remoteUrl = _serverURL + ConfigSettings.MS_PRE_COMPLETION_ROUTE;
-            var url = new UriBuilder(remoteUrl).Uri;
+            var url = new UriBuilder(_serverURL + ConfigSettings.MS_PRE_COMPLETION_ROUTE).Uri;
 
             GetValidatedCardDataRequest request = new GetValidatedCardDataRequest()
             {
@@ -510,8 +507,7 @@ namespace OBMETRO.SmartcardSDK.Services
 
         internal async Task<CardData> GetCardDataFromStaticQRCode(string qrCode)
         {
-            string remoteUrl = _serverURL + ConfigSettings.MS_STATIC_QR_ROUTE;
-            var url = new UriBuilder(remoteUrl).Uri;
+            var url = new UriBuilder(_serverURL + ConfigSettings.MS_STATIC_QR_ROUTE).Uri;
 
             var request = new GetCardDataFromStaticQRRequest()
             {
@@ -523,8 +519,7 @@ namespace OBMETRO.SmartcardSDK.Services
 
         internal async Task<List<CardData>> GetCardSearchData(List<string> cardSchemes, Dictionary<string, string> searchFields)
         {
-            string remoteUrl = _serverURL + ConfigSettings.MS_CARD_SEARCH_ROUTE;
-            var url = new UriBuilder(remoteUrl).Uri;
+            var url = new UriBuilder(_serverURL + ConfigSettings.MS_CARD_SEARCH_ROUTE).Uri;
 
             CardSearchRequest request = new CardSearchRequest()
             {
@@ -538,8 +533,7 @@ namespace OBMETRO.SmartcardSDK.Services
 
         internal async Task<CardData> GetCardIntegrationSearchData(string cardSchemeId, string integrationId, Dictionary<string, string> searchFields)
         {
-            string remoteUrl = _serverURL + ConfigSettings.MS_CARD_INTEGRATION_SEARCH_ROUTE;
-            var url = new UriBuilder(remoteUrl).Uri;
+            var url = new UriBuilder(_serverURL + ConfigSettings.MS_CARD_INTEGRATION_SEARCH_ROUTE).Uri;
 
             CardIntegrationSearchRequest request = new CardIntegrationSearchRequest()
             {
