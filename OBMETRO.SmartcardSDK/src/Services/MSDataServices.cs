@@ -160,7 +160,7 @@ namespace OBMETRO.SmartcardSDK.Services
         /// conversation, and any other status throws a CardSyncException. The return value is the
         /// last SyncPlan the server sent, or null if the first reply was 204.
         /// </summary>
-        internal Guid? SyncCard(string appInstanceId, string hexPiccData, SmartcardCommunicator cardComms, TaskEvents taskEvent)
+        internal Guid? SyncCard(string appInstanceId, string hexAid, SmartcardCommunicator cardComms, TaskEvents taskEvent)
         {
             HttpClient httpClient = GetHttpClient();
 
@@ -168,11 +168,11 @@ namespace OBMETRO.SmartcardSDK.Services
 
             #region Create Request
 
-            // The first request carries only the card identifier, Base64-encoded from the hex PICC
-            // data. It has no SyncPlan and no operations, which marks the start of a conversation.
+            // The first request carries only the applet AID, Base64-encoded from hexAid. It has no
+            // SyncPlan and no operations, which marks the start of a conversation.
             SmartcardConversationResponse request = new SmartcardConversationResponse()
             {
-                AID = Convert.ToBase64String(hexPiccData.ToBytes())
+                AID = Convert.ToBase64String(hexAid.ToBytes())
             };
 
             #endregion
@@ -324,7 +324,7 @@ namespace OBMETRO.SmartcardSDK.Services
         /// Same conversation loop as SyncCard, but no reader is used. Canned answers stand in for
         /// the card so the server flow can be exercised without hardware.
         /// </summary>
-        internal Guid? FakeSyncCard(string appInstanceId, string hexPiccData, TaskEvents taskEvent)
+        internal Guid? FakeSyncCard(string appInstanceId, string hexAid, TaskEvents taskEvent)
         {
             HttpClient httpClient = GetHttpClient();
 
@@ -334,7 +334,7 @@ namespace OBMETRO.SmartcardSDK.Services
 
             SmartcardConversationResponse request = new SmartcardConversationResponse()
             {
-                AID = Convert.ToBase64String(hexPiccData.ToBytes())
+                AID = Convert.ToBase64String(hexAid.ToBytes())
             };
 
             #endregion
