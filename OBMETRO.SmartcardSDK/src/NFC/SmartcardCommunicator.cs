@@ -102,11 +102,11 @@ namespace OBMETRO.SmartcardSDK.NFC
         {
             // This name must match a script name in the metadata; ExecuteJCOPScript looks the
             // script up by this exact string.
-            string script_Validations = "ValidateCard";
+            string scriptName = "ValidateCard";
             error = null;
             if (tasks != null)
             {
-                tasks(new TaskProgress("Beginning Validation script: " + script_Validations));
+                tasks(new TaskProgress("Beginning Validation script: " + scriptName));
             }
             List<byte[]> datagroups = new List<byte[]>(); ;
 
@@ -115,7 +115,7 @@ namespace OBMETRO.SmartcardSDK.NFC
             if (JCOPInstructions != null)
             {
 
-                datagroups = ExecuteJCOPScript(script_Validations, JCOPInstructions, localStorage, out error, tasks);
+                datagroups = ExecuteJCOPScript(scriptName, JCOPInstructions, localStorage, out error, tasks);
 
 
                 // A run that yields no data groups counts as a failure even when the script itself
