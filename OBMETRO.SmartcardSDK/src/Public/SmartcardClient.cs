@@ -392,7 +392,7 @@ namespace OBMETRO.SmartcardSDK.Public
             FeedbackMessage(taskEvents, "Checking status");
             // The reported SDK version is the assembly version of this library, not the app's
             // version.
-            var sdkVersionBlock = Assembly.GetAssembly(typeof(SmartcardClient)).GetName().Version;
+            var sdkVersion = Assembly.GetAssembly(typeof(SmartcardClient)).GetName().Version;
 
             ConnectionStatus status = ConnectionStatus.UNKNOWN;
             var msServerReachable = false;
@@ -448,7 +448,7 @@ namespace OBMETRO.SmartcardSDK.Public
                 FeedbackMessage(taskEvents, "Some exception type " + ex.Message);
             }
 
-            return new SmartcardClientResult<GetStatusResult>(new GetStatusResult() { ConnectionStatus = status, Initialised = isInitialised, SDKVersion = sdkVersionBlock.ToString() }, null);
+            return new SmartcardClientResult<GetStatusResult>(new GetStatusResult() { ConnectionStatus = status, Initialised = isInitialised, SDKVersion = sdkVersion.ToString() }, null);
         }
 
         /// <summary>
