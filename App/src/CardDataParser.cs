@@ -12,7 +12,6 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.Win32;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using System.Security.AccessControl;
 using Newtonsoft.Json;
 
 using OBMETRO.SmartcardSDK.Public.Models;
